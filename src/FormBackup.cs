@@ -3156,7 +3156,7 @@ select @rs", strJobID, bdDetail.strProc.Replace("'", "''").Replace( "master..vtb
 				{
 					// 避免出现空项数出现异常
 					if( node[1] != null && (string)node[1] != "" ){
-						strTemp = ((string)(node[1])).Split('/',2);
+						strTemp = ((string)(node[1])).Split(new char[]{'/'},2);
 						iAll += Convert.ToInt32(strTemp[1]);
 						iSel += Convert.ToInt32(strTemp[0]);
 					}

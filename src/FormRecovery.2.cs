@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Data.SqlTypes;
 using System.Data;
 using System.Data.SqlClient;
-using SBUtilsPackage;
 using Microsoft.Win32;
 using DevExpress.XtraGrid;
 using DevExpress.XtraTreeList.Nodes;

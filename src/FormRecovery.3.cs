@@ -8,7 +8,6 @@ namespace SQLSrvGUI
     using DevExpress.XtraTreeList;
     using DevExpress.XtraTreeList.Menu;
     using DevExpress.XtraTreeList.Nodes;
-    using Microsoft.Reporting.WinForms;
     using Microsoft.Win32;
     using System;
     using System.Collections;
