@@ -262,7 +262,8 @@ namespace SQLSrvGUI
 			bool success = true;
 			SqlInfoMessageEventHandler handler = delegate(object sender, SqlInfoMessageEventArgs e)
 			{
-				fa.AddLine(e.Message);
+				foreach (SqlError err in e.Errors)
+					fa.AddLine(err.Message);
 			};
 			lock (datc)
 			{
@@ -272,7 +273,13 @@ namespace SQLSrvGUI
 					for (int i = 0; i < cmds.Length; i++)
 					{
 						fa.AddLine(descs != null && i < descs.Length ? descs[i] : cmds[i]);
-						datc.ExecNoQuery(cmds[i]);
+						// 用 ExecReader 读完结果，服务器消息才能随执行逐条到达
+						using (SqlDataReader reader = datc.ExecReader(cmds[i]))
+						{
+							while (reader.NextResult())
+							{
+							}
+						}
 					}
 				}
 				catch (Exception e)

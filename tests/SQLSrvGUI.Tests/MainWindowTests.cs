@@ -1,0 +1,29 @@
+using System.Data;
+using System.Linq;
+using DevExpress.XtraTreeList.Nodes;
+using Xunit;
+
+namespace SQLSrvGUI.Tests
+{
+	public class MainWindowTests : IClassFixture<StubServer>
+	{
+		[Fact]
+		public void ListsTheInstanceWithItsDatabasesAndStatus()
+		{
+			Ui.Run(delegate
+			{
+				FormMain main = new FormMain();
+				main.Show();
+				Ui.WaitFor(() => ((ServerInfo)main.TreeListDB.Nodes[0].Tag).Status != ServerInfo.InstanceStatus.UNKNOWN);
+				TreeListNode server = main.TreeListDB.Nodes[0];
+				ServerInfo si = (ServerInfo)server.Tag;
+				Assert.Equal(@"VTHOST\SQL2005", server.GetValue(0));
+				Assert.Equal(ServerInfo.InstanceStatus.UNAUTHORIZED, si.Status);
+				string[] dbs = server.Nodes.Cast<TreeListNode>().Select(n => (string)n.GetValue(0)).ToArray();
+				Assert.Contains("master", dbs);
+				Assert.Contains("Sales", dbs);
+				Assert.Equal(si.TableDBInfo.Rows.Count, dbs.Length);
+			});
+		}
+	}
+}
