@@ -17,17 +17,6 @@ namespace SQLSrvGUI.Tests
 			this.server = server;
 		}
 
-		/// <summary>Starts FormMain against the stand-in and focuses one database.</summary>
-		internal static FormMain StartMain(string db)
-		{
-			FormMain main = new FormMain();
-			main.Show();
-			Ui.WaitFor(() => ((ServerInfo)main.TreeListDB.Nodes[0].Tag).Status != ServerInfo.InstanceStatus.UNKNOWN);
-			if (db != null)
-				main.TreeListDB.FocusedNode = main.TreeListDB.Nodes[0].Nodes.Cast<TreeListNode>().First(n => (string)n.GetValue(0) == db);
-			return main;
-		}
-
 		/// <summary>Opens FormBackup from FormMain's focused database and goes through the pages to the summary.</summary>
 		internal static FormBackup WizardToSummary(FormMain main, Action<FormBackup, int> onPage)
 		{
@@ -60,9 +49,9 @@ namespace SQLSrvGUI.Tests
 		{
 			Ui.Run(delegate
 			{
-				FormMain main = StartMain("Sales");
+				FormMain main = Ui.StartMain("Sales");
 				FormBackup fb = WizardToSummary(main, null);
-				Assert.True(6 == Ui.Get<TabControl>(fb, "tabControlSteps").SelectedIndex, Ui.Get<Control>(fb, "bteBackupDir").Text + "|" + Ui.Get<Control>(fb, "txtFileName").Text + "|" + Ui.Get<ErrorProvider>(fb, "errorProvider").GetError(Ui.Get<Control>(fb, "bteBackupDir")));
+				Assert.Equal(6, Ui.Get<TabControl>(fb, "tabControlSteps").SelectedIndex);
 				FormActivity fa = Finish(main, fb);
 				string log = Ui.Get<TextBox>(fa, "txtLog").Text;
 				Assert.True(Ui.Get<Label>(fa, "lblResult").Text == "作业成功完成。", log);

@@ -2,13 +2,16 @@
 // UI code on an STA thread with a message pump, and answers the message boxes the forms show.
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
+using DevExpress.XtraTreeList.Nodes;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -17,7 +20,8 @@ namespace SQLSrvGUI.Tests
 {
 	public class StubServer : IDisposable
 	{
-		public const int Port = 14331;
+		/// <summary>14331, or SQLSTUB_PORT where several test runs share the machine.</summary>
+		public static readonly int Port = int.Parse(Environment.GetEnvironmentVariable("SQLSTUB_PORT") ?? "14331");
 		public readonly string DataDir;
 		private readonly Process process;
 
@@ -60,6 +64,10 @@ namespace SQLSrvGUI.Tests
 					Thread.Sleep(100);
 				}
 			}
+			// FormMain reads the instance from the config file: point it at this port (Mono's field).
+			ConnectionStringSettings cs = ConfigurationManager.ConnectionStrings[0];
+			typeof(ConfigurationElement).GetField("readOnly", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(cs, false);
+			cs.ConnectionString = Regex.Replace(cs.ConnectionString, @",\d+;", "," + Port + ";");
 		}
 
 		/// <summary>A drive letter's folder on the stand-in's disks.</summary>
@@ -131,6 +139,17 @@ namespace SQLSrvGUI.Tests
 				throw new TimeoutException("UI test did not finish");
 			if (error != null)
 				throw new Exception(error.Message, error);
+		}
+
+		/// <summary>Starts FormMain against the stand-in and focuses one database (or the instance).</summary>
+		public static FormMain StartMain(string db)
+		{
+			FormMain main = new FormMain();
+			main.Show();
+			WaitFor(() => ((ServerInfo)main.TreeListDB.Nodes[0].Tag).Status != ServerInfo.InstanceStatus.UNKNOWN);
+			if (db != null)
+				main.TreeListDB.FocusedNode = main.TreeListDB.Nodes[0].Nodes.Cast<TreeListNode>().First(n => (string)n.GetValue(0) == db);
+			return main;
 		}
 
 		/// <summary>Pumps messages until cond holds.</summary>

@@ -12,9 +12,7 @@ namespace SQLSrvGUI.Tests
 		{
 			Ui.Run(delegate
 			{
-				FormMain main = new FormMain();
-				main.Show();
-				Ui.WaitFor(() => ((ServerInfo)main.TreeListDB.Nodes[0].Tag).Status != ServerInfo.InstanceStatus.UNKNOWN);
+				FormMain main = Ui.StartMain(null);
 				TreeListNode server = main.TreeListDB.Nodes[0];
 				ServerInfo si = (ServerInfo)server.Tag;
 				Assert.Equal(@"VTHOST\SQL2005", server.GetValue(0));
