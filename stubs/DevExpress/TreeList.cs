@@ -274,6 +274,22 @@ namespace DevExpress.XtraTreeList
 	/// <summary>An unbound tree with columns, drawn by itself.</summary>
 	public class TreeList : Control, ISupportInitialize
 	{
+		// As on .NET, Validating is raised only for a tree that has had the focus: Mono also
+		// validates every child when a form closes, which the client's handlers do not expect.
+		bool entered;
+
+		protected override void OnEnter(EventArgs e)
+		{
+			entered = true;
+			base.OnEnter(e);
+		}
+
+		protected override void OnValidating(CancelEventArgs e)
+		{
+			if (entered)
+				base.OnValidating(e);
+		}
+
 		const int LevelWidth = 18;
 		readonly TreeListColumnCollection columns;
 		readonly TreeListNodes nodes;

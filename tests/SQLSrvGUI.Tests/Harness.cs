@@ -101,6 +101,8 @@ namespace SQLSrvGUI.Tests
 			OnDialog = null;
 			Thread t = new Thread(delegate()
 			{
+				// An exception that escapes an event handler fails the test.
+				Application.ThreadException += (s, e) => { if (error == null) error = e.Exception; };
 				System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
 				HashSet<Form> seen = new HashSet<Form>();
 				timer.Tick += delegate
@@ -127,7 +129,8 @@ namespace SQLSrvGUI.Tests
 				}
 				catch (Exception e)
 				{
-					error = e;
+					if (error == null)
+						error = e;
 				}
 				timer.Stop();
 				foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
@@ -135,7 +138,7 @@ namespace SQLSrvGUI.Tests
 			});
 			t.SetApartmentState(ApartmentState.STA);
 			t.Start();
-			if (!t.Join(300000))
+			if (!t.Join(120000))
 				throw new TimeoutException("UI test did not finish");
 			if (error != null)
 				throw new Exception(error.Message, error);
