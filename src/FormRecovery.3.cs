@@ -207,16 +207,15 @@ namespace SQLSrvGUI
                             // restore created.
                             if ((((string) row["type"]) == "数据库-完全") && (this.dbName != this.destDBName))
                             {
-                                for (int i = 0; i < 2; i++)
+                                for (int i = 0; i < this.treeListFile.Nodes[0].Nodes.Count; i++)
                                 {
                                     foreach (TreeListNode node3 in this.treeListFile.Nodes[0].Nodes[i].Nodes)
                                     {
-                                        // Each MOVE target is the root node's folder joined with
-                                        // the file's name column. The root holds a folder only
-                                        // when InitTreeListFile found one folder shared by every
-                                        // group. Only the first two children of the root are
-                                        // walked here.
-                                        str4 = str4 + "MOVE ''" + QuoteScriptLiteral(Convert.ToString(node3[0])) + "'' TO ''" + QuoteScriptLiteral(Convert.ToString(this.treeListFile.Nodes[0][1]) + @"\" + Convert.ToString(node3[1])) + "'', ";
+                                        // Each MOVE target is the root node's folder and the
+                                        // group's folder joined with the file's name column.
+                                        // InitTreeListFile leaves the folder on the root when every
+                                        // group shares one, else on each group.
+                                        str4 = str4 + "MOVE ''" + QuoteScriptLiteral(Convert.ToString(node3[0])) + "'' TO ''" + QuoteScriptLiteral(Convert.ToString(this.treeListFile.Nodes[0][1]) + Convert.ToString(node3.ParentNode[1]) + @"\" + Convert.ToString(node3[1])) + "'', ";
                                     }
                                 }
                             }
@@ -308,7 +307,7 @@ namespace SQLSrvGUI
                         // the label column blank. The same pattern is used for backup file names
                         // below.
                         bool flag = true;
-                        for (int i = 0; i < 2; i++)
+                        for (int i = 0; i < this.treeListFile.Nodes.Count && i < this.treeListFile.Nodes[0].Nodes.Count; i++)
                         {
                             // The tree is empty when TableFileList was null, so there are no files
                             // to list.
@@ -320,12 +319,12 @@ namespace SQLSrvGUI
                             {
                                 if (flag)
                                 {
-                                    this.treeListSummary.AppendNode(new object[] { "数据文件", this.treeListFile.Nodes[0][1] + @"\" + node4[1] }, parentNode);
+                                    this.treeListSummary.AppendNode(new object[] { "数据文件", this.treeListFile.Nodes[0][1] + (node4.ParentNode[1] + @"\") + node4[1] }, parentNode);
                                     flag = false;
                                 }
                                 else
                                 {
-                                    this.treeListSummary.AppendNode(new object[] { "", this.treeListFile.Nodes[0][1] + @"\" + node4[1] }, parentNode);
+                                    this.treeListSummary.AppendNode(new object[] { "", this.treeListFile.Nodes[0][1] + (node4.ParentNode[1] + @"\") + node4[1] }, parentNode);
                                 }
                             }
                         }
