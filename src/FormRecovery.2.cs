@@ -426,6 +426,7 @@ namespace SQLSrvGUI
 			// from entry i to entry i+1, so an index at the last entry would read past the end.
 			lblFrom.Text = ((DateTime)arLogTimes[comboBoxLog.SelectedIndex]).ToString("yyyy-MM-dd HH:mm:ss");
 			lblTo.Text = ((DateTime)arLogTimes[comboBoxLog.SelectedIndex + 1]).ToString("yyyy-MM-dd HH:mm:ss");
+			timePickerLog.MaxDate = DateTimePicker.MaximumDateTime;	// 先放开上限，否则新的下限可能高于旧的上限
 			timePickerLog.MinDate = (DateTime)arLogTimes[comboBoxLog.SelectedIndex];
 			timePickerLog.MaxDate = (DateTime)arLogTimes[comboBoxLog.SelectedIndex + 1];
 			trackBar.Minimum = 0;

@@ -307,7 +307,7 @@ namespace SQLSrvGUI
                         // the label column blank. The same pattern is used for backup file names
                         // below.
                         bool flag = true;
-                        for (int i = 0; i < this.treeListFile.Nodes.Count && i < this.treeListFile.Nodes[0].Nodes.Count; i++)
+                        for (int i = 0; this.treeListFile.Nodes.Count != 0 && i < this.treeListFile.Nodes[0].Nodes.Count; i++)
                         {
                             // The tree is empty when TableFileList was null, so there are no files
                             // to list.
