@@ -106,5 +106,123 @@ namespace SQLSrvGUI.Tests
 			FormRecovery fr = (FormRecovery)FormatterServices.GetUninitializedObject(typeof(FormRecovery));
 			Assert.Equal(warning, (string)Ui.Call(fr, "CheckLSNConsistency", t));
 		}
+
+		/// <summary>CheckFileListConsistency over the files added on page 1 (device/file): its error, else its LSN warning.</summary>
+		[Theory]
+		[InlineData("s_full1,i_full", "一次只能还原一个数据库，而列表中存在数据库 Sales 和 Inventory 的备份文件！")]
+		[InlineData("s_full1,s_full2", "一次只能还原一个数据库完全备份，而列表中存在多个完全备份！")]
+		[InlineData("s_diff1,s_diff2", "一次只能还原一个数据库差异备份，而列表中存在多个差异备份！")]
+		[InlineData("a_fg1,a_fg2", "一次只能还原一个文件或文件组备份，而列表中存在多个文件或文件组备份！")]
+		[InlineData("a_full,a_fg2", "文件或文件组备份不能和其它类型备份同时还原！")]
+		[InlineData("s_full2,s_diff1", "完全备份必须早于差异备份！")]
+		[InlineData("s_full2,s_log1", "完全备份必须早于日志备份！")]
+		[InlineData("s_diff2,s_log2", "差异备份必须早于日志备份！")]
+		[InlineData("s_full1,s_log3", "warning:完全备份与日志备份不连续，可能缺少备份文件！")]
+		[InlineData("s_full2,s_diff2,s_log3,s_log4", null)]
+		public void FileListChecks(string files, string message)
+		{
+			Ui.Run(delegate
+			{
+				FormMain main = Ui.StartMain("Sales");
+				MakeBackups(main);
+				FormRecovery fr = Open(main);
+				Ui.Get<ComboBox>(fr, "cbChooseFrom").SelectedIndex = 1;
+				foreach (string f in files.Split(','))
+					Ui.Call(fr, "AddFileToFileList", @"D:\R\" + f + ".vbf");
+				Ui.Call(fr, "CheckFileListConsistency");
+				string shown = Ui.Get<Panel>(fr, "panelError").Visible ? Ui.Get<Label>(fr, "label8").Text
+					: Ui.Get<Panel>(fr, "panelWarning2").Visible ? "warning:" + Ui.Get<Label>(fr, "label18").Text : null;
+				Assert.Equal(message, shown);
+				Assert.Equal(message == null || message.StartsWith("warning:") ? 3 : 0, RestoreTests.Next(fr));
+			});
+		}
+
+		/// <summary>UpdateTreeListFile: the file names a restore under another name gives (one counter for all files).</summary>
+		[Theory]
+		[InlineData("Sales", "Sales.mdf|Sales_log.ldf", "Copy.mdf|Copy_log.ldf")]
+		[InlineData("Sales", "Sales_1.mdf|data.ndf|raw", "Copy_1.mdf|Copy_2.ndf|Copy_3")]
+		[InlineData("Sales", @"D:\SQLData\Sales_Data.mdf", @"D:\SQLData\Copy_Data.mdf")]
+		[InlineData("Copy", "Sales.mdf|raw", "Sales.mdf|raw")]
+		public void FileNamesForNewDatabase(string dest, string names, string renamed)
+		{
+			Ui.Run(delegate
+			{
+				FormMain main = Ui.StartMain("Sales");
+				FormRecovery fr = Open(main);
+				TreeList tl = Ui.Get<TreeList>(fr, "treeListFile");
+				TreeListNode group = tl.AppendNode(new object[] { "PRIMARY", "" }, tl.AppendNode(new object[] { "文件组", "" }, -1));
+				foreach (string n in names.Split('|'))
+					tl.AppendNode(new object[] { "f", n }, group).Tag = n;
+				Set(fr, "dbName", dest == "Copy" ? "Copy" : "Sales");
+				Set(fr, "destDBName", "Copy");
+				Ui.Call(fr, "UpdateTreeListFile");
+				Assert.Equal(renamed, string.Join("|", group.Nodes.Cast<TreeListNode>().Select(n => (string)n[1])));
+				Assert.Equal(dest != "Copy", Ui.Get<DevExpress.XtraTreeList.Columns.TreeListColumn>(fr, "treeListColumnFileName").OptionsColumn.ReadOnly);
+			});
+		}
+
+		/// <summary>The restore script page 7 shows for one backup of the history and one choice on the pages before.</summary>
+		[Theory]
+		[InlineData("Archive", "a_full", "new", @"WITH MOVE ''Archive_Data'' TO ''D:\SQLData\ArchiveCopy.mdf'', MOVE ''Archive_Hist'' TO ''D:\SQLData\ArchiveCopy_Hist.ndf'', MOVE ''Archive_Log'' TO ''D:\SQLLogs\ArchiveCopy_log.ldf'', RECOVERY"" -L")]
+		[InlineData("Inventory", "i_full", "norecovery", @"[Inventory] FROM VIRTUAL_DEVICE = ''vtvdi'' WITH NORECOVERY"" -L")]
+		[InlineData("Inventory", "i_full", "standby", @"WITH STANDBY = ''D:\R\Undo_Inventory.dat''"" -L")]
+		[InlineData("Inventory", "i_full", "mail", @"-L ""D:\R\i_full.vbf"" -M ""dba@example.com""'")]
+		[InlineData("Inventory", "i_full", "mailfail", @"-L ""D:\R\i_full.vbf"" -m ""dba@example.com""'")]
+		[InlineData("Inventory", "i_enc", "password", @"WITH RECOVERY"" -P ""{P}"" -L ""D:\R\i_enc.vbf""'")]
+		[InlineData("Sales", "s_diff2", "discard", @"WITH REPLACE, NORECOVERY"" -L ""D:\R\s_full2.vbf""'")]
+		[InlineData("Sales", "s_diff2", "discard", @"WITH REPLACE, RECOVERY"" -L ""D:\R\s_diff2.vbf""'")]
+		[InlineData("Archive", "a_fg1", "primary", @"RESTORE DATABASE [Archive] FILEGROUP = ''PRIMARY'' FROM VIRTUAL_DEVICE = ''vtvdi'' WITH REPLACE, RECOVERY""")]
+		public void RestoreScript(string db, string file, string choice, string expected)
+		{
+			Ui.Run(delegate
+			{
+				FormMain main = Ui.StartMain(db);
+				MakeBackups(main);
+				FormRecovery fr = Open(main);
+				DataTable all = Ui.Get<DataAccessTierClass>(fr, "datc").Execute("exec master..vtdata 'select I_backup_id, filename from backuphistory'");
+				int id = (int)all.Rows.Cast<DataRow>().Single(r => r["filename"] as string == @"D:\R\" + file + ".vbf")["backup_id"];
+				DevExpress.XtraGrid.Views.Grid.GridView gv = Ui.Get<DevExpress.XtraGrid.Views.Grid.GridView>(fr, "gridViewHistory");
+				gv.FocusedRowHandle = Enumerable.Range(0, gv.RowCount).Single(i => (int)gv.GetDataRow(i)["backup_id"] == id);
+				Ui.Call(fr, "gridViewHistory_Click", gv, EventArgs.Empty);
+				Assert.Equal(1, RestoreTests.Next(fr));
+				if (choice == "password")
+				{
+					Ui.Get<TextBox>(fr, "textBoxDecrypt").Text = "secret";
+					Ui.Click(fr, "btnDecrypt");
+				}
+				if (RestoreTests.Next(fr) == 2)
+				{
+					if (choice == "primary")
+					{
+						// A click on the SECONDARY group (third row) unticks it with its file.
+						TreeList tg = Ui.Get<TreeList>(fr, "treeListFileGroup");
+						Func<string, int> prop = name => (int)typeof(TreeList).GetProperty(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tg);
+						tg.FocusedNode = tg.Nodes[1];
+						Ui.Call(fr, "treeListFileGroup_MouseUp", tg, new MouseEventArgs(MouseButtons.Left, 1, tg.Width / 3, prop("RowsTop") + prop("RowH") * 5 / 2, 0));
+					}
+					RestoreTests.Next(fr);
+				}
+				if (choice == "new")
+				{
+					Ui.Get<RadioButton>(fr, "rdBtnNewDB").Checked = true;
+					Ui.Get<TextBox>(fr, "textBoxNewDB").Text = db + "Copy";
+				}
+				if (RestoreTests.Next(fr) == 4)
+				{
+					Ui.Get<RadioButton>(fr, "rdBtnDiscardLog").Checked = true;
+					RestoreTests.Next(fr);
+				}
+				Ui.Get<RadioButton>(fr, "rbWithNoRecv").Checked = choice == "norecovery";
+				Ui.Get<RadioButton>(fr, "rbStandby").Checked = choice == "standby";
+				Ui.Get<CheckBox>(fr, "chkEmail").Checked = choice.StartsWith("mail");
+				Ui.Get<TextBox>(fr, "txtEmailAddr").Text = "dba@example.com";
+				Ui.Get<CheckBox>(fr, "chkSendOnlyFail").Checked = choice == "mailfail";
+				Assert.Equal(6, RestoreTests.Next(fr));
+				string script = Ui.Get<TextBox>(fr, "textBoxScript").Text;
+				Assert.Contains(expected.Replace("{P}", new Encrypt().EncryptString("secret")), script);
+				Ui.Get<ComboBox>(fr, "comboBoxScriptType").SelectedIndex = 1;
+				Assert.StartsWith("vtbackup '-S \"RESTORE ", Ui.Get<TextBox>(fr, "textBoxScript").Text);
+			});
+		}
 	}
 }
