@@ -134,6 +134,13 @@ namespace SQLSrvGUI.Tests
 					: Ui.Get<Panel>(fr, "panelWarning2").Visible ? "warning:" + Ui.Get<Label>(fr, "label18").Text : null;
 				Assert.Equal(message, shown);
 				Assert.Equal(message == null || message.StartsWith("warning:") ? 3 : 0, RestoreTests.Next(fr));
+				if (RestoreTests.Page(fr) == 3)
+					Ui.Click(fr, "btnBack");
+				Assert.Equal(0, RestoreTests.Page(fr));
+				Ui.Click(fr, "btnRemAll");
+				Assert.Equal(0, Ui.Get<DataTable>(fr, "dataTableFileList2").Rows.Count);
+				Assert.False(Ui.Get<Panel>(fr, "panelError").Visible);
+				Assert.Equal(0, RestoreTests.Next(fr));
 			});
 		}
 

@@ -117,6 +117,15 @@ namespace SQLSrvGUI.Tests
 				Assert.Equal(1, Next(fr));
 				DataTable chain = (DataTable)Ui.Get<DevExpress.XtraGrid.GridControl>(fr, "gridControlFileList").DataSource;
 				Assert.Equal(new[] { "a_diff", "a_full", "a_log2", "a_log3", "a_log4" }, chain.Rows.Cast<DataRow>().Select(r => Path.GetFileNameWithoutExtension(((string)r["filename"]).Replace('\\', '/'))).OrderBy(n => n));
+				GridView files = Ui.Get<GridView>(fr, "gridViewFileList");
+				DataRow log3 = chain.Rows.Cast<DataRow>().Single(r => ((string)r["filename"]).EndsWith("a_log3.vbf"));
+				log3["restore"] = false;
+				Ui.Call(fr, "gridViewFileList_CellValueChanged", files, null);
+				Assert.Equal("如果所需的文件未被还原，可能导致本次还原失败！", Ui.Get<Label>(fr, "label13").Text);
+				Assert.True(Ui.Get<Panel>(fr, "panelWarning").Visible);
+				log3["restore"] = true;
+				Ui.Call(fr, "gridViewFileList_CellValueChanged", files, null);
+				Assert.False(Ui.Get<Panel>(fr, "panelWarning").Visible);
 				Assert.Equal(3, Next(fr));
 				Assert.Equal(4, Next(fr));
 				Ui.Get<RadioButton>(fr, "rdBtnDiscardLog").Checked = true;
@@ -159,15 +168,19 @@ namespace SQLSrvGUI.Tests
 				FormMain main = Ui.StartMain("Sales");
 				Backup(main, "DATABASE [Sales]", "", @"D:\Files\f_full.vbf", "pw1");
 				Backup(main, "LOG [Sales]", "", @"D:\Files\f_log.vbf");
+				Backup(main, "DATABASE [Inventory]", "", @"D:\Files\f_inv.vbf");
 				FormRecovery fr = new FormRecovery(main);
 				fr.Show();
 				Ui.Get<ComboBox>(fr, "cbChooseFrom").SelectedIndex = 1;
-				PickFiles(@"D:\Files", "f_full.vbf", "f_log.vbf");
+				PickFiles(@"D:\Files", "f_full.vbf", "f_log.vbf", "f_inv.vbf");
 				Ui.Click(fr, "btnAdd");
+				Assert.True(Ui.Get<Panel>(fr, "panelError").Visible);	// backups of two databases
+				GridView gv = Ui.Get<GridView>(fr, "gridViewFileList2");
+				gv.FocusedRowHandle = Enumerable.Range(0, gv.RowCount).First(r => (string)gv.GetDataRow(r)["database_name"] == "Inventory");
+				Ui.Click(fr, "btnRemove");
 				Assert.Equal(2, Ui.Get<DataTable>(fr, "dataTableFileList2").Rows.Count);
 				Assert.False(Ui.Get<Panel>(fr, "panelError").Visible);
 				Assert.Equal(0, Next(fr));	// the encrypted file has no password yet
-				GridView gv = Ui.Get<GridView>(fr, "gridViewFileList2");
 				gv.FocusedRowHandle = Enumerable.Range(0, gv.RowCount).First(r => (bool)gv.GetDataRow(r)["encrypted"]);
 				Assert.True(Ui.Get<Panel>(fr, "panelDecrypt2").Enabled);
 				Ui.Get<TextBox>(fr, "textBoxDecrypt2").Text = "wrong";
@@ -189,6 +202,7 @@ namespace SQLSrvGUI.Tests
 				FormActivity fa = Finish(main, fr);
 				Assert.True(Ui.Get<Label>(fa, "lblResult").Text == "作业成功完成。", Ui.Get<TextBox>(fa, "txtLog").Text);
 				Assert.Equal(1, (int)DbRow(main, "SalesFile")["IsOnline"]);
+				Assert.Contains(main.TreeListDB.Nodes[0].Nodes.Cast<TreeListNode>(), n => (string)n[0] == "SalesFile");
 				Assert.True(File.Exists(server.HostPath(@"D:\SQLData\SalesFile.mdf")));
 				Assert.True(File.Exists(server.HostPath(@"D:\SQLLogs\SalesFile_log.ldf")));
 			});
