@@ -808,10 +808,11 @@ namespace SQLSrvGUI
 
 			ServerInfo svrInfo = (ServerInfo)servers[comboBoxServer.SelectedIndex];
 			DataAccessTierClass dac = svrInfo.Datc;
-			string instance = dac.InstanceName;
 
 			try
 			{
+				// An unreachable server has no Datc: that fails here and is reported below.
+				string instance = dac.InstanceName;
 				DataTable dataTable = dac.ExecWithCmdshell(
 					"exec master..xp_cmdshell 'set ALLUSERSPROFILE'"
 					);
