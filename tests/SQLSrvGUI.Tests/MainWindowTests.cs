@@ -51,6 +51,7 @@ namespace SQLSrvGUI.Tests
 				ServerInfo si = (ServerInfo)server.Tag;
 				Assert.Equal(@"VTHOST\SQL2005", server.GetValue(0));
 				Assert.Equal(ServerInfo.InstanceStatus.UNAUTHORIZED, si.Status);
+				Assert.Equal(@"VTHOST\SQL2005 (未激活)", main.TreeListDB.GetDisplayText(server, main.TreeListDB.Columns[0]));
 				string[] dbs = server.Nodes.Cast<TreeListNode>().Select(n => (string)n.GetValue(0)).ToArray();
 				Assert.Contains("master", dbs);
 				Assert.Contains("Sales", dbs);

@@ -54,16 +54,16 @@ namespace SQLSrvGUI.Tests
 		}
 
 		[Theory]
-		[InlineData("IsReadOnly", 1, "只读/备用", "简单")]
-		[InlineData("IsInStandby,IsRestoring", 2, "只读/备用", "完全")]
-		[InlineData("IsRestoring,IsOnline", 3, "还原", "大容量日志")]
-		[InlineData("IsRecovering,IsOnline", 2, "恢复", "完全")]
-		[InlineData("IsEmergency", 2, "紧急", "完全")]
-		[InlineData("IsSuspect", 2, "可疑", "完全")]
-		[InlineData("IsOnline", 1, "在线", "简单")]
-		[InlineData("IsOffline", 2, "离线", "完全")]
-		[InlineData("", 0, "其它", "大容量日志")]
-		public void DatabaseStateAndRecoveryModelLabels(string flags, int recoveryModel, string state, string model)
+		[InlineData("IsReadOnly", 1, "只读/备用", "简单", " (只读/备用)")]
+		[InlineData("IsInStandby,IsRestoring", 2, "只读/备用", "完全", " (只读/备用)")]
+		[InlineData("IsRestoring,IsOnline", 3, "还原", "大容量日志", " (还原中)")]
+		[InlineData("IsRecovering,IsOnline", 2, "恢复", "完全", "")]
+		[InlineData("IsEmergency", 2, "紧急", "完全", " (离线)")]
+		[InlineData("IsSuspect", 2, "可疑", "完全", " (离线)")]
+		[InlineData("IsOnline", 1, "在线", "简单", "")]
+		[InlineData("IsOffline", 2, "离线", "完全", " (离线)")]
+		[InlineData("", 0, "其它", "大容量日志", " (离线)")]
+		public void DatabaseStateAndRecoveryModelLabels(string flags, int recoveryModel, string state, string model, string inTree)
 		{
 			Ui.Run(delegate
 			{
@@ -76,6 +76,8 @@ namespace SQLSrvGUI.Tests
 				main.PropertiesForm.UpdateDetail();
 				Assert.Equal(state, Value(main.PropertiesForm, "状态"));
 				Assert.Equal(model, Value(main.PropertiesForm, "恢复模型"));
+				// The main tree marks the same state more coarsely.
+				Assert.Equal("Archive" + inTree, main.TreeListDB.GetDisplayText(main.TreeListDB.FocusedNode, main.TreeListDB.Columns[0]));
 			});
 		}
 	}
