@@ -203,5 +203,43 @@ namespace SQLSrvGUI.Tests
 				Assert.Equal(result == null ? new string[0] : result.Split('|'), fd.FileNames);
 			});
 		}
+
+		[Theory]
+		[InlineData(@"D:\SQLLogs\missing", @"D:\SQLLogs")]
+		[InlineData(@"d:\sqllogs", @"D:\SQLLogs")]
+		[InlineData(@"E:", @"E:\")]
+		public void FolderDialogSelectsTheDeepestExistingFolderOfItsPath(string path, string returned)
+		{
+			Ui.Run(delegate
+			{
+				FormMain main = Ui.StartMain(null);
+				FolderDialog d = new FolderDialog(((ServerInfo)main.TreeListDB.Nodes[0].Tag).Datc);
+				d.Show();
+				d.SelectedPath = path;
+				Ui.Click(d, "buttonOK");
+				Assert.Equal(DialogResult.OK, d.DialogResult);
+				Assert.Equal(returned, d.SelectedPath);
+			});
+		}
+
+		[Fact]
+		public void FolderDialogShowsWhyAFolderCannotBeOpened()
+		{
+			Ui.Run(delegate
+			{
+				Directory.CreateDirectory(server.HostPath(@"D:\FDGone\Inner"));
+				FormMain main = Ui.StartMain(null);
+				FolderDialog d = new FolderDialog(((ServerInfo)main.TreeListDB.Nodes[0].Tag).Datc);
+				d.Show();
+				d.SelectedPath = @"D:\FDGone";
+				TreeNode gone = Ui.Get<TreeView>(d, "treeViewFolder").SelectedNode;
+				Assert.Equal("FDGone", gone.Text);
+				Directory.Delete(server.HostPath(@"D:\FDGone"), true);
+				gone.Expand();
+				Assert.StartsWith("无法打开目录: ", Assert.Single(Ui.Messages));
+				Assert.Empty(gone.Nodes);
+				Assert.False(gone.IsExpanded);
+			});
+		}
 	}
 }
