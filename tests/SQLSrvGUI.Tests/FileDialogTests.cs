@@ -170,11 +170,14 @@ namespace SQLSrvGUI.Tests
 				up.PerformClick();
 				Assert.Equal("", Current(fd));
 				Assert.False(up.Enabled);
-				Assert.Equal(new[] { "D:", Rules, Rules + @"\Sub", Rules },
+				list.Items.Cast<ListViewItem>().Single(i => i.Text == "Data (D:)").Selected = true;
+				Ui.Call(fd, "listViewFiles_MouseDoubleClick", list, new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0));
+				Assert.Equal("D:", Current(fd));
+				Assert.Equal(new[] { "VTHOST", "D:", Rules, Rules + @"\Sub", Rules },
 					back.DropDownItems.Cast<ToolStripItem>().Select(i => i.Text).ToArray());
 				back.PerformButtonClick();
-				Assert.Equal("D:", Current(fd));
-				back.DropDownItems[1].PerformClick();
+				Assert.Equal("", Current(fd));
+				back.DropDownItems[2].PerformClick();
 				Assert.Equal(Rules + @"\Sub", Current(fd));
 				Assert.Equal(new[] { Rules }, back.DropDownItems.Cast<ToolStripItem>().Select(i => i.Text).ToArray());
 				back.PerformButtonClick();
