@@ -8,7 +8,7 @@ using Xunit;
 
 namespace SQLSrvGUI.Tests
 {
-	public class FileDialogTests : FreshPool, IClassFixture<StubServer>
+	public class FileDialogTests : IClassFixture<StubServer>
 	{
 		private const string Rules = @"D:\FDRules";
 		private readonly StubServer server;

@@ -38,6 +38,8 @@ namespace SQLSrvGUI.Tests
 
 		public StubServer()
 		{
+			// Pooled connections to an earlier class's server must not be reused.
+			System.Data.SqlClient.SqlConnection.ClearAllPools();
 			DataDir = Path.Combine(Path.GetTempPath(), "sqlstub-" + Guid.NewGuid().ToString("N"));
 			string dll = Directory.GetFiles(Path.Combine(Root, "stubs", "SqlServer", "bin"), "SqlServerStub.dll", SearchOption.AllDirectories).First();
 			process = Process.Start(new ProcessStartInfo("dotnet", string.Format("\"{0}\" --port {1} --data \"{2}\"", dll, Port, DataDir))

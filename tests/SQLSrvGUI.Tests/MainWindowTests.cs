@@ -16,20 +16,7 @@ namespace SQLSrvGUI.Tests
 	/// Each test class has its own stand-in on the same port: connections to an earlier one, left
 	/// open by forms of earlier tests, must not come back from the pool.
 	/// </summary>
-	public abstract class FreshPool : IDisposable
-	{
-		protected FreshPool()
-		{
-			SqlConnection.ClearAllPools();
-		}
-
-		public void Dispose()
-		{
-			SqlConnection.ClearAllPools();
-		}
-	}
-
-	public class MainWindowTests : FreshPool, IClassFixture<StubServer>
+	public class MainWindowTests : IClassFixture<StubServer>
 	{
 		/// <summary>The connection string with its port changed to one where nothing listens.</summary>
 		internal static string ClosedPort(string cs)

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace SQLSrvGUI.Tests
 {
-	public class OptionsTests : FreshPool, IClassFixture<StubServer>
+	public class OptionsTests : IClassFixture<StubServer>
 	{
 		/// <summary>The 16 arguments FormOptions.buttonApply_Click gives the write template, in its order.</summary>
 		internal static object[] WriteArgs(string instance, string smtp, int port)

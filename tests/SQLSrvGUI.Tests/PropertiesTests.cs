@@ -6,7 +6,7 @@ using Xunit;
 
 namespace SQLSrvGUI.Tests
 {
-	public class PropertiesTests : FreshPool, IClassFixture<StubServer>
+	public class PropertiesTests : IClassFixture<StubServer>
 	{
 		/// <summary>The value the properties window shows for one item.</summary>
 		internal static string Value(FormProperties form, string key)
