@@ -1541,7 +1541,7 @@ namespace SQLSrvGUI{
 			// 
 			// chkSaved
 			// 
-			this.chkSaved.Enabled = false;
+			this.chkSaved.Enabled = true;
 			this.chkSaved.Location = new System.Drawing.Point(16, 392);
 			this.chkSaved.Name = "chkSaved";
 			this.chkSaved.Size = new System.Drawing.Size(112, 24);
@@ -1845,7 +1845,7 @@ namespace SQLSrvGUI{
 		private void btnFinish_Click( object sender, EventArgs e ){
 			if( chkSaved.Checked ){
 				string	strFilePath;
-				strFilePath = @"c:\sqlbackupjob.dat";
+				strFilePath = Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.Personal ), "sqlbackupjob.dat" );
 				
 				if( !File.Exists( strFilePath ) ){
 					FileStream	fileSetup = File.Create( strFilePath );
@@ -2276,7 +2276,7 @@ select @rs", strJobID, bdDetail.strProc.Replace("'", "''").Replace( "master..vtb
 				}
 				else
 				{
-					LBSch1.Items.Add( strTemp );
+					LBSch1.Items.Insert( 0, strTemp );
 				}
 			}
 			btnSchDel.Enabled = false;
@@ -2760,7 +2760,7 @@ select @rs", strJobID, bdDetail.strProc.Replace("'", "''").Replace( "master..vtb
 							break;
 						}
 					}
-					if( si == null ){
+					if( si == null || si.Datc == null ){
 						errorProvider.SetError( cbInstance, "无可用 SQL Server" );
 						return -1;
 					}
@@ -2919,7 +2919,7 @@ select @rs", strJobID, bdDetail.strProc.Replace("'", "''").Replace( "master..vtb
 							errorProvider.SetError( txtEmailAddr, "邮件地址不能为空" );
 							return -1;
 						}
-						if( !Regex.IsMatch(txtEmailAddr.Text, @"^\w+([-+.]\w+)*@(([0-9]{1,3}\.){3}[0-9]{1,3})|(([\w-]+\.)+[a-zA-Z]{2,4})$")){
+						if( !Regex.IsMatch(txtEmailAddr.Text, @"^\w+([-+.]\w+)*@((([0-9]{1,3}\.){3}[0-9]{1,3})|(([\w-]+\.)+[a-zA-Z]{2,4}))$")){
 							errorProvider.SetError( txtEmailAddr, "邮件地址格式错误" );
 							return -1;
 						}
@@ -3043,8 +3043,8 @@ select @rs", strJobID, bdDetail.strProc.Replace("'", "''").Replace( "master..vtb
 			// 当数据库已经从服务器上删除时
 			if(drow == null)
 				return false;
-			// 只有在线的数据库才能备份
-			if( node.StateImageIndex != (int)FormBackup.TreeImageIndex.DB_ONLINE){
+			// 只有在线的数据库才能备份；tempdb 不能备份，master 只能完全备份
+			if( node.StateImageIndex != (int)FormBackup.TreeImageIndex.DB_ONLINE || string.Compare((string)node[0], "tempdb", true) == 0 || !rdBtnFull.Checked && string.Compare((string)node[0], "master", true) == 0){
 				return false;
 			}
 			if( rdBtnDiff.Checked && drow.IsNull( "LastFullBackup" ) ){

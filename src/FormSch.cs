@@ -124,6 +124,8 @@ namespace SQLSrvGUI
 		public FormSch(FormBackup parent)
 		{
 			InitializeComponent();
+			// Mono stacks panel2-5 under tabContrlInterval; raised, they hide its tab strip and show cbRecType as designed.
+			this.Load += delegate { panel2.BringToFront(); panel3.BringToFront(); panel4.BringToFront(); panel5.BringToFront(); };
 			frmBak = parent;
 			this.cbScheduleType.SelectedIndex = 0;
 			this.cbRecType.SelectedIndex = 0;
