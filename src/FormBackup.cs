@@ -3043,8 +3043,8 @@ select @rs", strJobID, bdDetail.strProc.Replace("'", "''").Replace( "master..vtb
 			// 当数据库已经从服务器上删除时
 			if(drow == null)
 				return false;
-			// 只有在线的数据库才能备份；tempdb 不能备份，master 只能完全备份
-			if( node.StateImageIndex != (int)FormBackup.TreeImageIndex.DB_ONLINE || string.Compare((string)node[0], "tempdb", true) == 0 || !rdBtnFull.Checked && string.Compare((string)node[0], "master", true) == 0){
+			// 只有在线的数据库才能备份
+			if( node.StateImageIndex != (int)FormBackup.TreeImageIndex.DB_ONLINE){
 				return false;
 			}
 			if( rdBtnDiff.Checked && drow.IsNull( "LastFullBackup" ) ){

@@ -282,6 +282,12 @@ namespace SQLSrvGUI
 						}
 					}
 				}
+				catch (SqlException e)
+				{
+					foreach (SqlError err in e.Errors)
+						fa.AddLine("错误：" + err.Message);
+					success = false;
+				}
 				catch (Exception e)
 				{
 					fa.AddLine("错误：" + e.Message);

@@ -85,7 +85,7 @@ exec master..xp_instance_regwrite N'HKEY_LOCAL_MACHINE', N'Software\Zalsazo\SQL 
 		}
 
 		[Fact]
-		public void FullBackupTakesEveryOnlineDatabaseButTempdb()
+		public void FullBackupTakesEveryOnlineDatabase()
 		{
 			Ui.Run(delegate
 			{
@@ -99,27 +99,25 @@ exec master..xp_instance_regwrite N'HKEY_LOCAL_MACHINE', N'Software\Zalsazo\SQL 
 				Assert.Equal("0/7", all[1]);
 				Assert.Equal(8, BackupTests.DbNode(fb, "Archive").StateImageIndex);
 				Assert.Equal(Disabled, BackupTests.DbNode(fb, "Archive").ImageIndex);
-				Assert.Equal(Disabled, BackupTests.DbNode(fb, "tempdb").ImageIndex);
 
-				Assert.Equal(new[] { "master", "model", "msdb", "Inventory", "Sales" }, Choosable(fb));
-				Assert.Equal(new object[] { "5/7", "3/4", "2/3" }, new[] { all[1], all.Nodes[0][1], all.Nodes[1][1] });
+				Assert.Equal(new[] { "master", "model", "msdb", "tempdb", "Inventory", "Sales" }, Choosable(fb));
+				Assert.Equal(new object[] { "6/7", "4/4", "2/3" }, new[] { all[1], all.Nodes[0][1], all.Nodes[1][1] });
 				// A greyed database stays out when clicked.
-				BackupTests.ClickNode(fb, "treeViewDB", BackupTests.DbNode(fb, "tempdb"));
-				Assert.Equal(Disabled, BackupTests.DbNode(fb, "tempdb").ImageIndex);
+				BackupTests.ClickNode(fb, "treeViewDB", BackupTests.DbNode(fb, "Archive"));
+				Assert.Equal(Disabled, BackupTests.DbNode(fb, "Archive").ImageIndex);
 				// "用户数据库" takes its children off and on.
 				BackupTests.ClickNode(fb, "treeViewDB", all.Nodes[1]);
-				Assert.Equal(new object[] { "3/7", "0/3" }, new[] { all[1], all.Nodes[1][1] });
+				Assert.Equal(new object[] { "4/7", "0/3" }, new[] { all[1], all.Nodes[1][1] });
 				BackupTests.ClickNode(fb, "treeViewDB", BackupTests.DbNode(fb, "Sales"));
 				Assert.Equal(2, all.Nodes[1].ImageIndex);
 
 				// "只显示能备份的数据库" hides the others from the tree and the counts.
 				Ui.Get<CheckBox>(fb, "cbFilter").Checked = true;
-				Assert.False(BackupTests.DbNode(fb, "tempdb").Visible);
 				Assert.False(BackupTests.DbNode(fb, "Archive").Visible);
-				Assert.Equal(new object[] { "4/5", "3/3", "1/2" }, new[] { all[1], all.Nodes[0][1], all.Nodes[1][1] });
+				Assert.Equal(new object[] { "5/6", "4/4", "1/2" }, new[] { all[1], all.Nodes[0][1], all.Nodes[1][1] });
 				Ui.Get<CheckBox>(fb, "cbFilter").Checked = false;
-				Assert.True(BackupTests.DbNode(fb, "tempdb").Visible);
-				Assert.Equal("4/7", all[1]);
+				Assert.True(BackupTests.DbNode(fb, "Archive").Visible);
+				Assert.Equal("5/7", all[1]);
 			});
 		}
 
@@ -142,8 +140,8 @@ exec master..xp_instance_regwrite N'HKEY_LOCAL_MACHINE', N'Software\Zalsazo\SQL 
 					BackupTests.FullBackup(main, db);
 				fb = Page2(main);
 				BackupTests.SetType(fb, "rdBtnDiff");
-				// master takes full backups only.
-				Assert.Equal(new[] { "Inventory", "Sales" }, Choosable(fb));
+				// Differential: a full backup first.
+				Assert.Equal(new[] { "master", "Inventory", "Sales" }, Choosable(fb));
 				// Log: full or bulk-logged recovery and a full backup.
 				BackupTests.SetType(fb, "rdBtnLog");
 				Assert.Equal(new[] { "Sales" }, Choosable(fb));

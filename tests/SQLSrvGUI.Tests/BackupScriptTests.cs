@@ -162,7 +162,7 @@ namespace SQLSrvGUI.Tests
 						BackupTests.ClickNode(f, "treeViewDB", BackupTests.DbNode(f, "Sales"));
 					}
 				});
-				Assert.Equal(@"master..vtbackup '-S ""BACKUP DATABASE EXCLUDE [ tempdb, Sales ]" + To + @""" -C ""1""" + File_ + " -R'", Script(fb));
+				Assert.Equal(@"master..vtbackup '-S ""BACKUP DATABASE EXCLUDE [ Sales ]" + To + @""" -C ""1""" + File_ + " -R'", Script(fb));
 				string log = BackupTests.Run(main, fb);
 				foreach (string db in new[] { "master", "model", "msdb", "Archive", "Inventory" })
 					Assert.Contains("Database '" + db + "' backed up to", log);
