@@ -225,9 +225,6 @@ namespace DevExpress.XtraEditors
 			set { box.Text = value == null ? "" : value.ToString(); }
 		}
 
-		/// <summary>The inner text box (stand-in only), for tests.</summary>
-		public TextBox TextBox { get { return box; } }
-
 		/// <summary>Raises ButtonClick as a press of the given button would.</summary>
 		public void PerformClick(EditorButton button)
 		{

@@ -250,22 +250,6 @@ namespace DevExpress.XtraGrid.Views.Grid
 		}
 		public void SetRowCellValue(int rowHandle, string fieldName, object value) { SetRowCellValue(rowHandle, Columns.ColumnByFieldName(fieldName), value); }
 
-		/// <summary>The text the cell shows, after CustomDrawCell handlers.</summary>
-		public string GetRowCellDisplayText(int rowHandle, GridColumn column)
-		{
-			object v = GetRowCellValue(rowHandle, column);
-			string text = v == null || v is DBNull ? "" : v.ToString();
-			if (CustomDrawCell == null) return text;
-			using (Bitmap b = new Bitmap(1, 1))
-			using (Graphics g = Graphics.FromImage(b))
-			{
-				int w = GridControl == null ? column.Width : GridControl.ColumnWidth(column);
-				RowCellCustomDrawEventArgs e = new RowCellCustomDrawEventArgs(rowHandle, column, v, text, new Rectangle(0, 0, w, 20), g, new AppearanceObject());
-				CustomDrawCell(this, e);
-				return e.DisplayText;
-			}
-		}
-
 		public void DeleteRow(int rowHandle) { if (IsValidRowHandle(rowHandle)) DataSource[rowHandle].Delete(); }
 		public void RefreshData() { if (GridControl != null) GridControl.Grid.Invalidate(); }
 		public void RefreshRow(int rowHandle) { if (GridControl != null && rowHandle >= 0 && rowHandle < GridControl.Grid.Rows.Count) GridControl.Grid.InvalidateRow(rowHandle); }
