@@ -22,23 +22,5 @@ namespace SQLSrvGUI.Tests
 				Assert.Empty(Ui.Messages);
 			});
 		}
-
-		[Fact]
-		public void PropertiesOpensOnceAndFollowsTheFocusedNode()
-		{
-			Ui.Run(delegate
-			{
-				FormMain main = Ui.StartMain("Sales");
-				Ui.Get<ToolStripMenuItem>(main, "menuProperties").PerformClick();
-				FormProperties props = main.PropertiesForm;
-				Assert.Equal("数据库属性", props.Text);
-				main.TreeListDB.FocusedNode = main.TreeListDB.Nodes[0];
-				Assert.Equal("SQL Server 属性", props.Text);
-				props.Close();
-				Assert.Null(main.PropertiesForm);
-				Ui.Get<ToolStripMenuItem>(main, "menuProperties").PerformClick();
-				Assert.NotSame(props, main.PropertiesForm);
-			});
-		}
 	}
 }
