@@ -32,29 +32,9 @@ namespace SQLSrvGUI {
             this.HostName = this.hostName;
             this.AddIcon("drive");
             this.AddIcon("closed_folder");
-            this.AddIcon("floppy_a");
-            this.AddIcon("net");
-            this.AddIcon("cd");
-            this.AddIcon("udisk");
             // Drives are loaded here, so an unreachable server fails in the caller's try block.
-            // The type code picks the icon, and unknown codes use the plain drive icon.
             foreach (DataRow row in FolderDialog.GetFileTable(datc, "").Rows) {
-                string ic = "drive";
-                switch (row["type"] as string) {
-                    case "VR":
-                        ic = "floppy_a";
-                        break;
-                    case "VM":
-                        ic = "net";
-                        break;
-                    case "VC":
-                        ic = "cd";
-                        break;
-                    case "VA":
-                        ic = "udisk";
-                        break;
-                }
-                TreeNode node = this.treeViewFolder.Nodes.Add("v", (row["name"] as string), ic, ic);
+                TreeNode node = this.treeViewFolder.Nodes.Add("v", (row["name"] as string), "drive", "drive");
                 // The empty child shows the plus sign until the node is listed.
                 node.Nodes.Add("");
             }
