@@ -1845,7 +1845,7 @@ namespace SQLSrvGUI{
 		private void btnFinish_Click( object sender, EventArgs e ){
 			if( chkSaved.Checked ){
 				string	strFilePath;
-				strFilePath = Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.Personal ), "sqlbackupjob.dat" );
+				strFilePath = @"c:\sqlbackupjob.dat";
 				
 				if( !File.Exists( strFilePath ) ){
 					FileStream	fileSetup = File.Create( strFilePath );

@@ -925,13 +925,13 @@ namespace SQLSrvGUI
 				errorProvider.SetError(textBoxLogDir, "路径格式错误");
 				return;
 			}
-			if(textBoxSmtp.Text != "" && !Regex.IsMatch(textBoxSmtp.Text, @"^(([0-9]{1,3}\.){3}[0-9]{1,3})|(([\w-]+\.)+[a-zA-Z]{2,4})$"))
+			if(textBoxSmtp.Text != "" && !Regex.IsMatch(textBoxSmtp.Text, @"^((([0-9]{1,3}\.){3}[0-9]{1,3})|(([\w-]+\.)+[a-zA-Z]{2,4}))$"))
 			{
 				tabControl1.SelectedIndex = 1;
 				errorProvider.SetError(textBoxSmtp, "网络地址格式错误");
 				return;
 			}
-			if(textBoxFrom.Text != "" && !Regex.IsMatch(textBoxFrom.Text, @"^\w+([-+.]\w+)*@(([0-9]{1,3}\.){3}[0-9]{1,3})|(([\w-]+\.)+[a-zA-Z]{2,4})$"))
+			if(textBoxFrom.Text != "" && !Regex.IsMatch(textBoxFrom.Text, @"^\w+([-+.]\w+)*@((([0-9]{1,3}\.){3}[0-9]{1,3})|(([\w-]+\.)+[a-zA-Z]{2,4}))$"))
 			{
 				tabControl1.SelectedIndex = 1;
 				errorProvider.SetError(textBoxFrom, "邮件地址格式错误");

@@ -94,7 +94,7 @@ namespace SQLSrvGUI
                     break;
 
                 case 4:
-                    this.label14.Text = string.Format("数据库{0}正在使用“完全还原模型”或“大量记录日志模型”，并且事务日志末端未进行备份。", this.dbName);
+                    this.label14.Text = string.Format("数据库{0}正在使用“完全还原模型”或“大量记录日志模型”，并且事务日志末端未进行备份。", this.destDBName);
                     this.btnBackup.Enabled = true;
                     this.label24.Visible = false;
                     break;
@@ -510,7 +510,7 @@ namespace SQLSrvGUI
                         this.errorProvider.SetError(this.textBoxNewDB, "请输入数据库名称");
                         num = -1;
                     }
-                    else
+                    else if (this.rdBtnNewDB.Checked)
                     {
                         string filter = "DatabaseName = '" + this.textBoxNewDB.Text.Replace("'", "''") + "'";
                         DataView view = new DataView(this.si.TableDBInfo) {

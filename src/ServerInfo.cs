@@ -121,6 +121,9 @@ from master..sysdatabases d order by d.name";
 				}
 				catch (Exception)
 				{
+					// 检查失败的实例与登录失败时一样，不保留可用的连接
+					Datc.Connection.Close();
+					Datc = null;
 					Status = InstanceStatus.FAILED;
 				}
 			}

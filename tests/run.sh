@@ -6,7 +6,7 @@ cd "$(dirname "$0")/.."
 dotnet build SQLSrvGUI.slnx -c Release -nologo -v q || { echo "0 passed, 1 failed"; exit 1; }
 runner="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 xml=$(mktemp)
-MONO_IOMAP=all xvfb-run -a mono "$runner" tests/SQLSrvGUI.Tests/bin/Release/net48/SQLSrvGUI.Tests.dll -parallel none -xml "$xml" "$@"
+xvfb-run -a mono "$runner" tests/SQLSrvGUI.Tests/bin/Release/net48/SQLSrvGUI.Tests.dll -parallel none -xml "$xml" "$@"
 python3 - "$xml" <<'PY'
 import sys, xml.etree.ElementTree as ET
 try:

@@ -225,7 +225,8 @@ namespace SQLSrvGUI.Tests
 		[Fact]
 		public void SaveOptionWritesTheSettingsFile()
 		{
-			string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "sqlbackupjob.dat");
+			// The first commit's name: under Mono a file of that name in the working folder.
+			string file = @"c:\sqlbackupjob.dat";
 			byte[] before = File.Exists(file) ? File.ReadAllBytes(file) : null;
 			try
 			{

@@ -53,27 +53,61 @@ namespace SQLSrvGUI.Tests
 		}
 
 		[Fact]
-		public void AnUnreachableInstanceIsListedAndItsReadFailureShown()
+		public void InstancesWithoutAConnectionAreListedAndTheirReadFailureShown()
 		{
 			Ui.Run(delegate
 			{
 				TreeList tree = new TreeList();
 				tree.Columns.Add();
 				string cs = ConfigurationManager.ConnectionStrings[0].ConnectionString;
-				ServerInfo[] infos = { new ServerInfo(cs), new ServerInfo(MainWindowTests.ClosedPort(cs)) };
+				ServerInfo[] infos = { new ServerInfo(cs), new ServerInfo(cs), new ServerInfo(MainWindowTests.ClosedPort(cs)) };
 				foreach (ServerInfo si in infos)
-				{
 					si.Refresh();
+				// A reader left open makes every check of the second one fail after its login.
+				using (infos[1].Datc.ExecReader("select 1"))
+					infos[1].Refresh();
+				foreach (ServerInfo si in infos)
 					tree.AppendNode(new object[] { si.Status.ToString() }, null).Tag = si;
-				}
 				tree.FocusedNode = tree.Nodes[1];
 				using (FormOptions fo = new FormOptions(tree))
 				{
 					ComboBox servers = Ui.Get<ComboBox>(fo, "comboBoxServer");
-					Assert.Equal(new object[] { "STOPPED" }, servers.Items.Cast<object>().ToArray());
+					Assert.Equal(new object[] { "FAILED", "STOPPED" }, servers.Items.Cast<object>().ToArray());
 					Assert.Equal(0, servers.SelectedIndex);
 					Assert.False(Ui.Get<TabControl>(fo, "tabControl1").Enabled);
 					Assert.StartsWith("读取配置信息失败", Assert.Single(Ui.Messages));
+				}
+			});
+		}
+
+		/// <summary>buttonApply_Click's address checks, run behind the licence check with a reachable instance put in the list.</summary>
+		[Theory]
+		[InlineData("smtp at vthost.com", "backup@vthost.com", "textBoxSmtp", "网络地址格式错误")]
+		[InlineData("smtp.vthost.com", "backup at vthost.com", "textBoxFrom", "邮件地址格式错误")]
+		[InlineData("smtp.vthost.com", "backup@vthost.com", null, null)]
+		public void ApplyChecksTheMailAddressesBeforeStoring(string smtp, string from, string field, string error)
+		{
+			Ui.Run(delegate
+			{
+				FormMain main = Ui.StartMain(null);
+				ServerInfo si = (ServerInfo)main.TreeListDB.Nodes[0].Tag;
+				using (FormOptions fo = new FormOptions(main.TreeListDB))
+				{
+					ComboBox servers = Ui.Get<ComboBox>(fo, "comboBoxServer");
+					Ui.Get<System.Collections.ArrayList>(fo, "servers").Add(si);
+					servers.Items.Add(si.Name);
+					servers.SelectedIndex = 0;
+					Func<string> stored = delegate
+					{
+						using (SqlDataReader r = si.Datc.ExecReader(string.Format(Ui.Get<TextBox>(fo, "textBoxRegRead").Text, si.Datc.InstanceName)))
+							return r.Read() && !r.IsDBNull(11) ? r.GetString(11) : "";
+					};
+					string before = stored();
+					Ui.Get<TextBox>(fo, "textBoxSmtp").Text = smtp;
+					Ui.Get<TextBox>(fo, "textBoxFrom").Text = from;
+					Ui.Call(fo, "buttonApply_Click", null, EventArgs.Empty);
+					Assert.Equal(error ?? "", field == null ? "" : Ui.Get<ErrorProvider>(fo, "errorProvider").GetError(Ui.Get<TextBox>(fo, field)));
+					Assert.Equal(error == null ? from : before, stored());
 				}
 			});
 		}

@@ -169,6 +169,30 @@ namespace SQLSrvGUI.Tests
 		}
 
 		/// <summary>The restore script page 7 shows for one backup of the history and one choice on the pages before.</summary>
+		/// <summary>The target page: an existing name is refused only for a new database; over another database the log-tail page names that one.</summary>
+		[Fact]
+		public void TargetPageChecksTheNewNameAndTheTailPageNamesTheTarget()
+		{
+			Ui.Run(delegate
+			{
+				FormMain main = Ui.StartMain("Sales");
+				MakeBackups(main);
+				FormRecovery fr = Open(main);
+				RestoreTests.PickHistory(fr, "数据库-完全");
+				Assert.Equal(1, RestoreTests.Next(fr));
+				Assert.Equal(3, RestoreTests.Next(fr));
+				Ui.Get<RadioButton>(fr, "rdBtnNewDB").Checked = true;
+				Ui.Get<TextBox>(fr, "textBoxNewDB").Text = "Archive";
+				Assert.Equal(3, RestoreTests.Next(fr));
+				Assert.Equal("该数据库已存在", Ui.Get<ErrorProvider>(fr, "errorProvider").GetError(Ui.Get<TextBox>(fr, "textBoxNewDB")));
+				Ui.Get<RadioButton>(fr, "rdBtnOverWrite").Checked = true;
+				ComboBox target = Ui.Get<ComboBox>(fr, "cbDBToOW");
+				target.SelectedIndex = target.FindStringExact("Archive");
+				Assert.Equal(4, RestoreTests.Next(fr));
+				Assert.StartsWith("数据库Archive正在使用", Ui.Get<Label>(fr, "label14").Text);
+			});
+		}
+
 		[Theory]
 		[InlineData("Archive", "a_full", "new", @"WITH MOVE ''Archive_Data'' TO ''D:\SQLData\ArchiveCopy.mdf'', MOVE ''Archive_Hist'' TO ''D:\SQLData\ArchiveCopy_Hist.ndf'', MOVE ''Archive_Log'' TO ''D:\SQLLogs\ArchiveCopy_log.ldf'', RECOVERY"" -L")]
 		[InlineData("Inventory", "i_full", "norecovery", @"[Inventory] FROM VIRTUAL_DEVICE = ''vtvdi'' WITH NORECOVERY"" -L")]
