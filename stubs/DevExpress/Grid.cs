@@ -1,6 +1,6 @@
 // Stand-in for the DevExpress WinForms controls the SQLSrvGUI client uses: GridControl with a
 // GridView over a DataTable/DataView, shown by an inner System.Windows.Forms.DataGridView
-// (row handle = row index in the bound DataView). Designer-only options are plain settable properties.
+// (row handle = row index in the bound DataView).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,9 +8,6 @@ using System.ComponentModel;
 using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
-using DevExpress.LookAndFeel;
-using DevExpress.Utils;
-using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Base;
@@ -21,18 +18,9 @@ namespace DevExpress.XtraGrid.Columns
 	public class OptionsColumn
 	{
 		bool? allowEdit;
-		public OptionsColumn() { AllowFocus = AllowSize = AllowSort = AllowMove = AllowGroup = ShowInCustomizationForm = true; }
 		/// <summary>True unless set; a text column is editable only when this was set to true.</summary>
 		public bool AllowEdit { get { return allowEdit ?? true; } set { allowEdit = value; } }
 		internal bool AllowEditSet { get { return allowEdit == true; } }
-		public bool AllowFocus { get; set; }
-		public bool AllowSize { get; set; }
-		public bool AllowSort { get; set; }
-		public bool AllowMove { get; set; }
-		public bool AllowGroup { get; set; }
-		public bool ReadOnly { get; set; }
-		public bool FixedWidth { get; set; }
-		public bool ShowInCustomizationForm { get; set; }
 	}
 
 	public class GridColumn
@@ -40,12 +28,10 @@ namespace DevExpress.XtraGrid.Columns
 		int width = 75, visibleIndex = -1;
 		string caption = "", fieldName = "";
 		RepositoryItem columnEdit;
-		public GridColumn() { OptionsColumn = new OptionsColumn(); AppearanceCell = new AppearanceObject(); AppearanceHeader = new AppearanceObject(); }
-		public string Name { get; set; }
+		public GridColumn() { OptionsColumn = new OptionsColumn(); }
 		public string FieldName { get { return fieldName; } set { fieldName = value ?? ""; Changed(); } }
 		public string Caption { get { return caption; } set { caption = value ?? ""; Changed(); } }
 		public int Width { get { return width; } set { width = Math.Max(1, value); Changed(); } }
-		public int MinWidth { get; set; }
 		public bool Visible
 		{
 			get { return visibleIndex >= 0; }
@@ -54,12 +40,8 @@ namespace DevExpress.XtraGrid.Columns
 		public int VisibleIndex { get { return visibleIndex; } set { visibleIndex = value < 0 ? -1 : value; Changed(); } }
 		public RepositoryItem ColumnEdit { get { return columnEdit; } set { columnEdit = value; Changed(); } }
 		public OptionsColumn OptionsColumn { get; private set; }
-		public AppearanceObject AppearanceCell { get; private set; }
-		public AppearanceObject AppearanceHeader { get; private set; }
-		public object Tag { get; set; }
-		public GridView View { get; internal set; }
-		public int AbsoluteIndex { get { return View == null ? -1 : View.Columns.IndexOf(this); } }
-		public string GetTextCaption() { return caption.Length > 0 ? caption : fieldName; }
+		internal GridView View { get; set; }
+		internal string GetTextCaption() { return caption.Length > 0 ? caption : fieldName; }
 		void Changed() { if (View != null) View.ColumnsChanged(); }
 		public override string ToString() { return GetTextCaption(); }
 	}
@@ -67,14 +49,9 @@ namespace DevExpress.XtraGrid.Columns
 	public class GridColumnCollection : CollectionBase
 	{
 		readonly GridView view;
-		public GridColumnCollection(GridView view) { this.view = view; }
-		public GridColumn this[int index] { get { return (GridColumn)List[index]; } }
-		public GridColumn this[string fieldName] { get { return ColumnByFieldName(fieldName); } }
-		public int Add(GridColumn column) { return List.Add(column); }
+		internal GridColumnCollection(GridView view) { this.view = view; }
 		public void AddRange(GridColumn[] columns) { foreach (GridColumn c in columns) List.Add(c); }
-		public int IndexOf(GridColumn column) { return List.IndexOf(column); }
-		public GridColumn ColumnByFieldName(string fieldName) { foreach (GridColumn c in List) if (c.FieldName == fieldName) return c; return null; }
-		public GridColumn ColumnByName(string name) { foreach (GridColumn c in List) if (c.Name == name) return c; return null; }
+		internal int IndexOf(GridColumn column) { return List.IndexOf(column); }
 		internal int VisibleCount { get { int n = 0; foreach (GridColumn c in List) if (c.Visible) n++; return n; } }
 		protected override void OnInsertComplete(int index, object value) { ((GridColumn)value).View = view; view.ColumnsChanged(); }
 		protected override void OnRemoveComplete(int index, object value) { ((GridColumn)value).View = null; view.ColumnsChanged(); }
@@ -90,7 +67,6 @@ namespace DevExpress.XtraGrid.Views.Base
 	{
 		GridControl grid;
 		internal int initCount;
-		public string Name { get; set; }
 		public GridControl GridControl
 		{
 			get { return grid; }
@@ -101,37 +77,26 @@ namespace DevExpress.XtraGrid.Views.Base
 		public virtual void EndInit() { if (initCount > 0) initCount--; if (grid != null) grid.RebuildColumns(); }
 	}
 
-	public class CellValueChangedEventArgs : EventArgs
-	{
-		public CellValueChangedEventArgs(int rowHandle, GridColumn column, object value) { RowHandle = rowHandle; Column = column; Value = value; }
-		public int RowHandle { get; private set; }
-		public GridColumn Column { get; private set; }
-		public object Value { get; private set; }
-	}
+	public class CellValueChangedEventArgs : EventArgs { }
 	public delegate void CellValueChangedEventHandler(object sender, CellValueChangedEventArgs e);
 
 	public class FocusedRowChangedEventArgs : EventArgs
 	{
-		public FocusedRowChangedEventArgs(int prevFocusedRowHandle, int focusedRowHandle) { PrevFocusedRowHandle = prevFocusedRowHandle; FocusedRowHandle = focusedRowHandle; }
-		public int PrevFocusedRowHandle { get; private set; }
-		public int FocusedRowHandle { get; private set; }
+		public FocusedRowChangedEventArgs(int prevFocusedRowHandle, int focusedRowHandle) { }
 	}
 	public delegate void FocusedRowChangedEventHandler(object sender, FocusedRowChangedEventArgs e);
 
 	/// <summary>Raised for each text cell before it is drawn; DisplayText is the text that shows.</summary>
 	public class RowCellCustomDrawEventArgs : EventArgs
 	{
-		public RowCellCustomDrawEventArgs(int rowHandle, GridColumn column, object cellValue, string displayText, Rectangle bounds, Graphics graphics, AppearanceObject appearance)
+		internal RowCellCustomDrawEventArgs(GridColumn column, string displayText, Rectangle bounds, Graphics graphics)
 		{
-			RowHandle = rowHandle; Column = column; CellValue = cellValue; DisplayText = displayText; Bounds = bounds; Graphics = graphics; Appearance = appearance;
+			Column = column; DisplayText = displayText; Bounds = bounds; Graphics = graphics;
 		}
-		public int RowHandle { get; private set; }
 		public GridColumn Column { get; private set; }
-		public object CellValue { get; private set; }
 		public string DisplayText { get; set; }
 		public Rectangle Bounds { get; private set; }
 		public Graphics Graphics { get; private set; }
-		public AppearanceObject Appearance { get; private set; }
 		public bool Handled { get; set; }
 	}
 	public delegate void RowCellCustomDrawEventHandler(object sender, RowCellCustomDrawEventArgs e);
@@ -139,61 +104,6 @@ namespace DevExpress.XtraGrid.Views.Base
 
 namespace DevExpress.XtraGrid.Views.Grid
 {
-	public class GridOptionsView
-	{
-		public GridOptionsView() { ShowGroupPanel = ShowIndicator = ShowHorzLines = ShowVertLines = ColumnAutoWidth = ShowColumnHeaders = true; }
-		public bool ShowGroupPanel { get; set; }
-		public bool ShowIndicator { get; set; }
-		public bool ShowHorzLines { get; set; }
-		public bool ShowVertLines { get; set; }
-		public bool ShowColumnHeaders { get; set; }
-		public bool ColumnAutoWidth { get; set; }
-		public bool ShowFooter { get; set; }
-		public bool ShowAutoFilterRow { get; set; }
-		public bool ShowDetailButtons { get; set; }
-		public bool ShowFilterPanel { get; set; }
-		public bool EnableAppearanceEvenRow { get; set; }
-		public bool EnableAppearanceOddRow { get; set; }
-	}
-
-	public class GridOptionsBehavior
-	{
-		public GridOptionsBehavior() { Editable = true; }
-		public bool Editable { get; set; }
-		public bool ReadOnly { get; set; }
-		public bool AllowIncrementalSearch { get; set; }
-		public bool AutoPopulateColumns { get; set; }
-		public bool ImmediateUpdateRowPosition { get; set; }
-	}
-
-	public class GridOptionsCustomization
-	{
-		public GridOptionsCustomization() { AllowColumnMoving = AllowColumnResizing = AllowFilter = AllowGroup = AllowSort = true; }
-		public bool AllowColumnMoving { get; set; }
-		public bool AllowColumnResizing { get; set; }
-		public bool AllowFilter { get; set; }
-		public bool AllowGroup { get; set; }
-		public bool AllowSort { get; set; }
-		public bool AllowRowSizing { get; set; }
-	}
-
-	public class GridOptionsSelection
-	{
-		public GridOptionsSelection() { EnableAppearanceFocusedCell = EnableAppearanceFocusedRow = EnableAppearanceHideSelection = true; }
-		public bool MultiSelect { get; set; }
-		public bool EnableAppearanceFocusedCell { get; set; }
-		public bool EnableAppearanceFocusedRow { get; set; }
-		public bool EnableAppearanceHideSelection { get; set; }
-	}
-
-	public class GridOptionsMenu
-	{
-		public GridOptionsMenu() { EnableColumnMenu = EnableFooterMenu = EnableGroupPanelMenu = true; }
-		public bool EnableColumnMenu { get; set; }
-		public bool EnableFooterMenu { get; set; }
-		public bool EnableGroupPanelMenu { get; set; }
-	}
-
 	/// <summary>The rows of the grid's bound DataView; handles are indexes in that view.</summary>
 	public class GridView : BaseView
 	{
@@ -202,26 +112,11 @@ namespace DevExpress.XtraGrid.Views.Grid
 		public GridView()
 		{
 			Columns = new GridColumnCollection(this);
-			OptionsView = new GridOptionsView();
-			OptionsBehavior = new GridOptionsBehavior();
-			OptionsCustomization = new GridOptionsCustomization();
-			OptionsSelection = new GridOptionsSelection();
-			OptionsMenu = new GridOptionsMenu();
-			Appearance = new ViewAppearances();
 		}
-		public GridView(GridControl grid) : this() { GridControl = grid; }
 
 		public GridColumnCollection Columns { get; private set; }
-		public GridOptionsView OptionsView { get; private set; }
-		public GridOptionsBehavior OptionsBehavior { get; private set; }
-		public GridOptionsCustomization OptionsCustomization { get; private set; }
-		public GridOptionsSelection OptionsSelection { get; private set; }
-		public GridOptionsMenu OptionsMenu { get; private set; }
-		public ViewAppearances Appearance { get; private set; }
-		public BorderStyles BorderStyle { get; set; }
 
 		public event EventHandler Click;
-		public event EventHandler DoubleClick;
 		public event CellValueChangedEventHandler CellValueChanged;
 		public event FocusedRowChangedEventHandler FocusedRowChanged;
 		public event EventHandler DataManagerReset;
@@ -230,29 +125,11 @@ namespace DevExpress.XtraGrid.Views.Grid
 		/// <summary>The DataView the grid shows, or null.</summary>
 		public DataView DataSource { get { return GridControl == null ? null : GridControl.BoundView; } }
 		public int RowCount { get { DataView v = DataSource; return v == null ? 0 : v.Count; } }
-		public bool IsValidRowHandle(int rowHandle) { return rowHandle >= 0 && rowHandle < RowCount; }
+		bool IsValidRowHandle(int rowHandle) { return rowHandle >= 0 && rowHandle < RowCount; }
 
 		public DataRow GetDataRow(int rowHandle) { return IsValidRowHandle(rowHandle) ? DataSource[rowHandle].Row : null; }
 
-		public object GetRowCellValue(int rowHandle, GridColumn column) { return column == null ? null : GetRowCellValue(rowHandle, column.FieldName); }
-		public object GetRowCellValue(int rowHandle, string fieldName)
-		{
-			DataRow r = GetDataRow(rowHandle);
-			return r == null || !r.Table.Columns.Contains(fieldName) ? null : r[fieldName];
-		}
-
-		public void SetRowCellValue(int rowHandle, GridColumn column, object value)
-		{
-			DataRow r = GetDataRow(rowHandle);
-			if (r == null || column == null || !r.Table.Columns.Contains(column.FieldName)) return;
-			r[column.FieldName] = value ?? DBNull.Value;
-			RaiseCellValueChanged(new CellValueChangedEventArgs(rowHandle, column, value));
-		}
-		public void SetRowCellValue(int rowHandle, string fieldName, object value) { SetRowCellValue(rowHandle, Columns.ColumnByFieldName(fieldName), value); }
-
 		public void DeleteRow(int rowHandle) { if (IsValidRowHandle(rowHandle)) DataSource[rowHandle].Delete(); }
-		public void RefreshData() { if (GridControl != null) GridControl.Grid.Invalidate(); }
-		public void RefreshRow(int rowHandle) { if (GridControl != null && rowHandle >= 0 && rowHandle < GridControl.Grid.Rows.Count) GridControl.Grid.InvalidateRow(rowHandle); }
 
 		public int FocusedRowHandle
 		{
@@ -284,7 +161,6 @@ namespace DevExpress.XtraGrid.Views.Grid
 
 		internal void ColumnsChanged() { if (GridControl != null) GridControl.RebuildColumns(); }
 		internal void RaiseClick(EventArgs e) { if (Click != null) Click(this, e); }
-		internal void RaiseDoubleClick(EventArgs e) { if (DoubleClick != null) DoubleClick(this, e); }
 		internal void RaiseCellValueChanged(CellValueChangedEventArgs e) { if (CellValueChanged != null) CellValueChanged(this, e); }
 		internal bool HasCustomDraw { get { return CustomDrawCell != null; } }
 		internal void RaiseCustomDrawCell(RowCellCustomDrawEventArgs e) { if (CustomDrawCell != null) CustomDrawCell(this, e); }
@@ -294,23 +170,22 @@ namespace DevExpress.XtraGrid.Views.Grid
 namespace DevExpress.XtraGrid.Views.BandedGrid
 {
 	/// <summary>Placeholder: the client only imports this namespace.</summary>
-	public class BandedGridView : GridView { }
+	internal class BandedGridView { }
 }
 
 namespace DevExpress.XtraGrid.Menu
 {
 	/// <summary>Placeholder: the client only imports this namespace.</summary>
-	public class GridViewMenu { }
+	internal class GridViewMenu { }
 }
 
 namespace DevExpress.XtraGrid
 {
 	public class ViewCollection : CollectionBase
 	{
-		public BaseView this[int index] { get { return (BaseView)List[index]; } }
-		public int Add(BaseView view) { return List.Add(view); }
+		internal void Add(BaseView view) { List.Add(view); }
 		public void AddRange(BaseView[] views) { foreach (BaseView v in views) if (!List.Contains(v)) List.Add(v); }
-		public bool Contains(BaseView view) { return List.Contains(view); }
+		internal bool Contains(BaseView view) { return List.Contains(view); }
 	}
 
 	/// <summary>A data grid: MainView (a GridView) over DataSource, shown by an inner DataGridView.</summary>
@@ -320,7 +195,6 @@ namespace DevExpress.XtraGrid
 
 		readonly DataGridView grid = new DataGridView();
 		object dataSource;
-		string dataMember = "";
 		DataView bound;
 		GridView mainView;
 		int initCount;
@@ -330,7 +204,6 @@ namespace DevExpress.XtraGrid
 		{
 			ViewCollection = new ViewCollection();
 			RepositoryItems = new RepositoryItemCollection();
-			LookAndFeel = new UserLookAndFeel();
 			grid.Dock = DockStyle.Fill;
 			grid.AutoGenerateColumns = false;
 			grid.AllowUserToAddRows = false;
@@ -363,7 +236,7 @@ namespace DevExpress.XtraGrid
 			grid.DataBindingComplete += delegate { SyncCurrentCell(); };
 			grid.HandleCreated += delegate { BeginInvoke(new MethodInvoker(SyncCurrentCell)); };
 			grid.Click += delegate (object s, EventArgs e) { OnClick(e); if (mainView != null) mainView.RaiseClick(e); };
-			grid.DoubleClick += delegate (object s, EventArgs e) { OnDoubleClick(e); if (mainView != null) mainView.RaiseDoubleClick(e); };
+			grid.DoubleClick += delegate (object s, EventArgs e) { OnDoubleClick(e); };
 			grid.MouseDown += delegate (object s, MouseEventArgs e) { OnMouseDown(e); };
 			grid.MouseUp += delegate (object s, MouseEventArgs e) { OnMouseUp(e); };
 			Controls.Add(grid);
@@ -373,9 +246,6 @@ namespace DevExpress.XtraGrid
 
 		public ViewCollection ViewCollection { get; private set; }
 		public RepositoryItemCollection RepositoryItems { get; private set; }
-		public UserLookAndFeel LookAndFeel { get; private set; }
-		/// <summary>The inner DataGridView (stand-in only), for tests.</summary>
-		public DataGridView Grid { get { return grid; } }
 
 		public event EventHandler DataSourceChanged;
 
@@ -391,12 +261,10 @@ namespace DevExpress.XtraGrid
 				if (value != null) value.OnDataReset(true);
 			}
 		}
-		public GridView DefaultView { get { return mainView; } }
 
 		public object DataSource { get { return dataSource; } set { dataSource = value; Rebind(); } }
-		public string DataMember { get { return dataMember; } set { dataMember = value ?? ""; Rebind(); } }
 
-		/// <summary>The DataView that DataSource/DataMember resolve to.</summary>
+		/// <summary>The DataView that DataSource resolves to.</summary>
 		internal DataView BoundView { get { return bound; } }
 
 		void Rebind()
@@ -407,7 +275,7 @@ namespace DevExpress.XtraGrid
 			else if (dataSource is DataSet)
 			{
 				DataSet ds = (DataSet)dataSource;
-				DataTable t = dataMember.Length > 0 && ds.Tables.Contains(dataMember) ? ds.Tables[dataMember] : (ds.Tables.Count > 0 ? ds.Tables[0] : null);
+				DataTable t = ds.Tables.Count > 0 ? ds.Tables[0] : null;
 				if (t != null) view = t.DefaultView;
 			}
 			if (bound != null) bound.ListChanged -= OnListChanged;
@@ -419,10 +287,8 @@ namespace DevExpress.XtraGrid
 			catch (Exception) { }
 			finally { syncing = false; }
 			if (mainView != null) mainView.OnDataReset(true);
-			OnDataSourceChanged(EventArgs.Empty);
+			if (DataSourceChanged != null) DataSourceChanged(this, EventArgs.Empty);
 		}
-
-		protected virtual void OnDataSourceChanged(EventArgs e) { if (DataSourceChanged != null) DataSourceChanged(this, e); }
 
 		void OnListChanged(object sender, ListChangedEventArgs e)
 		{
@@ -470,11 +336,7 @@ namespace DevExpress.XtraGrid
 
 		bool IsEditable(GridColumn c)
 		{
-			GridView v = mainView;
-			bool viewEditable = v != null && v.OptionsBehavior.Editable && !v.OptionsBehavior.ReadOnly;
-			bool item = c.ColumnEdit == null || !c.ColumnEdit.ReadOnly;
-			bool col = !c.OptionsColumn.ReadOnly && (c.ColumnEdit is RepositoryItemCheckEdit ? c.OptionsColumn.AllowEdit : c.OptionsColumn.AllowEditSet);
-			return viewEditable && item && col;
+			return mainView != null && (c.ColumnEdit is RepositoryItemCheckEdit ? c.OptionsColumn.AllowEdit : c.OptionsColumn.AllowEditSet);
 		}
 
 		/// <summary>Makes one DataGridView column per visible GridColumn of the main view.</summary>
@@ -501,19 +363,15 @@ namespace DevExpress.XtraGrid
 					dc.ReadOnly = dc is DataGridViewCheckBoxColumn || !IsEditable(c);
 					dc.DataPropertyName = c.FieldName;
 					dc.HeaderText = c.GetTextCaption();
-					dc.Name = string.IsNullOrEmpty(c.Name) ? c.FieldName : c.Name;
+					dc.Name = c.FieldName;
 					dc.Width = c.Width;
 					dc.FillWeight = Math.Max(1, c.Width);
 					dc.SortMode = DataGridViewColumnSortMode.NotSortable;
 					dc.Tag = c;
 					grid.Columns.Add(dc);
 				}
-				grid.AutoSizeColumnsMode = v.OptionsView.ColumnAutoWidth ? DataGridViewAutoSizeColumnsMode.Fill : DataGridViewAutoSizeColumnsMode.None;
-				grid.RowHeadersVisible = v.OptionsView.ShowIndicator;
+				grid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
 				grid.RowHeadersWidth = 24;
-				grid.ColumnHeadersVisible = v.OptionsView.ShowColumnHeaders;
-				grid.CellBorderStyle = v.OptionsView.ShowHorzLines ? (v.OptionsView.ShowVertLines ? DataGridViewCellBorderStyle.Single : DataGridViewCellBorderStyle.SingleHorizontal)
-					: (v.OptionsView.ShowVertLines ? DataGridViewCellBorderStyle.SingleVertical : DataGridViewCellBorderStyle.None);
 			}
 			catch (Exception) { }
 			finally { syncing = false; }
@@ -535,14 +393,10 @@ namespace DevExpress.XtraGrid
 			if (!(dc is DataGridViewCheckBoxColumn) || c == null || !IsEditable(c)) return;
 			DataRow r = mainView.GetDataRow(row);
 			if (r == null || !r.Table.Columns.Contains(c.FieldName)) return;
-			RepositoryItemCheckEdit ce = c.ColumnEdit as RepositoryItemCheckEdit;
 			object cur = r[c.FieldName];
-			bool on = ce != null && ce.ValueChecked != null ? object.Equals(cur, ce.ValueChecked) : (cur is bool && (bool)cur);
-			object value = on ? (ce != null && ce.ValueUnchecked != null ? ce.ValueUnchecked : (object)false)
-				: (ce != null && ce.ValueChecked != null ? ce.ValueChecked : (object)true);
-			try { r[c.FieldName] = value; }
+			try { r[c.FieldName] = !(cur is bool && (bool)cur); }
 			catch (Exception) { return; }
-			mainView.RaiseCellValueChanged(new CellValueChangedEventArgs(row, c, value));
+			mainView.RaiseCellValueChanged(new CellValueChangedEventArgs());
 		}
 
 		void OnGridCellValueChanged(object sender, DataGridViewCellEventArgs e)
@@ -552,7 +406,7 @@ namespace DevExpress.XtraGrid
 			if (c == null || grid.Columns[e.ColumnIndex] is DataGridViewCheckBoxColumn) return;
 			DataRowView rv = grid.Rows[e.RowIndex].DataBoundItem as DataRowView;
 			try { if (rv != null) rv.EndEdit(); } catch (Exception) { }
-			mainView.RaiseCellValueChanged(new CellValueChangedEventArgs(e.RowIndex, c, mainView.GetRowCellValue(e.RowIndex, c)));
+			mainView.RaiseCellValueChanged(new CellValueChangedEventArgs());
 		}
 
 		void OnCellPainting(object sender, DataGridViewCellPaintingEventArgs e)
@@ -562,24 +416,20 @@ namespace DevExpress.XtraGrid
 			GridColumn c = dc.Tag as GridColumn;
 			if (c == null || dc is DataGridViewCheckBoxColumn) return;
 			bool selected = (e.State & DataGridViewElementStates.Selected) != 0;
-			AppearanceObject app = new AppearanceObject();
-			app.BackColor = selected ? e.CellStyle.SelectionBackColor : e.CellStyle.BackColor;
-			app.ForeColor = selected ? e.CellStyle.SelectionForeColor : e.CellStyle.ForeColor;
-			app.Font = e.CellStyle.Font ?? Font;
 			string text = e.FormattedValue == null ? "" : e.FormattedValue.ToString();
-			RowCellCustomDrawEventArgs args = new RowCellCustomDrawEventArgs(e.RowIndex, c, e.Value, text, e.CellBounds, e.Graphics, app);
+			RowCellCustomDrawEventArgs args = new RowCellCustomDrawEventArgs(c, text, e.CellBounds, e.Graphics);
 			mainView.RaiseCustomDrawCell(args);
 			e.Handled = true;
 			if (args.Handled) return;
-			using (SolidBrush back = new SolidBrush(app.BackColor)) e.Graphics.FillRectangle(back, e.CellBounds);
+			using (SolidBrush back = new SolidBrush(selected ? e.CellStyle.SelectionBackColor : e.CellStyle.BackColor)) e.Graphics.FillRectangle(back, e.CellBounds);
 			e.Paint(e.CellBounds, DataGridViewPaintParts.Border);
 			Rectangle r = e.CellBounds; r.Inflate(-2, 0);
 			using (StringFormat f = new StringFormat(StringFormatFlags.NoWrap))
-			using (SolidBrush fore = new SolidBrush(app.ForeColor))
+			using (SolidBrush fore = new SolidBrush(selected ? e.CellStyle.SelectionForeColor : e.CellStyle.ForeColor))
 			{
 				f.LineAlignment = StringAlignment.Center;
 				f.Trimming = StringTrimming.EllipsisCharacter;
-				e.Graphics.DrawString(args.DisplayText ?? "", app.Font ?? Font, fore, r, f);
+				e.Graphics.DrawString(args.DisplayText ?? "", e.CellStyle.Font ?? Font, fore, r, f);
 			}
 		}
 

@@ -11,7 +11,6 @@ using System.Windows.Forms;
 using DevExpress.LookAndFeel;
 using DevExpress.Utils;
 using DevExpress.XtraEditors.Controls;
-using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraTreeList.Columns;
 using DevExpress.XtraTreeList.Nodes;
 
@@ -19,22 +18,19 @@ namespace DevExpress.XtraTreeList.Columns
 {
 	public class TreeListOptionsColumn
 	{
-		public TreeListOptionsColumn() { AllowEdit = AllowFocus = AllowSize = AllowSort = AllowMove = ShowInCustomizationForm = true; }
-		public bool AllowEdit { get; set; }
+		public TreeListOptionsColumn() { AllowFocus = AllowSize = AllowSort = true; }
 		public bool AllowFocus { get; set; }
 		public bool AllowSize { get; set; }
 		public bool AllowSort { get; set; }
-		public bool AllowMove { get; set; }
 		public bool ReadOnly { get; set; }
 		public bool FixedWidth { get; set; }
-		public bool ShowInCustomizationForm { get; set; }
 	}
 
 	public class TreeListColumn
 	{
 		int width = 75, visibleIndex = -1;
 		string caption = "";
-		public TreeListColumn() { OptionsColumn = new TreeListOptionsColumn(); AppearanceCell = new AppearanceObject(); AppearanceHeader = new AppearanceObject(); }
+		public TreeListColumn() { OptionsColumn = new TreeListOptionsColumn(); }
 		public string Name { get; set; }
 		public string FieldName { get; set; }
 		public string Caption { get { return caption; } set { caption = value ?? ""; Changed(); } }
@@ -46,14 +42,8 @@ namespace DevExpress.XtraTreeList.Columns
 			set { if (value != Visible) { visibleIndex = value ? (TreeList == null ? 0 : TreeList.Columns.VisibleCount) : -1; Changed(); } }
 		}
 		public int VisibleIndex { get { return visibleIndex; } set { visibleIndex = value < 0 ? -1 : value; Changed(); } }
-		public RepositoryItem ColumnEdit { get; set; }
 		public TreeListOptionsColumn OptionsColumn { get; private set; }
-		public AppearanceObject AppearanceCell { get; private set; }
-		public AppearanceObject AppearanceHeader { get; private set; }
-		public object Tag { get; set; }
-		public TreeList TreeList { get; internal set; }
-		/// <summary>Position in TreeList.Columns; node values are stored by this index.</summary>
-		public int AbsoluteIndex { get { return TreeList == null ? -1 : TreeList.Columns.IndexOf(this); } }
+		internal TreeList TreeList { get; set; }
 		void Changed() { if (TreeList != null) TreeList.LayoutChanged(false); }
 		public override string ToString() { return caption.Length > 0 ? caption : (FieldName ?? ""); }
 	}
@@ -61,21 +51,14 @@ namespace DevExpress.XtraTreeList.Columns
 	public class TreeListColumnCollection : CollectionBase
 	{
 		readonly TreeList owner;
-		public TreeListColumnCollection(TreeList owner) { this.owner = owner; }
+		internal TreeListColumnCollection(TreeList owner) { this.owner = owner; }
 		public TreeListColumn this[int index] { get { return (TreeListColumn)List[index]; } }
-		public TreeListColumn this[string fieldName] { get { return ColumnByFieldName(fieldName); } }
-		public int Add(TreeListColumn column) { return List.Add(column); }
-		public TreeListColumn Add() { TreeListColumn c = new TreeListColumn(); Add(c); return c; }
-		public void AddRange(TreeListColumn[] columns) { foreach (TreeListColumn c in columns) Add(c); }
-		public int IndexOf(TreeListColumn column) { return List.IndexOf(column); }
-		public TreeListColumn ColumnByFieldName(string fieldName)
+		public TreeListColumn Add() { TreeListColumn c = new TreeListColumn(); List.Add(c); return c; }
+		public void AddRange(TreeListColumn[] columns) { foreach (TreeListColumn c in columns) List.Add(c); }
+		internal int IndexOf(TreeListColumn column) { return List.IndexOf(column); }
+		internal TreeListColumn ColumnByFieldName(string fieldName)
 		{
 			foreach (TreeListColumn c in List) if (c.FieldName == fieldName) return c;
-			return null;
-		}
-		public TreeListColumn ColumnByName(string name)
-		{
-			foreach (TreeListColumn c in List) if (c.Name == name) return c;
 			return null;
 		}
 		internal int VisibleCount { get { int n = 0; foreach (TreeListColumn c in List) if (c.Visible) n++; return n; } }
@@ -93,15 +76,9 @@ namespace DevExpress.XtraTreeList.Nodes
 	{
 		internal readonly List<TreeListNode> list = new List<TreeListNode>();
 		readonly TreeList tree;
-		readonly TreeListNode parent;
-		internal TreeListNodes(TreeList tree, TreeListNode parent) { this.tree = tree; this.parent = parent; }
+		internal TreeListNodes(TreeList tree) { this.tree = tree; }
 		public int Count { get { return list.Count; } }
 		public TreeListNode this[int index] { get { return list[index]; } }
-		public TreeListNode FirstNode { get { return list.Count > 0 ? list[0] : null; } }
-		public TreeListNode LastNode { get { return list.Count > 0 ? list[list.Count - 1] : null; } }
-		public TreeListNode ParentNode { get { return parent; } }
-		public TreeList TreeList { get { return tree; } }
-		public int IndexOf(TreeListNode node) { return list.IndexOf(node); }
 		public void Clear() { tree.RemoveNodes(this, new List<TreeListNode>(list)); }
 		public void Remove(TreeListNode node) { if (list.Contains(node)) tree.RemoveNodes(this, new List<TreeListNode>(new TreeListNode[] { node })); }
 		public IEnumerator GetEnumerator() { return list.GetEnumerator(); }
@@ -112,29 +89,25 @@ namespace DevExpress.XtraTreeList.Nodes
 	{
 		object[] values;
 		object tag;
-		bool visible = true, expanded, check;
+		bool visible = true, expanded;
 		int imageIndex = -1, selectImageIndex = -1, stateImageIndex = -1;
 
 		internal TreeListNode(TreeList tree, TreeListNode parent, int id, object[] values)
 		{
 			TreeList = tree; ParentNode = parent; Id = id;
 			this.values = values ?? new object[0];
-			Nodes = new TreeListNodes(tree, this);
+			Nodes = new TreeListNodes(tree);
 		}
 
-		public TreeList TreeList { get; private set; }
+		internal TreeList TreeList { get; private set; }
 		public int Id { get; private set; }
 		public TreeListNode ParentNode { get; internal set; }
 		public TreeListNodes Nodes { get; private set; }
 		public int Level { get { return ParentNode == null ? 0 : ParentNode.Level + 1; } }
-		public bool HasChildren { get { return Nodes.Count > 0; } }
-		public TreeListNode FirstNode { get { return Nodes.FirstNode; } }
-		public bool Focused { get { return TreeList != null && TreeList.FocusedNode == this; } }
-		public TreeListNodes Owner { get { return ParentNode == null ? (TreeList == null ? null : TreeList.Nodes) : ParentNode.Nodes; } }
+		internal bool HasChildren { get { return Nodes.Count > 0; } }
 		public object Tag { get { return tag; } set { tag = value; } }
 		public bool Visible { get { return visible; } set { if (visible != value) { visible = value; Changed(true); } } }
-		public bool Expanded { get { return expanded; } set { if (expanded != value) { expanded = value; Changed(true); } } }
-		public bool Checked { get { return check; } set { if (check != value) { check = value; Changed(false); } } }
+		internal bool Expanded { get { return expanded; } set { if (expanded != value) { expanded = value; Changed(true); } } }
 		public int ImageIndex { get { return imageIndex; } set { if (imageIndex != value) { imageIndex = value; Changed(false); } } }
 		public int SelectImageIndex { get { return selectImageIndex; } set { if (selectImageIndex != value) { selectImageIndex = value; Changed(false); } } }
 		public int StateImageIndex { get { return stateImageIndex; } set { if (stateImageIndex != value) { stateImageIndex = value; Changed(false); } } }
@@ -158,13 +131,13 @@ namespace DevExpress.XtraTreeList.Nodes
 		}
 
 		/// <summary>The value as text, before any CustomDrawNodeCell handler.</summary>
-		public string GetDisplayText(object column)
+		internal string GetDisplayText(object column)
 		{
 			object v = GetValue(column);
 			return v == null || v is DBNull ? "" : v.ToString();
 		}
 
-		public void ExpandAll() { Expanded = true; foreach (TreeListNode n in Nodes) n.ExpandAll(); }
+		internal void ExpandAll() { Expanded = true; foreach (TreeListNode n in Nodes) n.ExpandAll(); }
 
 		internal object[] Values { get { return values; } }
 
@@ -184,76 +157,54 @@ namespace DevExpress.XtraTreeList.Nodes
 namespace DevExpress.XtraTreeList.Menu
 {
 	/// <summary>Placeholder: the client only imports this namespace.</summary>
-	public class TreeListMenu { }
+	internal class TreeListMenu { }
 }
 
 namespace DevExpress.XtraTreeList
 {
-	public enum HitInfoType { None, Empty, Cell, Button, StateImage, SelectImage, Row, RowIndent, Column, VScrollBar }
+	public enum HitInfoType { None, Cell, Button, StateImage, SelectImage }
 
 	public class TreeListHitInfo
 	{
 		public HitInfoType HitInfoType { get; internal set; }
 		public TreeListNode Node { get; internal set; }
-		public TreeListColumn Column { get; internal set; }
-		public Point MousePoint { get; internal set; }
 	}
 
-	public class FocusedNodeChangedEventArgs : EventArgs
-	{
-		public FocusedNodeChangedEventArgs(TreeListNode oldNode, TreeListNode node) { OldNode = oldNode; Node = node; }
-		public TreeListNode OldNode { get; private set; }
-		public TreeListNode Node { get; private set; }
-	}
+	public class FocusedNodeChangedEventArgs : EventArgs { }
 	public delegate void FocusedNodeChangedEventHandler(object sender, FocusedNodeChangedEventArgs e);
 
 	/// <summary>Raised for each cell before it is drawn; CellText is the text that shows.</summary>
 	public class CustomDrawNodeCellEventArgs : EventArgs
 	{
-		public CustomDrawNodeCellEventArgs(TreeListNode node, TreeListColumn column, string cellText, Rectangle bounds, Graphics graphics, AppearanceObject appearance)
+		internal CustomDrawNodeCellEventArgs(TreeListNode node, TreeListColumn column, string cellText, Rectangle bounds, Graphics graphics)
 		{
-			Node = node; Column = column; CellText = cellText; Bounds = bounds; Graphics = graphics; Appearance = appearance;
+			Node = node; Column = column; CellText = cellText; Bounds = bounds; Graphics = graphics;
 		}
 		public TreeListNode Node { get; private set; }
 		public TreeListColumn Column { get; private set; }
-		public object CellValue { get { return Node.GetValue(Column); } }
 		public string CellText { get; set; }
 		public Rectangle Bounds { get; private set; }
 		public Graphics Graphics { get; private set; }
-		public AppearanceObject Appearance { get; private set; }
 		public bool Handled { get; set; }
 	}
 	public delegate void CustomDrawNodeCellEventHandler(object sender, CustomDrawNodeCellEventArgs e);
 
 	public class TreeListOptionsView
 	{
-		public TreeListOptionsView() { ShowColumns = ShowRoot = ShowButtons = AutoWidth = ShowFocusedFrame = ShowHorzLines = ShowVertLines = ShowIndicator = true; }
+		public TreeListOptionsView() { ShowColumns = ShowRoot = ShowFocusedFrame = ShowHorzLines = ShowVertLines = ShowIndicator = true; }
 		public bool ShowColumns { get; set; }
 		public bool ShowRoot { get; set; }
-		public bool ShowButtons { get; set; }
-		public bool AutoWidth { get; set; }
 		public bool ShowFocusedFrame { get; set; }
 		public bool ShowHorzLines { get; set; }
 		public bool ShowVertLines { get; set; }
 		public bool ShowIndicator { get; set; }
-		public bool ShowCheckBoxes { get; set; }
-		public bool ShowPreview { get; set; }
-		public bool ShowSummaryFooter { get; set; }
-		public bool EnableAppearanceEvenRow { get; set; }
-		public bool EnableAppearanceOddRow { get; set; }
 	}
 
 	public class TreeListOptionsBehavior
 	{
-		public TreeListOptionsBehavior() { Editable = ResizeNodes = Enabled = true; }
+		public TreeListOptionsBehavior() { Editable = ResizeNodes = true; }
 		public bool Editable { get; set; }
 		public bool ResizeNodes { get; set; }
-		public bool Enabled { get; set; }
-		public bool AutoPopulateColumns { get; set; }
-		public bool ImmediateEditor { get; set; }
-		public bool DragNodes { get; set; }
-		public bool MoveOnEdit { get; set; }
-		public bool KeepSelectedOnClick { get; set; }
 	}
 
 	public class TreeListOptionsMenu
@@ -261,14 +212,6 @@ namespace DevExpress.XtraTreeList
 		public TreeListOptionsMenu() { EnableColumnMenu = EnableFooterMenu = true; }
 		public bool EnableColumnMenu { get; set; }
 		public bool EnableFooterMenu { get; set; }
-	}
-
-	public class TreeListOptionsSelection
-	{
-		public bool MultiSelect { get; set; }
-		public bool EnableAppearanceFocusedCell { get; set; }
-		public bool EnableAppearanceFocusedRow { get; set; }
-		public bool InvertSelection { get; set; }
 	}
 
 	/// <summary>An unbound tree with columns, drawn by itself.</summary>
@@ -306,14 +249,12 @@ namespace DevExpress.XtraTreeList
 			SetStyle(ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer |
 				ControlStyles.ResizeRedraw | ControlStyles.Selectable | ControlStyles.StandardClick | ControlStyles.StandardDoubleClick, true);
 			columns = new TreeListColumnCollection(this);
-			nodes = new TreeListNodes(this, null);
+			nodes = new TreeListNodes(this);
 			Appearance = new ViewAppearances();
 			LookAndFeel = new UserLookAndFeel();
 			OptionsView = new TreeListOptionsView();
 			OptionsBehavior = new TreeListOptionsBehavior();
 			OptionsMenu = new TreeListOptionsMenu();
-			OptionsSelection = new TreeListOptionsSelection();
-			RepositoryItems = new RepositoryItemCollection();
 			BackColor = SystemColors.Window;
 			TabStop = true;
 			scroll.Visible = false;
@@ -331,12 +272,9 @@ namespace DevExpress.XtraTreeList
 		public TreeListOptionsView OptionsView { get; private set; }
 		public TreeListOptionsBehavior OptionsBehavior { get; private set; }
 		public TreeListOptionsMenu OptionsMenu { get; private set; }
-		public TreeListOptionsSelection OptionsSelection { get; private set; }
-		public RepositoryItemCollection RepositoryItems { get; private set; }
 		public BorderStyles BorderStyle { get { return borderStyle; } set { borderStyle = value; LayoutChanged(true); } }
 		public ImageList SelectImageList { get { return selectImages; } set { selectImages = value; LayoutChanged(false); } }
 		public ImageList StateImageList { get { return stateImages; } set { stateImages = value; LayoutChanged(false); } }
-		public int RowHeight { get; set; }
 
 		public event FocusedNodeChangedEventHandler FocusedNodeChanged;
 		public event CustomDrawNodeCellEventHandler CustomDrawNodeCell;
@@ -350,7 +288,6 @@ namespace DevExpress.XtraTreeList
 			set
 			{
 				if (value == focused || (value != null && value.TreeList != this)) return;
-				TreeListNode old = focused;
 				focused = value;
 				if (value != null)
 				{
@@ -358,13 +295,13 @@ namespace DevExpress.XtraTreeList
 					MakeVisible(value);
 				}
 				Invalidate();
-				OnFocusedNodeChanged(new FocusedNodeChangedEventArgs(old, value));
+				OnFocusedNodeChanged();
 			}
 		}
 
-		protected virtual void OnFocusedNodeChanged(FocusedNodeChangedEventArgs e)
+		void OnFocusedNodeChanged()
 		{
-			if (FocusedNodeChanged != null) FocusedNodeChanged(this, e);
+			if (FocusedNodeChanged != null) FocusedNodeChanged(this, new FocusedNodeChangedEventArgs());
 		}
 
 		#region nodes
@@ -383,7 +320,7 @@ namespace DevExpress.XtraTreeList
 			return AppendNode(nodeData, parentNodeId < 0 ? null : FindNodeByID(parentNodeId), imageIndex, selectImageIndex, stateImageIndex);
 		}
 
-		public TreeListNode AppendNode(object nodeData, TreeListNode parentNode, int imageIndex, int selectImageIndex, int stateImageIndex)
+		TreeListNode AppendNode(object nodeData, TreeListNode parentNode, int imageIndex, int selectImageIndex, int stateImageIndex)
 		{
 			object[] values;
 			if (nodeData is object[]) values = (object[])((object[])nodeData).Clone();
@@ -400,7 +337,7 @@ namespace DevExpress.XtraTreeList
 			return node;
 		}
 
-		public TreeListNode FindNodeByID(int id) { return Find(nodes, id); }
+		TreeListNode FindNodeByID(int id) { return Find(nodes, id); }
 		static TreeListNode Find(TreeListNodes list, int id)
 		{
 			foreach (TreeListNode n in list)
@@ -413,7 +350,6 @@ namespace DevExpress.XtraTreeList
 		}
 
 		public void ClearNodes() { nodes.Clear(); }
-		public void DeleteNode(TreeListNode node) { if (node != null && node.Owner != null) node.Owner.Remove(node); }
 
 		internal void RemoveNodes(TreeListNodes owner, List<TreeListNode> remove)
 		{
@@ -429,22 +365,19 @@ namespace DevExpress.XtraTreeList
 			if (focusLost)
 			{
 				List<TreeListNode> r = Rows;
-				TreeListNode old = focused;
 				TreeListNode next = r.Count == 0 ? null : r[Math.Max(0, Math.Min(focusRow, r.Count - 1))];
 				focused = next;
 				if (next != null) MakeVisible(next);
-				OnFocusedNodeChanged(new FocusedNodeChangedEventArgs(old, next));
+				OnFocusedNodeChanged();
 			}
 		}
 
 		public void ExpandAll() { BeginUpdate(); foreach (TreeListNode n in nodes) n.ExpandAll(); EndUpdate(); }
-		public void CollapseAll() { BeginUpdate(); Collapse(nodes); EndUpdate(); }
-		static void Collapse(TreeListNodes list) { foreach (TreeListNode n in list) { n.Expanded = false; Collapse(n.Nodes); } }
 
 		public void BeginUnboundLoad() { BeginUpdate(); }
 		public void EndUnboundLoad() { EndUpdate(); }
-		public void BeginUpdate() { updateCount++; }
-		public void EndUpdate()
+		void BeginUpdate() { updateCount++; }
+		void EndUpdate()
 		{
 			if (updateCount > 0) updateCount--;
 			if (updateCount == 0) LayoutChanged(true);
@@ -479,8 +412,8 @@ namespace DevExpress.XtraTreeList
 				if (n.Visible) { rows.Add(n); if (n.Expanded) AddRows(n.Nodes); }
 		}
 
-		int RowH { get { return RowHeight > 0 ? RowHeight : Math.Max(Font.Height + 4, 18); } }
-		int Border { get { return borderStyle == BorderStyles.NoBorder ? 0 : borderStyle == BorderStyles.Style3D ? 2 : 1; } }
+		int RowH { get { return Math.Max(Font.Height + 4, 18); } }
+		int Border { get { return borderStyle == BorderStyles.Style3D ? 2 : 1; } }
 		int HeaderH { get { return OptionsView.ShowColumns ? RowH + 4 : 0; } }
 		Rectangle Content
 		{
@@ -541,7 +474,7 @@ namespace DevExpress.XtraTreeList
 			for (int i = 0; i < shown.Count; i++)
 			{
 				int w = Math.Max(1, shown[i].Width);
-				if (OptionsView.AutoWidth) w = i == shown.Count - 1 ? content.Right - x : w * content.Width / total;
+				w = i == shown.Count - 1 ? content.Right - x : w * content.Width / total;
 				result.Add(new KeyValuePair<TreeListColumn, Rectangle>(shown[i], new Rectangle(x, y, w, h)));
 				x += w;
 			}
@@ -563,7 +496,7 @@ namespace DevExpress.XtraTreeList
 			int levels = node.Level + (OptionsView.ShowRoot ? 1 : 0);
 			int x = first.Left + levels * LevelWidth;
 			l.Indent = new Rectangle(first.Left, y, x - first.Left, h);
-			if (levels > 0 && OptionsView.ShowButtons && HasShownChildren(node))
+			if (levels > 0 && HasShownChildren(node))
 				l.Button = new Rectangle(x - LevelWidth, y, LevelWidth, h);
 			if (stateImages != null)
 			{
@@ -586,31 +519,21 @@ namespace DevExpress.XtraTreeList
 		public TreeListHitInfo CalcHitInfo(Point pt)
 		{
 			TreeListHitInfo hi = new TreeListHitInfo();
-			hi.MousePoint = pt;
-			Rectangle content = Content;
-			if (scroll.Visible && scroll.Bounds.Contains(pt)) { hi.HitInfoType = HitInfoType.VScrollBar; return hi; }
-			if (!content.Contains(pt)) { hi.HitInfoType = HitInfoType.None; return hi; }
-			if (pt.Y < RowsTop)
-			{
-				hi.HitInfoType = HitInfoType.Column;
-				foreach (KeyValuePair<TreeListColumn, Rectangle> c in ColumnBounds(content.Top, HeaderH))
-					if (c.Value.Contains(pt)) hi.Column = c.Key;
-				return hi;
-			}
+			// the scroll bar lies outside Content
+			if (!Content.Contains(pt) || pt.Y < RowsTop) return hi;
 			int r = TopRow + (pt.Y - RowsTop) / RowH;
-			if (r >= Rows.Count) { hi.HitInfoType = HitInfoType.Empty; return hi; }
+			if (r >= Rows.Count) return hi;
 			TreeListNode node = rows[r];
 			hi.Node = node;
 			RowLayout l = LayoutRow(node, RowsTop + (r - TopRow) * RowH);
 			if (l.Button.Contains(pt)) hi.HitInfoType = HitInfoType.Button;
-			else if (l.Indent.Contains(pt)) hi.HitInfoType = HitInfoType.RowIndent;
+			else if (l.Indent.Contains(pt)) return hi;
 			else if (l.State.Width > 0 && pt.X >= l.State.Left && pt.X < l.State.Right + 2) hi.HitInfoType = HitInfoType.StateImage;
 			else if (l.Select.Width > 0 && pt.X >= l.Select.Left && pt.X < l.Select.Right + 2) hi.HitInfoType = HitInfoType.SelectImage;
 			else
 			{
-				hi.HitInfoType = HitInfoType.Row;
 				foreach (KeyValuePair<TreeListColumn, Rectangle> c in l.Cells)
-					if (c.Value.Contains(pt)) { hi.HitInfoType = HitInfoType.Cell; hi.Column = c.Key; }
+					if (c.Value.Contains(pt)) hi.HitInfoType = HitInfoType.Cell;
 			}
 			return hi;
 		}
@@ -626,11 +549,11 @@ namespace DevExpress.XtraTreeList
 				Rectangle bounds = new Rectangle(0, 0, column == null ? Content.Width : Math.Max(1, column.Width), RowH);
 				int y = RowsTop + Math.Max(0, Rows.IndexOf(node) - TopRow) * RowH;
 				foreach (KeyValuePair<TreeListColumn, Rectangle> c in LayoutRow(node, y).Cells) if (c.Key == column) bounds = c.Value;
-				return CellText(node, column, bounds, g, new AppearanceObject());
+				return CellText(node, column, bounds, g);
 			}
 		}
 
-		string CellText(TreeListNode node, TreeListColumn column, Rectangle bounds, Graphics g, AppearanceObject app)
+		string CellText(TreeListNode node, TreeListColumn column, Rectangle bounds, Graphics g)
 		{
 			string text;
 			if (column != null) text = node.GetDisplayText(column);
@@ -641,7 +564,7 @@ namespace DevExpress.XtraTreeList
 				text = string.Join("  ", parts.ToArray());
 			}
 			if (CustomDrawNodeCell == null || column == null) return text;
-			CustomDrawNodeCellEventArgs e = new CustomDrawNodeCellEventArgs(node, column, text, bounds, g, app);
+			CustomDrawNodeCellEventArgs e = new CustomDrawNodeCellEventArgs(node, column, text, bounds, g);
 			CustomDrawNodeCell(this, e);
 			return e.Handled ? null : (e.CellText ?? "");
 		}
@@ -668,7 +591,7 @@ namespace DevExpress.XtraTreeList
 				PaintRow(g, r[i], y);
 			g.Clip = clip;
 			if (borderStyle == BorderStyles.Style3D) ControlPaint.DrawBorder3D(g, ClientRectangle, Border3DStyle.Sunken);
-			else if (borderStyle != BorderStyles.NoBorder) ControlPaint.DrawBorder(g, ClientRectangle, SystemColors.ControlDark, ButtonBorderStyle.Solid);
+			else ControlPaint.DrawBorder(g, ClientRectangle, SystemColors.ControlDark, ButtonBorderStyle.Solid);
 			base.OnPaint(pe);
 		}
 
@@ -698,13 +621,11 @@ namespace DevExpress.XtraTreeList
 			}
 			foreach (KeyValuePair<TreeListColumn, Rectangle> c in l.Cells)
 			{
-				AppearanceObject app = new AppearanceObject();
-				app.BackColor = back; app.ForeColor = fore; app.Font = Font;
 				if (back != BackColor) using (SolidBrush br = new SolidBrush(back)) g.FillRectangle(br, c.Value);
-				string text = CellText(node, c.Key, c.Value, g, app);
+				string text = CellText(node, c.Key, c.Value, g);
 				if (text == null) continue;
 				Rectangle t = c.Value; t.Inflate(-2, 0);
-				DrawText(g, text, app.Font ?? Font, app.ForeColor, t);
+				DrawText(g, text, Font, fore, t);
 			}
 		}
 
