@@ -20,34 +20,27 @@ create table databases(dbid INTEGER PRIMARY KEY, name TEXT UNIQUE COLLATE NOCASE
  read_only INT DEFAULT 0, recovery TEXT, crdate DATETIME, lsn INTEGER, undo_file TEXT);
 create table dbfiles(dbid INT, fileid INT, name TEXT COLLATE NOCASE, filename TEXT, type TEXT, groupid INT, size INT, PRIMARY KEY(dbid, fileid));
 create table filegroups(dbid INT, groupid INT, groupname TEXT COLLATE NOCASE, PRIMARY KEY(dbid, groupid));
-create table backupset(backup_set_id INTEGER PRIMARY KEY, database_name TEXT COLLATE NOCASE, type TEXT, backup_start_date DATETIME,
- backup_finish_date DATETIME, first_lsn TEXT, last_lsn TEXT, checkpoint_lsn TEXT, database_backup_lsn TEXT, physical_device_name TEXT);
-create table sysjobs(job_id UNIQUEIDENTIFIER PRIMARY KEY, name TEXT UNIQUE COLLATE NOCASE, enabled INT, description TEXT,
- start_step_id INT, owner_login_name TEXT, date_created DATETIME, date_modified DATETIME);
-create table sysjobservers(job_id UNIQUEIDENTIFIER, server_id INT, server_name TEXT, PRIMARY KEY(job_id, server_id));
+create table backupset(database_name TEXT COLLATE NOCASE, type TEXT, backup_finish_date DATETIME);
+create table sysjobs(job_id UNIQUEIDENTIFIER PRIMARY KEY, name TEXT UNIQUE COLLATE NOCASE, enabled INT);
+create table sysjobservers(job_id UNIQUEIDENTIFIER, server_name TEXT);
 create table sysjobschedules(schedule_id INTEGER PRIMARY KEY, job_id UNIQUEIDENTIFIER, name TEXT, enabled INT, freq_type INT,
  freq_interval INT, freq_subday_type INT, freq_subday_interval INT, freq_relative_interval INT, freq_recurrence_factor INT,
  active_start_date INT, active_end_date INT, active_start_time INT, active_end_time INT);
-create table sysjobsteps(job_id UNIQUEIDENTIFIER, step_id INT, step_name TEXT, subsystem TEXT, command TEXT, database_name TEXT,
- on_success_action INT, on_fail_action INT, retry_attempts INT, retry_interval INT, PRIMARY KEY(job_id, step_id));
+create table sysjobsteps(job_id UNIQUEIDENTIFIER, step_id INT, step_name TEXT, command TEXT, database_name TEXT,
+ on_success_action INT, on_fail_action INT, retry_attempts INT, PRIMARY KEY(job_id, step_id));
 create table registry(hive TEXT, key TEXT COLLATE NOCASE, value_name TEXT COLLATE NOCASE, type TEXT, value TEXT, PRIMARY KEY(hive, key, value_name));
-create table configure(name TEXT PRIMARY KEY COLLATE NOCASE, value INT, run_value INT, minimum INT, maximum INT, advanced INT DEFAULT 0);
-create view sysdatabases as select d.name, d.dbid,
- (case when d.recovery = 'SIMPLE' then 8 else 0 end) | (case when d.read_only <> 0 then 1024 else 0 end)
- | (case when d.standby <> 0 then 2097152 else 0 end) | (case d.status when 'RESTORING' then 32 when 'RECOVERING' then 128
- when 'SUSPECT' then 256 when 'OFFLINE' then 512 when 'EMERGENCY' then 32768 else 0 end) as status,
- d.crdate, 90 as cmptlevel,
+create table configure(name TEXT PRIMARY KEY COLLATE NOCASE, value INT, run_value INT, advanced INT);
+create view sysdatabases as select d.name, d.dbid, d.crdate,
  (select f.filename from dbfiles f where f.dbid = d.dbid and f.type = 'D' order by f.fileid limit 1) as filename
  from databases d;
-create view sysfiles_all as select dbid, fileid, ifnull(groupid, 0) as groupid, size, -1 as maxsize, 10 as growth,
- case type when 'L' then 66 else 2 end as status, 0 as perf, name, filename from dbfiles;
-create view sysfilegroups_all as select dbid, groupid, 0 as allocpolicy, case when groupid = 1 then 16 else 0 end as status, groupname from filegroups;
+create view sysfiles_all as select dbid, ifnull(groupid, 0) as groupid, name, filename from dbfiles;
+create view sysfilegroups_all as select dbid, groupid, groupname from filegroups;
 ";
 		/// <summary>Per-database system views: T-SQL name → (SQLite view with a dbid column, its columns without dbid).</summary>
 		public static readonly (string Name, string View, string Columns)[] PerDb =
 		{
-			("sysfiles", "sysfiles_all", "fileid, groupid, size, maxsize, growth, status, perf, name, filename"),
-			("sysfilegroups", "sysfilegroups_all", "groupid, allocpolicy, status, groupname"),
+			("sysfiles", "sysfiles_all", "groupid, name, filename"),
+			("sysfilegroups", "sysfilegroups_all", "groupid, groupname"),
 		};
 
 		public static void Seed(Server s, string seedFile)
@@ -67,7 +60,7 @@ create view sysfilegroups_all as select dbid, groupid, 0 as allocpolicy, case wh
 			foreach (var r in j.GetProperty("registry").EnumerateArray())
 				s.Exec("insert into registry values('HKEY_LOCAL_MACHINE', @p0, @p1, @p2, @p3)", Str(r, "key"), Str(r, "name"), Str(r, "type"), Str(r, "value"));
 			foreach (var c in j.GetProperty("configure").EnumerateArray())
-				s.Exec("insert into configure values(@p0, @p1, @p1, @p2, @p3, @p4)", Str(c, "name"), Int(c, "value"), Int(c, "min"), Int(c, "max"), Int(c, "advanced"));
+				s.Exec("insert into configure values(@p0, @p1, @p1, @p2)", Str(c, "name"), Int(c, "value"), Int(c, "advanced"));
 			tx.Commit();
 			using var tx2 = s.Db.BeginTransaction();
 			foreach (var f in j.GetProperty("folders").EnumerateArray()) Directory.CreateDirectory(s.MapPath(f.GetString()));
@@ -115,42 +108,22 @@ create view sysfilegroups_all as select dbid, groupid, 0 as allocpolicy, case wh
 		{
 			var db = s.Db;
 			db.CreateFunction("getdate", () => Value.Text(DateTime.Now));
-			db.CreateFunction("getutcdate", () => Value.Text(DateTime.UtcNow));
-			db.CreateFunction("newid", () => Value.Text(Guid.NewGuid()));
 			db.CreateFunction("serverproperty", (object p) => ServerProperty(s, Value.Text(p)));
 			db.CreateFunction("databaseproperty", (object d, object p) => DatabaseProperty(s, Value.Text(d), Value.Text(p), false));
 			db.CreateFunction("databasepropertyex", (object d, object p) => DatabaseProperty(s, Value.Text(d), Value.Text(p), true));
 			db.CreateFunction("object_id", (object n) => ObjectId(s, Value.Text(n)));
-			db.CreateFunction("db_name", () => Session.Current?.Database);
-			db.CreateFunction("db_name", (object id) => s.Scalar("select name from databases where dbid = @p0", id));
-			db.CreateFunction("db_id", () => s.Scalar("select dbid from databases where name = @p0", Session.Current?.Database));
-			db.CreateFunction("db_id", (object n) => s.Scalar("select dbid from databases where name = @p0", n));
 			db.CreateFunction("tsql_add", (object a, object b) => Add(a, b));
 		}
 
-		/// <summary>T-SQL '+': numbers add, strings concatenate, NULL wins.</summary>
-		static object Add(object a, object b)
-		{
-			if (a == null || b == null || a is DBNull || b is DBNull) return null;
-			if (a is long x && b is long y) return x + y;
-			if ((a is long || a is double) && (b is long || b is double)) return Convert.ToDouble(a) + Convert.ToDouble(b);
-			return Value.Text(a) + Value.Text(b);
-		}
+		/// <summary>T-SQL '+' on text: concatenates, NULL wins.</summary>
+		static object Add(object a, object b) => a == null || b == null || a is DBNull || b is DBNull ? null : Value.Text(a) + Value.Text(b);
 
 		public static object ServerProperty(Server s, string p)
 		{
-			string name = s.Setting("ServerName");
 			switch ((p ?? "").ToLowerInvariant())
 			{
-				case "servername": return name;
 				case "machinename": return s.Setting("MachineName");
-				case "instancename": int i = name.IndexOf('\\'); return i < 0 ? null : name.Substring(i + 1);
 				case "productversion": return s.Setting("Version");
-				case "productlevel": return s.Setting("ProductLevel");
-				case "edition": return s.Setting("Edition");
-				case "engineedition": return 2L;
-				case "isclustered": case "isintegratedsecurityonly": case "isfulltextinstalled": return 0L;
-				case "collation": return "SQL_Latin1_General_CP1_CI_AS";
 				default: return null;
 			}
 		}
@@ -165,9 +138,6 @@ create view sysfilegroups_all as select dbid, groupid, 0 as allocpolicy, case wh
 			{
 				case "status" when ex: return status;
 				case "recovery" when ex: return recovery;
-				case "updateability" when ex: return ro != 0 ? "READ_ONLY" : "READ_WRITE";
-				case "useraccess" when ex: return "MULTI_USER";
-				case "collation" when ex: return "SQL_Latin1_General_CP1_CI_AS";
 				case "isreadonly": return ro != 0 ? 1L : 0L;
 				case "isinstandby": return standby != 0 ? 1L : 0L;
 				case "isinload": return status == "RESTORING" ? 1L : 0L;
@@ -175,23 +145,18 @@ create view sysfilegroups_all as select dbid, groupid, 0 as allocpolicy, case wh
 				case "isemergencymode": return status == "EMERGENCY" ? 1L : 0L;
 				case "issuspect": return status == "SUSPECT" ? 1L : 0L;
 				case "isoffline": return status == "OFFLINE" ? 1L : 0L;
-				case "istrunclog": return recovery == "SIMPLE" ? 1L : 0L;
-				case "version": return 611L;
 				default: return null;
 			}
 		}
 
-		/// <summary>Object ids: the registered procedures and the catalog's tables and views; NULL otherwise.</summary>
+		/// <summary>Object ids: the procedures registered in master; NULL otherwise.</summary>
 		public static object ObjectId(Server s, string name)
 		{
 			if (name == null) return null;
 			var parts = Engine.SplitName(name);
-			string db = parts.Length >= 3 && parts[^3] != "" ? parts[^3] : Session.Current?.Database ?? "master";
+			string db = parts.Length >= 3 && parts[^3] != "" ? parts[^3] : Session.Current?.Database;
 			string obj = parts[^1];
-			if (s.Scalar("select name from databases where name = @p0", db) == null) return null;
-			bool known = Procedures.Exists(obj) && (db.Equals("master", StringComparison.OrdinalIgnoreCase) || obj.StartsWith("sp_") || obj.StartsWith("xp_"))
-				|| Engine.MapTable(s, db, obj, out _) != null;
-			if (!known) return null;
+			if (!"master".Equals(db, StringComparison.OrdinalIgnoreCase) || !Procedures.Exists(obj)) return null;
 			uint h = 2166136261;
 			foreach (char c in (db + "." + obj).ToLowerInvariant()) h = (h ^ c) * 16777619;
 			return (long)(h % 2000000000 + 1000);

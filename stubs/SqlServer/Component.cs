@@ -10,33 +10,28 @@ using System.Linq;
 using System.Net;
 using System.Net.Mail;
 using System.Text;
-using Microsoft.Data.Sqlite;
 
 namespace SqlServerStub
 {
 	public static partial class Component
 	{
-		const string TimeFormat = "yyyy-MM-dd HH:mm:ss.fff";
 		static Server srv;
 
 		public static void Init(Server server)
 		{
 			srv = server;
-			lock (server.Lock)
-			{
-				// backuphistory keeps the column names the client's vtdata queries use; LSNs have
-				// numeric affinity so that the queries' comparisons are numeric.
-				Exec(@"create table if not exists backuphistory(
+			// backuphistory keeps the column names the client's vtdata queries use; LSNs have
+			// numeric affinity so that the queries' comparisons are numeric.
+			srv.Exec(@"create table if not exists backuphistory(
   I_backup_id integer primary key, dbname text collate nocase, backup_type text,
-  D_backup_start text, D_backup_finish text, filename text,
+  D_backup_start text, filename text,
   first_lsn numeric, last_lsn numeric, checkpoint_lsn numeric, database_backup_lsn numeric,
-  B_encryption integer, I_code integer, message text);
+  B_encryption integer, I_code integer);
 create table if not exists registration(I_type integer, SN text, D_expire text);
 create trigger if not exists registration_refuses before insert on registration
   begin select raise(abort, 'the registration store accepts no entries'); end;
 create table if not exists vt_dbstate(dbid integer primary key, crdate text,
   base_lsn integer, chain_lsn integer, redo_lsn integer, redo_date text);");
-			}
 			Procedures.Register("vtbackup", VtBackup);
 			Procedures.Register("vtdata", VtData);
 			Procedures.Register("vtgetheader", VtGetHeader);
@@ -44,62 +39,13 @@ create table if not exists vt_dbstate(dbid integer primary key, crdate text,
 			Procedures.Register("vtmail", VtMail);
 		}
 
-		// ---- SQLite helpers (callers hold srv.Lock) ----
-
-		static SqliteCommand Cmd(string sql, object[] args)
-		{
-			SqliteCommand c = srv.Db.CreateCommand();
-			c.CommandText = sql;
-			for (int i = 0; i < args.Length; i++)
-			{
-				object v = args[i];
-				if (v is DateTime d) v = d.ToString(TimeFormat, CultureInfo.InvariantCulture);
-				c.Parameters.AddWithValue("@p" + i, v ?? DBNull.Value);
-			}
-			return c;
-		}
-
-		static int Exec(string sql, params object[] args)
-		{
-			using (SqliteCommand c = Cmd(sql, args)) return c.ExecuteNonQuery();
-		}
-
-		static object Scalar(string sql, params object[] args)
-		{
-			using (SqliteCommand c = Cmd(sql, args))
-			{
-				object v = c.ExecuteScalar();
-				return v is DBNull ? null : v;
-			}
-		}
-
-		static List<object[]> Query(string sql, params object[] args)
-		{
-			var rows = new List<object[]>();
-			using (SqliteCommand c = Cmd(sql, args))
-			using (SqliteDataReader r = c.ExecuteReader())
-				while (r.Read())
-				{
-					var row = new object[r.FieldCount];
-					for (int i = 0; i < row.Length; i++) row[i] = r.IsDBNull(i) ? null : r.GetValue(i);
-					rows.Add(row);
-				}
-			return rows;
-		}
-
 		static long? Long(object v) => v == null ? (long?)null : Convert.ToInt64(v, CultureInfo.InvariantCulture);
 		static string Str(object v) => v == null ? null : Convert.ToString(v, CultureInfo.InvariantCulture);
 
 		static DateTime? ParseTime(object v)
 		{
-			if (v == null) return null;
-			if (v is DateTime d) return d;
-			string s = Convert.ToString(v, CultureInfo.InvariantCulture).Trim();
-			string[] formats = { TimeFormat, "yyyy-MM-dd HH:mm:ss", "yyyy-MM-dd HH:mm", "yyyy-MM-dd", "yyyy-MM-ddTHH:mm:ss.fff", "yyyy-MM-ddTHH:mm:ss" };
-			if (DateTime.TryParseExact(s, formats, CultureInfo.InvariantCulture, DateTimeStyles.None, out d)) return d;
-			foreach (string c in new[] { "zh-CN", "en-US" })
-				if (DateTime.TryParse(s, CultureInfo.GetCultureInfo(c), DateTimeStyles.None, out d)) return d;
-			return null;
+			try { return (DateTime?)Value.Convert(v, ColType.DateTime); }
+			catch (SqlError) { return null; }
 		}
 
 		static SqlError Err(int number, string message) => new SqlError(number, message, 16);
@@ -108,16 +54,6 @@ create table if not exists vt_dbstate(dbid integer primary key, crdate text,
 		static string WinDir(string p) { int i = p.LastIndexOf('\\'); return i < 0 ? "" : p.Substring(0, i); }
 		static string WinName(string p) => p.Substring(p.LastIndexOf('\\') + 1);
 		static string WinJoin(string dir, string name) => dir.EndsWith("\\") || dir.EndsWith("/") ? dir + name : dir + "\\" + name;
-
-		static string InstanceKey
-		{
-			get
-			{
-				string sn = srv.Setting("ServerName") ?? "";
-				int i = sn.IndexOf('\\');
-				return i < 0 ? "(local)" : sn.Substring(i + 1);
-			}
-		}
 
 		// ---- the -X "value" argument string of vtbackup and vtGetHeader ----
 
@@ -192,49 +128,45 @@ create table if not exists vt_dbstate(dbid integer primary key, crdate text,
 		{
 			string sql = FirstArg(a, "sql");
 			if (string.IsNullOrWhiteSpace(sql)) throw Err(50000, "vtdata: a SELECT statement is expected.");
+			List<object[]> rows;
+			string[] names;
 			lock (srv.Lock)
 			{
 				CheckReadOnlyQuery(sql);
-				using (SqliteCommand c = Cmd(sql, new object[0]))
-				using (SqliteDataReader r = c.ExecuteReader())
-				{
-					// The prefix of an output column's name gives its type: I_ int, D_ datetime,
-					// B_ bit; the prefix is dropped from the name. Other columns are text.
-					var cols = new (string Name, ColType Type)[r.FieldCount];
-					for (int i = 0; i < cols.Length; i++)
-					{
-						string n = r.GetName(i);
-						ColType t = ColType.NVarChar;
-						if (n.Length > 2 && n[1] == '_' && "IDB".IndexOf(n[0]) >= 0)
-						{
-							t = n[0] == 'I' ? ColType.Int : n[0] == 'D' ? ColType.DateTime : ColType.Bit;
-							n = n.Substring(2);
-						}
-						cols[i] = (n, t);
-					}
-					var rs = new ResultSet(cols);
-					while (r.Read())
-					{
-						var row = new object[cols.Length];
-						for (int i = 0; i < row.Length; i++)
-						{
-							object v = r.IsDBNull(i) ? null : r.GetValue(i);
-							if (v == null) continue;
-							switch (cols[i].Type)
-							{
-								case ColType.Int: row[i] = Convert.ToInt32(v, CultureInfo.InvariantCulture); break;
-								case ColType.DateTime:
-									row[i] = ParseTime(v) ?? throw Err(241, "Conversion failed when converting date and/or time from character string: '" + v + "'.");
-									break;
-								case ColType.Bit: row[i] = v is string bs ? bs == "1" || bs.Equals("true", StringComparison.OrdinalIgnoreCase) : Convert.ToInt64(v) != 0; break;
-								default: row[i] = v is double dv ? dv.ToString("R", CultureInfo.InvariantCulture) : Str(v); break;
-							}
-						}
-						rs.Add(row);
-					}
-					s.Send(rs);
-				}
+				rows = srv.Query(sql, new object[0], out names);
 			}
+			// The prefix of an output column's name gives its type: I_ int, D_ datetime,
+			// B_ bit; the prefix is dropped from the name. Other columns are text.
+			var cols = new (string Name, ColType Type)[names.Length];
+			for (int i = 0; i < cols.Length; i++)
+			{
+				string n = names[i];
+				ColType t = ColType.NVarChar;
+				if (n.Length > 2 && n[1] == '_' && "IDB".IndexOf(n[0]) >= 0)
+				{
+					t = n[0] == 'I' ? ColType.Int : n[0] == 'D' ? ColType.DateTime : ColType.Bit;
+					n = n.Substring(2);
+				}
+				cols[i] = (n, t);
+			}
+			var rs = new ResultSet(cols);
+			foreach (object[] r in rows)
+			{
+				for (int i = 0; i < r.Length; i++)
+				{
+					object v = r[i];
+					if (v == null) continue;
+					switch (cols[i].Type)
+					{
+						case ColType.Int: r[i] = Convert.ToInt32(v, CultureInfo.InvariantCulture); break;
+						case ColType.DateTime: r[i] = ParseTime(v) ?? throw Err(241, "Not a date and time: '" + v + "'."); break;
+						case ColType.Bit: r[i] = Convert.ToInt64(v, CultureInfo.InvariantCulture) != 0; break;
+						default: r[i] = v is double dv ? dv.ToString("R", CultureInfo.InvariantCulture) : Str(v); break;
+					}
+				}
+				rs.Add(r);
+			}
+			s.Send(rs);
 			return 0;
 		}
 
@@ -267,21 +199,15 @@ create table if not exists vt_dbstate(dbid integer primary key, crdate text,
 			var rs = new ResultSet(("name", ColType.NVarChar), ("type", ColType.NVarChar));
 			if (path == "")
 			{
-				List<object[]> drives;
-				lock (srv.Lock) drives = Query("select letter, label, type from drives order by letter");
-				foreach (object[] d in drives)
-				{
-					string letter = Str(d[0]).ToUpperInvariant();
-					string label = Str(d[1]);
-					rs.Add((string.IsNullOrEmpty(label) ? "Local Disk" : label) + " (" + letter + ":)", DriveCode(Str(d[2])));
-				}
+				// The drives table holds the client's type codes (VR VM VC VA, V... fixed).
+				foreach (object[] d in srv.Query("select letter, label, type from drives order by letter"))
+					rs.Add(Str(d[1]) + " (" + Str(d[0]).ToUpperInvariant() + ":)", Str(d[2]));
 			}
 			else
 			{
-				string host;
-				lock (srv.Lock) host = srv.MapPath(path.EndsWith(":") ? path + "\\" : path);
+				string host = srv.MapPath(path.EndsWith(":") ? path + "\\" : path);
 				if (!Directory.Exists(host))
-					throw Err(3, "The system cannot find the path specified: '" + path + "'.");
+					throw Err(3, "No folder '" + path + "' on the server.");
 				try
 				{
 					var dirs = new DirectoryInfo(host).GetDirectories().Select(x => x.Name).OrderBy(x => x, StringComparer.OrdinalIgnoreCase);
@@ -298,21 +224,6 @@ create table if not exists vt_dbstate(dbid integer primary key, crdate text,
 			return 0;
 		}
 
-		// The drives table holds either the client's codes (VR VM VC VA, V... fixed) or words.
-		static string DriveCode(string type)
-		{
-			string t = (type ?? "").Trim();
-			if (t.Length >= 2 && char.ToUpperInvariant(t[0]) == 'V') return t.ToUpperInvariant();
-			switch (t.ToLowerInvariant())
-			{
-				case "removable": case "floppy": return "VR";
-				case "network": case "remote": return "VM";
-				case "cd": case "cdrom": case "cd-rom": case "dvd": return "VC";
-				case "usb": return "VA";
-				default: return "VF";
-			}
-		}
-
 		// ---- master..vtmail @to: a test mail through the stored SMTP settings ----
 
 		static int VtMail(Session s, ProcArgs a)
@@ -321,7 +232,7 @@ create table if not exists vt_dbstate(dbid integer primary key, crdate text,
 			if (to == "") throw Err(50000, "vtmail: a recipient address is required.");
 			Smtp smtp = ReadSmtp();
 			if (smtp == null)
-				throw Err(50000, "No SMTP settings are stored for instance " + InstanceKey + ": set them in the options first.");
+				throw Err(50000, "No SMTP settings are stored for instance " + srv.InstanceName + ": set them in the options first.");
 			string server = srv.Setting("ServerName");
 			try
 			{
@@ -345,10 +256,9 @@ create table if not exists vt_dbstate(dbid integer primary key, crdate text,
 		static Smtp ReadSmtp()
 		{
 			var v = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-			lock (srv.Lock)
-				foreach (object[] r in Query("select value_name, value from registry where hive = 'HKEY_LOCAL_MACHINE' collate nocase and key = @p0",
-					@"Software\Zalsazo\SQL Backup\Options\" + InstanceKey))
-					v[Str(r[0])] = Str(r[1]);
+			foreach (object[] r in srv.Query("select value_name, value from registry where hive = 'HKEY_LOCAL_MACHINE' collate nocase and key = @p0",
+				@"Software\Zalsazo\SQL Backup\Options\" + srv.InstanceName))
+				v[Str(r[0])] = Str(r[1]);
 			string Get(string n) => v.TryGetValue(n, out string x) ? (x ?? "").Trim() : "";
 			if (Get("SmtpServer") == "") return null;
 			var smtp = new Smtp { Host = Get("SmtpServer"), From = Get("MailFrom"), User = Get("SmtpUser"), Tls = Get("SmtpTLS").Equals("on", StringComparison.OrdinalIgnoreCase) };

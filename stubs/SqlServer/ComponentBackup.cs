@@ -29,7 +29,7 @@ namespace SqlServerStub
 
 		static Db FindDb(string name)
 		{
-			object[] r = Query("select dbid, name, status, standby, recovery, crdate, lsn, undo_file from databases where name = @p0 collate nocase", name).FirstOrDefault();
+			object[] r = srv.Query("select dbid, name, status, standby, recovery, crdate, lsn, undo_file from databases where name = @p0 collate nocase", name).FirstOrDefault();
 			if (r == null) return null;
 			return new Db
 			{
@@ -41,14 +41,14 @@ namespace SqlServerStub
 
 		static DbState LoadState(Db db)
 		{
-			object[] r = Query("select base_lsn, chain_lsn, redo_lsn, redo_date, crdate from vt_dbstate where dbid = @p0", db.Id).FirstOrDefault();
+			object[] r = srv.Query("select base_lsn, chain_lsn, redo_lsn, redo_date, crdate from vt_dbstate where dbid = @p0", db.Id).FirstOrDefault();
 			// A row left by an earlier database with the same id does not count.
 			if (r == null || Str(r[4]) != db.Crdate) return new DbState();
 			return new DbState { Base = Long(r[0]), Chain = Long(r[1]), Redo = Long(r[2]), RedoDate = ParseTime(r[3]) };
 		}
 
 		static void SaveState(Db db, DbState s) =>
-			Exec("insert or replace into vt_dbstate(dbid, crdate, base_lsn, chain_lsn, redo_lsn, redo_date) values (@p0, @p1, @p2, @p3, @p4, @p5)",
+			srv.Exec("insert or replace into vt_dbstate(dbid, crdate, base_lsn, chain_lsn, redo_lsn, redo_date) values (@p0, @p1, @p2, @p3, @p4, @p5)",
 				db.Id, db.Crdate, s.Base, s.Chain, s.Redo, s.RedoDate);
 
 		// exec master..vtbackup '-S "statement" [-P ..] [-C n] -L "file" [-l dir] [-T|-t hours] [-V] [-R] [-M|-m addr]'
@@ -58,12 +58,7 @@ namespace SqlServerStub
 			if (string.IsNullOrWhiteSpace(args['S'])) throw Err(50000, "vtbackup: the statement (-S \"...\") is missing.");
 			if (string.IsNullOrWhiteSpace(args['L'])) throw Err(50000, "vtbackup: the backup file (-L \"...\") is missing.");
 			Stmt st = ParseStatement(args['S']);
-			string password = null;
-			if (args.Has('P'))
-			{
-				try { password = new SQLSrvGUI.Encrypt().DecryptString(args['P']); }
-				catch (Exception) { throw Err(50000, "vtbackup: the -P value is not a password as the client encodes it."); }
-			}
+			string password = DecryptArg(args['P']);
 			var log = new StringBuilder();
 			void Info(string m) { s.Info(m); log.AppendLine(m); }
 			bool ok = false;
@@ -77,13 +72,13 @@ namespace SqlServerStub
 			}
 			catch (SqlError e)
 			{
-				log.AppendLine("Msg " + e.Number + ": " + e.Message);
+				log.AppendLine("Error " + e.Number + ": " + e.Message);
 				throw;
 			}
 			catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
 			{
 				log.AppendLine(e.Message);
-				throw Err(3013, (st.Backup ? "BACKUP " : "RESTORE ") + st.Kind + " is terminating abnormally: " + e.Message);
+				throw Err(3013, (st.Backup ? "Backup" : "Restore") + " stopped: " + e.Message);
 			}
 			finally
 			{
@@ -98,7 +93,7 @@ namespace SqlServerStub
 			Smtp smtp = ReadSmtp();
 			if (smtp == null)
 			{
-				info("No SMTP settings are stored for instance " + InstanceKey + ": the outcome was not mailed to " + to + ".");
+				info("No SMTP settings are stored for instance " + srv.InstanceName + ": the outcome was not mailed to " + to + ".");
 				return;
 			}
 			string server = srv.Setting("ServerName");
@@ -140,21 +135,20 @@ namespace SqlServerStub
 		{
 			var run = new BackupRun { St = st, Args = args, Password = password, Info = info, DelBefore = Hours(args, 'T'), DelAfter = Hours(args, 't') };
 			bool log = st.Kind == "LOG";
-			if (log && st.Files.Count > 0) throw Err(102, "Incorrect syntax near 'FILE': BACKUP LOG takes no file list.");
+			if (log && st.Files.Count > 0) throw Err(102, "BACKUP LOG takes no file list.");
 			string bad = log ? (st.Has("DIFFERENTIAL") ? "differential" : null)
 				: st.Has("NO_TRUNCATE") ? "no_truncate" : st.Has("NORECOVERY") ? "norecovery"
 				: st.Has("DIFFERENTIAL") && st.Files.Count > 0 ? "differential" : null;
-			if (bad != null) throw Err(3032, "One or more of the options (" + bad + ") are not supported for this statement. Review the documentation for supported options.");
+			if (bad != null) throw Err(3032, "BACKUP " + st.Kind + " does not take the option " + bad + " here.");
 			run.Type = log ? "L" : st.Files.Count > 0 ? "F" : st.Has("DIFFERENTIAL") ? "I" : "D";
 			if (args.Has('C') && (!int.TryParse(args['C'], out run.Compress) || run.Compress < 1 || run.Compress > 9))
 				throw Err(50000, "vtbackup: -C expects a compression rate from 1 to 9.");
 
 			List<string> names;
 			if (st.Exclude)
-				lock (srv.Lock)
-					names = Query("select name from databases order by dbid").Select(r => Str(r[0]))
-						.Where(n => !n.Equals("tempdb", StringComparison.OrdinalIgnoreCase)
-							&& !st.Dbs.Contains(n, StringComparer.OrdinalIgnoreCase)).ToList();
+				names = srv.Query("select name from databases order by dbid").Select(r => Str(r[0]))
+					.Where(n => !n.Equals("tempdb", StringComparison.OrdinalIgnoreCase)
+						&& !st.Dbs.Contains(n, StringComparer.OrdinalIgnoreCase)).ToList();
 			else
 				names = st.Dbs;
 
@@ -172,15 +166,13 @@ namespace SqlServerStub
 					int number = e is SqlError se ? se.Number : 3013;
 					lastError = e.Message;
 					failed.Add(name);
-					info("Msg " + number + ", Level 16: " + e.Message);
-					info("BACKUP " + st.Kind + " is terminating abnormally for database '" + name + "'.");
-					lock (srv.Lock)
-						Exec("insert into backuphistory(dbname, backup_type, D_backup_start, B_encryption, I_code, message) values (@p0, @p1, @p2, @p3, @p4, @p5)",
-							name, run.Type, DateTime.Now, password != null ? 1 : 0, number, e.Message);
+					info("Database '" + name + "' not backed up: " + e.Message);
+					srv.Exec("insert into backuphistory(dbname, backup_type, D_backup_start, B_encryption, I_code) values (@p0, @p1, @p2, @p3, @p4)",
+						name, run.Type, DateTime.Now, password != null ? 1 : 0, number);
 				}
 			}
 			if (failed.Count > 0)
-				throw Err(3013, "BACKUP " + st.Kind + " failed for " + failed.Count + " of " + names.Count + " database(s): "
+				throw Err(3013, "Backup failed for " + failed.Count + " of " + names.Count + " database(s): "
 					+ string.Join(", ", failed) + (failed.Count == 1 ? ". " + lastError : "."));
 			if (done == 0) info("No database was backed up.");
 		}
@@ -190,35 +182,24 @@ namespace SqlServerStub
 		{
 			string n = db.Name, t = run.Type;
 			if (n.Equals("tempdb", StringComparison.OrdinalIgnoreCase))
-				return Err(3147, "Backup and restore operations are not allowed on database tempdb.");
-			if (db.Standby)
-				return Err(3036, "Database '" + n + "' is in warm-standby state (set by executing RESTORE WITH STANDBY) and cannot be backed up until the entire restore sequence is completed.");
-			switch (db.Status)
-			{
-				case "ONLINE": break;
-				case "RESTORING": return Err(927, "Database '" + n + "' cannot be opened. It is in the middle of a restore.");
-				case "RECOVERING": return Err(922, "Database '" + n + "' is being recovered. Waiting until recovery is finished.");
-				case "OFFLINE": return Err(942, "Database '" + n + "' cannot be opened because it is offline.");
-				default:
-					// A damaged database can still give its log tail: BACKUP LOG WITH NO_TRUNCATE.
-					if (t == "L" && run.St.Has("NO_TRUNCATE")) break;
-					return Err(926, "Database '" + n + "' cannot be opened. It has been marked " + db.Status + ".");
-			}
+				return Err(3147, "tempdb is never backed up.");
+			if (db.Restoring)
+				return Err(927, "Database '" + n + "' is in a restore sequence (restoring or standby): finish the restore first.");
 			if (t != "D" && n.Equals("master", StringComparison.OrdinalIgnoreCase))
-				return Err(3024, "You can only perform a full backup of the master database. Use BACKUP DATABASE to back up the entire master database.");
+				return Err(3024, "master takes full backups only.");
 			if (t == "I" && state.Base == null)
-				return Err(3035, "Cannot perform a differential backup for database \"" + n + "\", because a current database backup does not exist. Perform a full database backup by reissuing BACKUP DATABASE, omitting the WITH DIFFERENTIAL option.");
+				return Err(3035, "Database '" + n + "' has no full backup yet: a differential backup needs one.");
 			if (t == "L" && db.Recovery == "SIMPLE")
-				return Err(4208, "The statement BACKUP LOG is not allowed while the recovery model is SIMPLE. Use BACKUP DATABASE or change the recovery model using ALTER DATABASE.");
+				return Err(4208, "Database '" + n + "' uses the simple recovery model: it has no log to back up.");
 			if (t == "L" && state.Chain == null)
-				return Err(4214, "BACKUP LOG cannot be performed because there is no current database backup.");
+				return Err(4214, "Database '" + n + "' has no log chain yet: make a full backup first.");
 			if (t == "F" && db.Recovery == "SIMPLE")
-				return Err(4208, "The database \"" + n + "\" uses the SIMPLE recovery model: its read-write filegroups cannot be backed up as a file backup. Use BACKUP DATABASE.");
+				return Err(4208, "Database '" + n + "' uses the simple recovery model: back it up whole, not by file or file group.");
 			return null;
 		}
 
 		static List<BakFile> DbFiles(long dbid) =>
-			Query(@"select f.name, f.filename, f.type, f.groupid, g.groupname, f.size from dbfiles f
+			srv.Query(@"select f.name, f.filename, f.type, f.groupid, g.groupname, f.size from dbfiles f
 left join filegroups g on g.dbid = f.dbid and g.groupid = f.groupid where f.dbid = @p0 order by f.fileid", dbid)
 			.Select(r => new BakFile
 			{
@@ -231,12 +212,10 @@ left join filegroups g on g.dbid = f.dbid and g.groupid = f.groupid where f.dbid
 			// A folder alone (trailing backslash, or an existing folder) takes the default name format.
 			string s = spec.Trim();
 			if (s.EndsWith("\\") || s.EndsWith("/") || !s.Contains('<') && Directory.Exists(srv.MapPath(s))) s = WinJoin(s, DefaultNameFormat);
-			string sn = srv.Setting("ServerName") ?? "";
-			string inst = sn.Contains('\\') ? sn.Substring(sn.IndexOf('\\') + 1) : "MSSQLSERVER";
 			string word = type == "D" ? "FULL" : type == "I" ? "DIFF" : type == "L" ? "LOG" : "FILE";
 			var map = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
 			{
-				["<TYPE>"] = word, ["<INSTANCE>"] = inst, ["<DATETIME>"] = t.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture),
+				["<TYPE>"] = word, ["<INSTANCE>"] = srv.InstanceName, ["<DATETIME>"] = t.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture),
 				["<DATABASE>"] = Regex.Replace(db, "[\\\\/:*?\"<>|]", "_"),
 			};
 			return Regex.Replace(s, "<(TYPE|INSTANCE|DATETIME|DATABASE)>", m => map[m.Value], RegexOptions.IgnoreCase);
@@ -247,7 +226,7 @@ left join filegroups g on g.dbid = f.dbid and g.groupid = f.groupid where f.dbid
 		{
 			lock (srv.Lock)
 			{
-				Db db = FindDb(name) ?? throw Err(911, "Database '" + name + "' does not exist. Make sure that the name is entered correctly.");
+				Db db = FindDb(name) ?? throw Engine.NoDatabase(name);
 				DbState state = LoadState(db);
 				SqlError why = Ineligible(run, db, state);
 				if (why != null)
@@ -265,13 +244,13 @@ left join filegroups g on g.dbid = f.dbid and g.groupid = f.groupid where f.dbid
 					{
 						var hit = files.Where(f => f.Type == "D" && string.Equals(group ? f.Group : f.Logical, fname, StringComparison.OrdinalIgnoreCase)).ToList();
 						if (hit.Count == 0)
-							throw Err(3013, (group ? "The filegroup \"" : "The file \"") + fname + "\" is not part of database \"" + db.Name + "\".");
+							throw Err(3013, "Database '" + db.Name + "' has no " + (group ? "file group '" : "file '") + fname + "'.");
 						hit.ForEach(f => f.Present = true);
 					}
 				}
 				foreach (BakFile f in files.Where(f => f.Present))
 					if (!File.Exists(srv.MapPath(f.Physical)))
-						throw Err(3201, "Cannot open database file '" + f.Physical + "'. Operating system error 2(The system cannot find the file specified.).");
+						throw Err(3201, "The database file '" + f.Physical + "' is missing.");
 
 				// LSNs from the database's counter; every backup takes a checkpoint of its own.
 				long first, cp, last;
@@ -292,8 +271,8 @@ left join filegroups g on g.dbid = f.dbid and g.groupid = f.groupid where f.dbid
 
 				var hd = new BakHeader
 				{
-					Server = srv.Setting("ServerName"), Machine = srv.Setting("MachineName"), Database = db.Name, Type = t,
-					Recovery = db.Recovery, Start = start, Finish = start, Created = ParseTime(db.Crdate) ?? start,
+					Server = srv.Setting("ServerName"), Database = db.Name, Type = t,
+					Recovery = db.Recovery, Start = start, Finish = start,
 					First = first, Last = last, Checkpoint = cp, DbBackup = state.Base ?? 0, Compress = run.Compress, Files = files,
 				};
 				foreach (BakFile f in files.Where(f => f.Present)) f.Pages = (new FileInfo(srv.MapPath(f.Physical)).Length + 8191) / 8192;
@@ -320,36 +299,28 @@ left join filegroups g on g.dbid = f.dbid and g.groupid = f.groupid where f.dbid
 				}
 
 				// The database moves on: LSN counter, differential base, log chain, NORECOVERY.
-				Exec("update databases set lsn = @p0 where dbid = @p1", last, db.Id);
+				srv.Exec("update databases set lsn = @p0 where dbid = @p1", last, db.Id);
 				if (t == "D") state.Base = cp;
 				if (t == "L") state.Chain = last;
 				else if ((t == "D" || t == "I") && db.Recovery != "SIMPLE" && state.Chain == null) state.Chain = first;
 				if (db.Recovery == "SIMPLE") state.Chain = null;
 				if (run.St.Has("NORECOVERY"))
 				{
-					Exec("update databases set status = 'RESTORING' where dbid = @p0", db.Id);
+					srv.Exec("update databases set status = 'RESTORING' where dbid = @p0", db.Id);
 					state.Redo = last;
 					state.RedoDate = start;
 				}
 				SaveState(db, state);
 
-				long id = (long)Scalar(@"insert into backuphistory(dbname, backup_type, D_backup_start, D_backup_finish, filename,
-  first_lsn, last_lsn, checkpoint_lsn, database_backup_lsn, B_encryption, I_code) values (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, 0);
-select last_insert_rowid();", db.Name, t, start, hd.Finish, target, first, last, cp, hd.DbBackup, run.Password != null ? 1 : 0);
-				Exec(@"insert into backupset(database_name, type, backup_start_date, backup_finish_date, first_lsn, last_lsn,
-  checkpoint_lsn, database_backup_lsn, physical_device_name) values (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8)",
-					db.Name, t, start, hd.Finish, Str(first), Str(last), Str(cp), Str(hd.DbBackup), target);
+				long id = (long)srv.Scalar(@"insert into backuphistory(dbname, backup_type, D_backup_start, filename,
+  first_lsn, last_lsn, checkpoint_lsn, database_backup_lsn, B_encryption, I_code) values (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, 0);
+select last_insert_rowid();", db.Name, t, start, target, first, last, cp, hd.DbBackup, run.Password != null ? 1 : 0);
+				srv.Exec("insert into backupset values (@p0, @p1, @p2)", db.Name, t, hd.Finish);
 
-				long pages = 0;
 				foreach (BakFile f in files.Where(f => f.Present))
-				{
-					pages += f.Pages;
-					run.Info("Processed " + f.Pages + " pages for database '" + db.Name + "', file '" + f.Logical + "' on file 1.");
-				}
-				double secs = Math.Max((hd.Finish - start).TotalSeconds, 0.001);
-				run.Info(string.Format(CultureInfo.InvariantCulture, "BACKUP {0} successfully processed {1} pages in {2:0.000} seconds ({3:0.000} MB/sec).",
-					t == "L" ? "LOG" : "DATABASE", pages, secs, pages * 8192 / 1048576.0 / secs));
-				run.Info("Database '" + db.Name + "' backed up to '" + target + "'" + (mirror != null ? " and mirrored to '" + mirror + "'." : "."));
+					run.Info("Copied " + f.Pages + " pages of database '" + db.Name + "', file '" + f.Logical + "'.");
+				run.Info("Database '" + db.Name + "' backed up to '" + target + "'" + (mirror != null ? " and mirrored to '" + mirror + "'" : "")
+					+ " (BACKUP " + (t == "L" ? "LOG" : "DATABASE") + ", " + files.Where(f => f.Present).Sum(f => f.Pages) + " pages).");
 				if (run.DelAfter != null) DeleteOld(run, db.Name, run.DelAfter.Value, WinDir(target), mirrorDir, id);
 				return true;
 			}
@@ -360,7 +331,7 @@ select last_insert_rowid();", db.Name, t, start, hd.Finish, target, first, last,
 		static void DeleteOld(BackupRun run, string db, int hours, string dir, string mirrorDir, long keepId)
 		{
 			DateTime cutoff = DateTime.Now.AddHours(-hours);
-			foreach (object[] r in Query("select I_backup_id, filename, D_backup_start from backuphistory where dbname = @p0 and I_code = 0 and filename is not null", db))
+			foreach (object[] r in srv.Query("select I_backup_id, filename, D_backup_start from backuphistory where dbname = @p0 and I_code = 0 and filename is not null", db))
 			{
 				string file = Str(r[1]);
 				if (Long(r[0]) == keepId || !(ParseTime(r[2]) < cutoff) || !WinDir(file).Equals(dir, StringComparison.OrdinalIgnoreCase)) continue;
@@ -372,7 +343,7 @@ select last_insert_rowid();", db.Name, t, start, hd.Finish, target, first, last,
 					File.Delete(h);
 					run.Info("Deleted backup file '" + w + "' of database '" + db + "' (older than " + hours + " hours).");
 				}
-				Exec("delete from backuphistory where I_backup_id = @p0", Long(r[0]));
+				srv.Exec("delete from backuphistory where I_backup_id = @p0", Long(r[0]));
 			}
 		}
 	}

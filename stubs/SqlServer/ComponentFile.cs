@@ -31,8 +31,8 @@ namespace SqlServerStub
 
 		sealed class BakHeader
 		{
-			public string Server, Machine, Database, Type, Recovery;
-			public DateTime Start, Finish, Created;
+			public string Server, Database, Type, Recovery;
+			public DateTime Start, Finish;
 			public long First, Last, Checkpoint, DbBackup;
 			public int Compress;
 			public bool Encrypted;
@@ -48,8 +48,8 @@ namespace SqlServerStub
 		static void WriteHeader(BinaryWriter w, BakHeader h)
 		{
 			w.Write(1);
-			w.Write(h.Start.Ticks); w.Write(h.Finish.Ticks); w.Write(h.Created.Ticks);  // Finish at FinishOffset
-			foreach (string s in new[] { h.Server, h.Machine, h.Database, h.Type, h.Recovery }) w.Write(s ?? "");
+			w.Write(h.Start.Ticks); w.Write(h.Finish.Ticks);  // Finish at FinishOffset
+			foreach (string s in new[] { h.Server, h.Database, h.Type, h.Recovery }) w.Write(s ?? "");
 			w.Write(h.First); w.Write(h.Last); w.Write(h.Checkpoint); w.Write(h.DbBackup);
 			w.Write(h.Compress);
 			w.Write(h.Encrypted);
@@ -143,17 +143,12 @@ namespace SqlServerStub
 			}
 		}
 
-		static string MapBackupPath(string winPath)
-		{
-			lock (srv.Lock) return srv.MapPath(winPath);
-		}
-
 		// Reads the header; an error when the file is missing or is no backup file.
 		static BakHeader ReadHeader(string winPath)
 		{
-			string host = MapBackupPath(winPath);
+			string host = srv.MapPath(winPath);
 			if (!File.Exists(host))
-				throw Err(3201, "Cannot open backup device '" + winPath + "'. Operating system error 2(The system cannot find the file specified.).");
+				throw Err(3201, "No backup file '" + winPath + "'.");
 			try
 			{
 				using (var fs = new FileStream(host, FileMode.Open, FileAccess.Read, FileShare.Read))
@@ -165,8 +160,8 @@ namespace SqlServerStub
 					long end = fs.Position + len;
 					var h = new BakHeader { Path = winPath };
 					if (r.ReadInt32() != 1) throw new InvalidDataException();
-					h.Start = new DateTime(r.ReadInt64()); h.Finish = new DateTime(r.ReadInt64()); h.Created = new DateTime(r.ReadInt64());
-					h.Server = r.ReadString(); h.Machine = r.ReadString(); h.Database = r.ReadString();
+					h.Start = new DateTime(r.ReadInt64()); h.Finish = new DateTime(r.ReadInt64());
+					h.Server = r.ReadString(); h.Database = r.ReadString();
 					h.Type = r.ReadString(); h.Recovery = r.ReadString();
 					h.First = r.ReadInt64(); h.Last = r.ReadInt64(); h.Checkpoint = r.ReadInt64(); h.DbBackup = r.ReadInt64();
 					h.Compress = r.ReadInt32();
@@ -189,7 +184,7 @@ namespace SqlServerStub
 			}
 			catch (Exception e) when (e is InvalidDataException || e is EndOfStreamException || e is IOException && !(e is FileNotFoundException))
 			{
-				throw Err(3241, "The media family on device '" + winPath + "' is incorrectly formed. SQL Server cannot process this media family.");
+				throw Err(3241, "'" + winPath + "' is not a backup file of this component.");
 			}
 		}
 
@@ -201,11 +196,11 @@ namespace SqlServerStub
 			if (password == null)
 			{
 				if (!required) return null;
-				throw Err(3279, "Access is denied due to a password failure: backup file '" + h.Path + "' is encrypted and no password was given.");
+				throw Err(3279, "Backup file '" + h.Path + "' is encrypted: give its password.");
 			}
 			byte[] k = DeriveKey(password, h.Salt);
 			if (!CryptographicOperations.FixedTimeEquals(k.AsSpan(32), h.Verifier))
-				throw Err(3279, "Access is denied due to a password failure: the password for backup file '" + h.Path + "' is incorrect.");
+				throw Err(3279, "Wrong password for backup file '" + h.Path + "'.");
 			return k[..32];
 		}
 
@@ -213,7 +208,7 @@ namespace SqlServerStub
 		// (logical name, stream of its bytes); a null sink only reads through (verify).
 		static void ReadBody(BakHeader h, byte[] key, Action<string, Stream> sink)
 		{
-			string host = MapBackupPath(h.Path);
+			string host = srv.MapPath(h.Path);
 			try
 			{
 				using (var fs = new FileStream(host, FileMode.Open, FileAccess.Read, FileShare.Read))
@@ -250,7 +245,7 @@ namespace SqlServerStub
 			}
 			catch (Exception e) when (e is InvalidDataException || e is EndOfStreamException || e is CryptographicException)
 			{
-				throw Err(3183, "RESTORE detected an error on page (0:0) in the backup file '" + h.Path + "': the file is damaged.");
+				throw Err(3183, "Backup file '" + h.Path + "' is damaged.");
 			}
 		}
 

@@ -32,13 +32,12 @@ namespace SqlServerStub
 			{
 				char c = s[i];
 				if (char.IsWhiteSpace(c)) { i++; continue; }
-				if (c == '\'' || (c == 'N' || c == 'n') && i + 1 < s.Length && s[i + 1] == '\'')
+				if (c == '\'')
 				{
-					if (c != '\'') i++;
 					var sb = new StringBuilder();
 					for (i++; ; i++)
 					{
-						if (i >= s.Length) throw Err(105, "Unclosed quotation mark after the character string '" + sb + "'.");
+						if (i >= s.Length) throw Err(105, "A quoted string is not closed: '" + sb + "'.");
 						if (s[i] == '\'') { if (i + 1 < s.Length && s[i + 1] == '\'') { sb.Append('\''); i++; } else { i++; break; } }
 						else sb.Append(s[i]);
 					}
@@ -49,7 +48,7 @@ namespace SqlServerStub
 					var sb = new StringBuilder();
 					for (i++; ; i++)
 					{
-						if (i >= s.Length) throw Err(105, "Unclosed bracket after the name '" + sb + "'.");
+						if (i >= s.Length) throw Err(105, "A bracketed name is not closed: '" + sb + "'.");
 						if (s[i] == ']') { if (i + 1 < s.Length && s[i + 1] == ']') { sb.Append(']'); i++; } else { i++; break; } }
 						else sb.Append(s[i]);
 					}
@@ -77,7 +76,7 @@ namespace SqlServerStub
 			public bool Is(string w) => t[i].K == TK.Word && t[i].V.Equals(w, StringComparison.OrdinalIgnoreCase);
 			public bool Accept(string w) { if (!Is(w)) return false; i++; return true; }
 			public bool AcceptSym(string c) { if (t[i].K != TK.Sym || t[i].V != c) return false; i++; return true; }
-			public SqlError Syntax() => Err(102, "Incorrect syntax near '" + (t[i].K == TK.End ? "end of statement" : t[i].V) + "'.");
+			public SqlError Syntax() => Err(102, "Syntax error at '" + (t[i].K == TK.End ? "the end" : t[i].V) + "'.");
 			public void Expect(string w) { if (!Accept(w)) throw Syntax(); }
 			public void ExpectSym(string c) { if (!AcceptSym(c)) throw Syntax(); }
 			public string Take(TK k) { if (t[i].K != k) throw Syntax(); return t[i++].V; }
@@ -86,8 +85,8 @@ namespace SqlServerStub
 			public void End() { AcceptSym(";"); if (t[i].K != TK.End) throw Syntax(); }
 		}
 
-		static readonly string[] BackupOptions = { "BUFFERCOUNT", "MAXTRANSFERSIZE", "DIFFERENTIAL", "NO_TRUNCATE", "NORECOVERY", "STATS" };
-		static readonly string[] RestoreOptions = { "REPLACE", "RECOVERY", "NORECOVERY", "STANDBY", "STOPAT", "FILE", "STATS", "BUFFERCOUNT", "MAXTRANSFERSIZE" };
+		static readonly string[] BackupOptions = { "BUFFERCOUNT", "MAXTRANSFERSIZE", "DIFFERENTIAL", "NO_TRUNCATE", "NORECOVERY" };
+		static readonly string[] RestoreOptions = { "REPLACE", "RECOVERY", "NORECOVERY", "STANDBY", "STOPAT" };
 
 		// BACKUP DATABASE|LOG [ a, b ] | EXCLUDE [ ... ] [FILEGROUP = '..', FILE = '..'] TO VIRTUAL_DEVICE = '..' [WITH ...]
 		// RESTORE DATABASE|LOG [db] [FILEGROUP/FILE = '..'] FROM VIRTUAL_DEVICE = '..' [WITH ...]
@@ -99,7 +98,7 @@ namespace SqlServerStub
 			if (p.Accept("BACKUP")) st.Backup = true;
 			else if (!p.Accept("RESTORE")) throw p.Syntax();
 			string kind = p.Name().ToUpperInvariant();
-			if (kind != "DATABASE" && kind != "LOG" && (st.Backup || kind != "FILELISTONLY" && kind != "HEADERONLY")) throw Err(102, "Incorrect syntax near '" + kind + "'.");
+			if (kind != "DATABASE" && kind != "LOG" && (st.Backup || kind != "FILELISTONLY" && kind != "HEADERONLY")) throw Err(102, "Syntax error at '" + kind + "'.");
 			st.Kind = kind;
 			if (kind == "DATABASE" || kind == "LOG")
 			{
@@ -136,13 +135,11 @@ namespace SqlServerStub
 						continue;
 					}
 					if (!(st.Backup ? BackupOptions : RestoreOptions).Contains(o))
-						throw Err(155, "'" + o + "' is not a recognized " + (st.Backup ? "BACKUP" : "RESTORE") + " option.");
+						throw Err(155, (st.Backup ? "BACKUP" : "RESTORE") + " here takes no option '" + o + "'.");
 					st.Opts[o] = p.AcceptSym("=") ? p.Value() : "";
 				} while (p.AcceptSym(","));
 			}
 			p.End();
-			if (!st.Backup && new[] { "RECOVERY", "NORECOVERY", "STANDBY" }.Count(st.Has) > 1)
-				throw Err(3032, "The RECOVERY, NORECOVERY and STANDBY options exclude one another.");
 			return st;
 		}
 	}

@@ -21,7 +21,6 @@ namespace SqlServerStub
 			public Session S;
 			public Server Srv => S.Server;
 			public Dictionary<string, Var> Vars = new Dictionary<string, Var>(StringComparer.OrdinalIgnoreCase);
-			public bool Returned;
 		}
 
 		public static void RunBatch(Session s, string sql) => Run(new Ctx { S = s }, Parse(sql));
@@ -29,18 +28,14 @@ namespace SqlServerStub
 		static TSqlScript Parse(string sql)
 		{
 			var f = new TSql160Parser(true).Parse(new StringReader(sql), out IList<ParseError> errs);
-			if (errs.Count > 0) throw new SqlError(102, errs[0].Message, 15);
+			if (errs.Count > 0) throw new SqlError(102, "Syntax error: " + errs[0].Message, 15);
 			return (TSqlScript)f;
 		}
 
 		static void Run(Ctx c, TSqlScript script)
 		{
 			foreach (var b in script.Batches)
-				foreach (var st in b.Statements)
-				{
-					if (c.Returned) return;
-					Exec(c, st);
-				}
+				foreach (var st in b.Statements) Exec(c, st);
 		}
 
 		static void Exec(Ctx c, TSqlStatement st)
@@ -67,69 +62,52 @@ namespace SqlServerStub
 					else if (i.ElseStatement != null) Exec(c, i.ElseStatement);
 					break;
 				case BeginEndBlockStatement b:
-					foreach (var x in b.StatementList.Statements) { if (c.Returned) break; Exec(c, x); }
+					foreach (var x in b.StatementList.Statements) Exec(c, x);
 					break;
 				case ExecuteStatement e: ExecProc(c, e.ExecuteSpecification); break;
 				case SelectStatement s: Select(c, s); break;
 				case ReconfigureStatement: Builtins.Reconfigure(c.Srv); break;
-				case PrintStatement p: c.S.Info(Value.Text(Eval(c, p.Expression)) ?? ""); break;
-				case RaiseErrorStatement r: RaiseError(c, r); break;
-				case ReturnStatement: c.Returned = true; break;
-				case PredicateSetStatement: case SetOnOffStatement: case SetRowCountStatement: case SetTransactionIsolationLevelStatement: break;
 				default: throw Unsupported(st.GetType().Name.Replace("Statement", "").ToUpperInvariant());
 			}
 		}
 
-		static SqlError Unsupported(string what) => new SqlError(40515, $"'{what}' is not supported in this version of SQL Server.", 15);
+		internal static SqlError Unsupported(string what) => new SqlError(40515, $"The stand-in does not run {what}.", 15);
+		internal static SqlError Undeclared(string name) => new SqlError(137, $"Variable {name} is not declared.", 15, 2);
 
 		static string VarName(string n) => n.StartsWith("@") ? n : "@" + n;
 
 		internal static Var GetVar(Ctx c, string name) =>
-			c.Vars.TryGetValue(VarName(name), out var v) ? v : throw new SqlError(137, $"Must declare the scalar variable \"{VarName(name)}\".", 15, 2);
+			c.Vars.TryGetValue(VarName(name), out var v) ? v : throw Undeclared(VarName(name));
 
-		internal static ColType TypeOf(DataTypeReference dt)
+		/// <summary>The variable types the client declares: int, uniqueidentifier and nvarchar.</summary>
+		internal static ColType TypeOf(DataTypeReference dt) => (dt as SqlDataTypeReference)?.SqlDataTypeOption switch
 		{
-			if (dt is SqlDataTypeReference s)
-				switch (s.SqlDataTypeOption)
-				{
-					case SqlDataTypeOption.Int: case SqlDataTypeOption.SmallInt: case SqlDataTypeOption.TinyInt: return ColType.Int;
-					case SqlDataTypeOption.BigInt: return ColType.BigInt;
-					case SqlDataTypeOption.Bit: return ColType.Bit;
-					case SqlDataTypeOption.DateTime: case SqlDataTypeOption.SmallDateTime: case SqlDataTypeOption.Date: case SqlDataTypeOption.DateTime2: return ColType.DateTime;
-					case SqlDataTypeOption.UniqueIdentifier: return ColType.UniqueIdentifier;
-					case SqlDataTypeOption.Decimal: case SqlDataTypeOption.Numeric: case SqlDataTypeOption.Money: case SqlDataTypeOption.SmallMoney:
-					case SqlDataTypeOption.Float: case SqlDataTypeOption.Real: return ColType.Decimal;
-				}
-			return ColType.NVarChar;
-		}
+			SqlDataTypeOption.Int => ColType.Int,
+			SqlDataTypeOption.UniqueIdentifier => ColType.UniqueIdentifier,
+			SqlDataTypeOption.NVarChar => ColType.NVarChar,
+			_ => throw Unsupported("variables of this type")
+		};
 
 		/// <summary>A scalar expression's value: literals and variables directly, anything else through SQLite.</summary>
 		internal static object Eval(Ctx c, ScalarExpression e)
 		{
 			switch (e)
 			{
-				case NullLiteral: return null;
 				case StringLiteral s: return s.Value;
-				case IntegerLiteral i: return IntLit(i.Value);
-				case NumericLiteral n: return decimal.Parse(n.Value, CultureInfo.InvariantCulture);
+				case IntegerLiteral i: return int.Parse(i.Value, CultureInfo.InvariantCulture);
 				case VariableReference v: return GetVar(c, v.Name).Value;
-				case UnaryExpression { UnaryExpressionType: UnaryExpressionType.Negative, Expression: IntegerLiteral il }: return IntLit("-" + il.Value);
 			}
 			var tr = new Translator(c);
 			string sql = "SELECT " + tr.Expr(e);
-			var (_, rows) = tr.Run(sql);
+			var rows = tr.Run(sql);
 			object raw = rows.Count > 0 ? rows[0][0] : null;
 			return Value.Convert(raw, tr.Infer(e) ?? Value.FromValues(new[] { raw }));
 		}
 
-		static object IntLit(string s) =>
-			int.TryParse(s, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out int i) ? i
-			: long.TryParse(s, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out long l) ? l : (object)decimal.Parse(s, CultureInfo.InvariantCulture);
-
 		static bool Test(Ctx c, BooleanExpression b)
 		{
 			var tr = new Translator(c);
-			var (_, rows) = tr.Run("SELECT CASE WHEN " + tr.Bool(b) + " THEN 1 ELSE 0 END");
+			var rows = tr.Run("SELECT CASE WHEN " + tr.Bool(b) + " THEN 1 ELSE 0 END");
 			return rows[0][0] is long l && l == 1;
 		}
 
@@ -138,18 +116,7 @@ namespace SqlServerStub
 			if (s.Into != null || s.WithCtesAndXmlNamespaces != null) throw Unsupported("SELECT INTO/WITH");
 			var tr = new Translator(c);
 			string sql = tr.Query(s.QueryExpression, out var cols);
-			var (names, rows) = tr.Run(sql);
-			if (cols.Count != names.Length) cols = names.Select(n => new Translator.Col { Name = n }).ToList();
-			if (cols.Any(x => x.Target != null))
-			{
-				if (rows.Count == 0) return;
-				for (int i = 0; i < cols.Count; i++)
-				{
-					var v = GetVar(c, cols[i].Target);
-					v.Value = Value.Convert(rows[^1][i], v.Type);
-				}
-				return;
-			}
+			var rows = tr.Run(sql);
 			var rs = new ResultSet();
 			for (int i = 0; i < cols.Count; i++)
 			{
@@ -163,23 +130,15 @@ namespace SqlServerStub
 
 		static void ExecProc(Ctx c, ExecuteSpecification spec)
 		{
-			if (spec.ExecutableEntity is not ExecutableProcedureReference pr) throw Unsupported("EXEC of a string");
-			var pref = pr.ProcedureReference;
-			string name = pref.ProcedureVariable != null ? Value.Text(GetVar(c, pref.ProcedureVariable.Name).Value)
-				: string.Join(".", pref.ProcedureReference.Name.Identifiers.Select(i => i.Value));
-			if (pref.ProcedureReference?.Name is SchemaObjectName so && so.DatabaseIdentifier != null && so.SchemaIdentifier == null)
-				name = so.DatabaseIdentifier.Value + ".." + so.BaseIdentifier.Value;
+			if (spec.ExecutableEntity is not ExecutableProcedureReference { ProcedureReference.ProcedureReference.Name: SchemaObjectName so } pr)
+				throw Unsupported("this EXEC");
+			string name = so.DatabaseIdentifier != null && so.SchemaIdentifier == null ? so.DatabaseIdentifier.Value + ".." + so.BaseIdentifier.Value
+				: string.Join(".", so.Identifiers.Select(i => i.Value));
 			var a = new ProcArgs();
 			var targets = new List<(int, Var)>();
 			foreach (var p in pr.Parameters)
 			{
-				object v = p.ParameterValue switch
-				{
-					ColumnReferenceExpression cr when cr.MultiPartIdentifier?.Identifiers.Count == 1 => cr.MultiPartIdentifier.Identifiers[0].Value,
-					DefaultLiteral => null,
-					_ => Eval(c, p.ParameterValue)
-				};
-				a.Add(p.Variable?.Name, v, p.IsOutput);
+				a.Add(p.Variable?.Name, Eval(c, p.ParameterValue));
 				if (p.IsOutput && p.ParameterValue is VariableReference vr) targets.Add((a.Count - 1, GetVar(c, vr.Name)));
 			}
 			int rc = Call(c.S, name, a);
@@ -196,13 +155,15 @@ namespace SqlServerStub
 		{
 			var parts = SplitName(name);
 			if (parts.Length >= 3 && parts[^3] != "" && s.Server.Scalar("select name from databases where name = @p0", parts[^3]) == null)
-				throw new SqlError(911, $"Database '{parts[^3]}' does not exist. Make sure that the name is entered correctly.");
-			var p = Procedures.Find(parts[^1]) ?? throw new SqlError(2812, $"Could not find stored procedure '{name}'.", 16, 62);
+				throw NoDatabase(parts[^3]);
+			var p = Procedures.Find(parts[^1]) ?? throw new SqlError(2812, $"No procedure '{name}'.", 16, 62);
 			bool was = s.InProc;
 			s.InProc = true;
 			try { lock (s.Server.Lock) return p(s, a); }
 			finally { s.InProc = was; }
 		}
+
+		internal static SqlError NoDatabase(string db) => new SqlError(911, $"No database '{db}'.");
 
 		/// <summary>sp_executesql: the statement runs with the declared parameters as its variables.</summary>
 		internal static int ExecuteSql(Session s, ProcArgs a)
@@ -212,9 +173,9 @@ namespace SqlServerStub
 			var c = new Ctx { S = s };
 			if (!string.IsNullOrWhiteSpace(decl))
 			{
-				var d = Parse("DECLARE " + Regex.Replace(decl, @"(?<![@\w#$])(output|out|readonly)\b", "", RegexOptions.IgnoreCase));
+				var d = Parse("DECLARE " + decl);
 				if (d.Batches.Count != 1 || d.Batches[0].Statements.Count != 1 || d.Batches[0].Statements[0] is not DeclareVariableStatement dv)
-					throw new SqlError(8178, "The parameterized query has an invalid parameter list.");
+					throw new SqlError(8178, "Bad parameter list for sp_executesql.");
 				foreach (var e in dv.Declarations)
 				{
 					var t = TypeOf(e.DataType);
@@ -222,20 +183,7 @@ namespace SqlServerStub
 				}
 			}
 			Run(c, Parse(stmt));
-			for (int i = 0; i < a.Count; i++)
-				if (a.IsOutput(i) && a.NameAt(i) != null && c.Vars.TryGetValue(VarName(a.NameAt(i)), out var v)) a[i] = v.Value;
 			return 0;
-		}
-
-		static void RaiseError(Ctx c, RaiseErrorStatement r)
-		{
-			object first = Eval(c, r.FirstParameter);
-			int sev = (int)Value.Convert(Eval(c, r.SecondParameter), ColType.Int), state = (int)Value.Convert(Eval(c, r.ThirdParameter), ColType.Int);
-			var args = new Queue<object>(r.OptionalParameters.Select(p => Eval(c, p)));
-			string msg = first is string s ? Regex.Replace(s, @"%[-+ 0#]*\d*(?:\.\d+)?(?:l|h|I64)?[sdiuxXo]", m => Value.Text(args.Count > 0 ? args.Dequeue() : null) ?? "(null)")
-				: $"Error {first}";
-			if (sev <= 10) c.S.Info(msg);
-			else throw new SqlError(first is string ? 50000 : (int)Value.Convert(first, ColType.Int), msg, (byte)sev, (byte)state);
 		}
 
 		/// <summary>"[master]..vtdir" → { "master", "", "vtdir" }.</summary>
@@ -266,8 +214,7 @@ namespace SqlServerStub
 		public static string MapTable(Server s, string db, string name, out List<(string Name, string Decl)> cols)
 		{
 			cols = null;
-			object dbid = s.Scalar("select dbid from databases where name = @p0", db)
-				?? throw new SqlError(911, $"Database '{db}' does not exist. Make sure that the name is entered correctly.");
+			object dbid = s.Scalar("select dbid from databases where name = @p0", db) ?? throw NoDatabase(db);
 			foreach (var (n, view, columns) in Catalog.PerDb)
 				if (n.Equals(name, StringComparison.OrdinalIgnoreCase))
 				{
@@ -289,9 +236,9 @@ namespace SqlServerStub
 			string m = e.Message;
 			var x = Regex.Match(m, @"no such column: ([^\s']+)");
 			string col = x.Groups[1].Value.Replace("\"", "");
-			if (x.Success) return new SqlError(207, $"Invalid column name '{col.Substring(col.LastIndexOf('.') + 1)}'.");
+			if (x.Success) return new SqlError(207, $"No column '{col.Substring(col.LastIndexOf('.') + 1)}'.");
 			x = Regex.Match(m, @"no such function: (\w+)");
-			if (x.Success) return new SqlError(195, $"'{x.Groups[1].Value}' is not a recognized built-in function name.", 15);
+			if (x.Success) return new SqlError(195, $"No function '{x.Groups[1].Value}'.", 15);
 			return new SqlError(50000, m.Replace("SQLite Error 1: ", ""));
 		}
 	}

@@ -23,7 +23,7 @@ namespace SqlServerStub
 		{ Number = number; Severity = severity; State = state; }
 	}
 
-	public enum ColType { Int, BigInt, NVarChar, Bit, DateTime, UniqueIdentifier, Decimal }
+	public enum ColType { Int, BigInt, NVarChar, Bit, DateTime, UniqueIdentifier }
 
 	public sealed class ResultSet
 	{
@@ -36,15 +36,13 @@ namespace SqlServerStub
 	/// <summary>Arguments of a procedure call, positional and named; an OUTPUT argument is written back by setting it.</summary>
 	public sealed class ProcArgs
 	{
-		internal readonly List<(string Name, object Value, bool Output)> Items = new List<(string, object, bool)>();
+		internal readonly List<(string Name, object Value)> Items = new List<(string, object)>();
 		public int Count => Items.Count;
-		internal void Add(string name, object value, bool output) => Items.Add((name?.TrimStart('@'), value, output));
-		public string NameAt(int i) => i < Items.Count ? Items[i].Name : null;
-		public bool IsOutput(int i) => i < Items.Count && Items[i].Output;
+		internal void Add(string name, object value) => Items.Add((name?.TrimStart('@'), value));
 		public object this[int i]
 		{
 			get => i >= 0 && i < Items.Count ? Items[i].Value : null;
-			set { if (i >= 0 && i < Items.Count) Items[i] = (Items[i].Name, value, Items[i].Output); }
+			set { if (i >= 0 && i < Items.Count) Items[i] = (Items[i].Name, value); }
 		}
 		int Find(string name)
 		{
@@ -95,6 +93,17 @@ namespace SqlServerStub
 
 		public string Setting(string name) => Scalar("select value from config where name = @p0", name) as string;
 
+		/// <summary>The part of the server name after '\', or (local): the rule the client applies too.</summary>
+		public string InstanceName
+		{
+			get
+			{
+				string sn = Setting("ServerName") ?? "";
+				int i = sn.IndexOf('\\');
+				return i < 0 ? "(local)" : sn.Substring(i + 1);
+			}
+		}
+
 		public object Scalar(string sql, params object[] args)
 		{
 			lock (Lock)
@@ -110,12 +119,15 @@ namespace SqlServerStub
 			lock (Lock) { using var cmd = Command(sql, args); return cmd.ExecuteNonQuery(); }
 		}
 
-		public List<object[]> Query(string sql, params object[] args)
+		public List<object[]> Query(string sql, params object[] args) => Query(sql, args, out _);
+
+		public List<object[]> Query(string sql, object[] args, out string[] names)
 		{
 			lock (Lock)
 			{
 				using var cmd = Command(sql, args);
 				using var r = cmd.ExecuteReader();
+				names = Enumerable.Range(0, r.FieldCount).Select(r.GetName).ToArray();
 				var rows = new List<object[]>();
 				while (r.Read())
 				{
@@ -128,7 +140,7 @@ namespace SqlServerStub
 			}
 		}
 
-		internal SqliteCommand Command(string sql, object[] args)
+		SqliteCommand Command(string sql, object[] args)
 		{
 			var cmd = Db.CreateCommand();
 			cmd.CommandText = sql;
@@ -141,16 +153,16 @@ namespace SqlServerStub
 		{
 			string p = (windowsPath ?? "").Trim().Replace('/', '\\');
 			if (p.Length < 2 || p[1] != ':' || !char.IsLetter(p[0]))
-				throw new SqlError(3, $"The path '{windowsPath}' is not a local path of the server.");
+				throw new SqlError(3, $"Not a path on a drive of the server: '{windowsPath}'.");
 			string folder = Scalar("select folder from drives where letter = @p0", p.Substring(0, 1)) as string;
 			if (folder == null)
-				throw new SqlError(3, $"The system cannot find the drive specified: '{windowsPath}'.");
+				throw new SqlError(3, $"No drive {p[0]}: on the server: '{windowsPath}'.");
 			string host = Path.Combine(DataDir, folder);
 			foreach (var part in p.Substring(2).Split('\\', StringSplitOptions.RemoveEmptyEntries))
 			{
 				if (part == ".") continue;
 				if (part == ".." || part.IndexOfAny(new[] { ':', '*', '?', '"', '<', '>', '|' }) >= 0)
-					throw new SqlError(123, $"The filename, directory name, or volume label syntax is incorrect: '{windowsPath}'.");
+					throw new SqlError(123, $"Bad path: '{windowsPath}'.");
 				string next = Path.Combine(host, part);
 				if (!File.Exists(next) && !Directory.Exists(next) && Directory.Exists(host))
 					next = Directory.EnumerateFileSystemEntries(host)
@@ -189,7 +201,7 @@ namespace SqlServerStub
 	public static class Value
 	{
 		public const string DateFormat = "yyyy-MM-dd HH:mm:ss.fff";
-		static readonly string[] dateFormats = { DateFormat, "yyyy-MM-dd HH:mm:ss", "yyyy-MM-dd HH:mm", "yyyy-MM-dd", "yyyyMMdd", "yyyyMMdd HH:mm:ss", "yyyy-MM-ddTHH:mm:ss", "yyyy-MM-ddTHH:mm:ss.fff", "yyyy-MM-dd HH:mm:ss.FFFFFFF" };
+		static readonly string[] dateFormats = { DateFormat, "yyyy-MM-dd HH:mm:ss" };   // stored values; STOPAT
 
 		public static object ToSqlite(object v) => v switch
 		{
@@ -198,7 +210,6 @@ namespace SqlServerStub
 			DateTime d => d.ToString(DateFormat, CultureInfo.InvariantCulture),
 			Guid g => g.ToString().ToUpperInvariant(),
 			bool b => b ? 1L : 0L,
-			decimal m => (double)m,
 			_ => v
 		};
 
@@ -212,18 +223,14 @@ namespace SqlServerStub
 					case ColType.Int:
 						if (v is string s1) return int.Parse(s1.Trim(), CultureInfo.InvariantCulture);
 						if (v is bool b1) return b1 ? 1 : 0;
-						return System.Convert.ToInt32(v is double or float or decimal ? Math.Truncate(System.Convert.ToDecimal(v)) : v, CultureInfo.InvariantCulture);
+						return System.Convert.ToInt32(v, CultureInfo.InvariantCulture);
 					case ColType.BigInt:
 						if (v is string s2) return long.Parse(s2.Trim(), CultureInfo.InvariantCulture);
 						if (v is bool b2) return b2 ? 1L : 0L;
-						return System.Convert.ToInt64(v is double or float or decimal ? Math.Truncate(System.Convert.ToDecimal(v)) : v, CultureInfo.InvariantCulture);
+						return System.Convert.ToInt64(v, CultureInfo.InvariantCulture);
 					case ColType.Bit:
 						if (v is string s3) return s3.Trim().Equals("true", StringComparison.OrdinalIgnoreCase) || (s3.Trim() != "false" && decimal.Parse(s3, CultureInfo.InvariantCulture) != 0);
 						return v is bool b3 ? b3 : System.Convert.ToDecimal(v, CultureInfo.InvariantCulture) != 0;
-					case ColType.Decimal:
-						if (v is string s4) return decimal.Parse(s4.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture);
-						if (v is bool b4) return b4 ? 1m : 0m;
-						return System.Convert.ToDecimal(v, CultureInfo.InvariantCulture);
 					case ColType.DateTime:
 						if (v is DateTime) return v;
 						return DateTime.ParseExact(((string)v).Trim(), dateFormats, CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces);
@@ -235,9 +242,7 @@ namespace SqlServerStub
 			}
 			catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException)
 			{
-				throw new SqlError(t == ColType.UniqueIdentifier ? 8169 : 245,
-					t == ColType.UniqueIdentifier ? "Conversion failed when converting from a character string to uniqueidentifier."
-					: $"Conversion failed when converting the value '{Text(v)}' to data type {t.ToString().ToLowerInvariant()}.");
+				throw new SqlError(t == ColType.UniqueIdentifier ? 8169 : 245, $"Cannot make a {t.ToString().ToLowerInvariant()} of '{Text(v)}'.");
 			}
 		}
 
@@ -262,7 +267,6 @@ namespace SqlServerStub
 			if (decl.Contains("INT")) return ColType.Int;
 			if (decl.Contains("DATE")) return ColType.DateTime;
 			if (decl.StartsWith("UNIQUEIDENTIFIER") || decl == "GUID") return ColType.UniqueIdentifier;
-			if (decl.StartsWith("DECIMAL") || decl.StartsWith("NUMERIC") || decl.StartsWith("MONEY") || decl.StartsWith("REAL") || decl.StartsWith("FLOAT")) return ColType.Decimal;
 			return ColType.NVarChar;
 		}
 
@@ -277,7 +281,6 @@ namespace SqlServerStub
 					null => t ?? ColType.NVarChar,
 					int => ColType.Int,
 					long l => l >= int.MinValue && l <= int.MaxValue ? ColType.Int : ColType.BigInt,
-					double or float or decimal => ColType.Decimal,
 					bool => ColType.Bit,
 					DateTime => ColType.DateTime,
 					Guid => ColType.UniqueIdentifier,
@@ -285,9 +288,8 @@ namespace SqlServerStub
 				};
 				if (v == null) continue;
 				if (t == null || t == c) t = c;
-				else if (t == ColType.Int && (c == ColType.BigInt || c == ColType.Decimal)) t = c;
-				else if (t == ColType.BigInt && c == ColType.Decimal) t = c;
-				else if (!(c == ColType.Int && (t == ColType.BigInt || t == ColType.Decimal))) t = ColType.NVarChar;
+				else if (t == ColType.Int && c == ColType.BigInt) t = c;
+				else if (!(c == ColType.Int && t == ColType.BigInt)) t = ColType.NVarChar;
 			}
 			return t ?? ColType.NVarChar;
 		}

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
-using System.Numerics;
 using System.Text;
 
 namespace SqlServerStub
@@ -137,15 +136,11 @@ namespace SqlServerStub
 			{
 				string stored = Server.Scalar("select password from logins where name = @p0", User) as string;
 				if (stored == null || stored != Encoding.Unicode.GetString(pw))
-					throw new SqlError(18456, $"Login failed for user '{User}'.", 14);
+					throw new SqlError(18456, $"Wrong login name or password for '{User}'.", 14);
 				if (db != "")
 				{
 					db = Server.Scalar("select name from databases where name = @p0", db) as string;
-					if (db == null)
-					{
-						Error(new SqlError(4060, $"Cannot open database \"{Str(68)}\" requested by the login. The login failed.", 11));
-						throw new SqlError(18456, $"Login failed for user '{User}'.", 14);
-					}
+					if (db == null) throw new SqlError(18456, $"The login asks for database '{Str(68)}', which is not here.", 14);
 				}
 				Database = LoginDatabase = db == "" ? "master" : db;
 			}
@@ -157,10 +152,8 @@ namespace SqlServerStub
 				return false;
 			}
 			EnvChange(1, Database, "master");
-			Info(5701, $"Changed database context to '{Database}'.");
 			EnvChange(7, null, null);
 			EnvChange(2, "us_english", "");
-			Info(5703, "Changed language setting to us_english.");
 			var v = (Server.Setting("Version") ?? "9.00.5000.00").Split('.');
 			int build = int.Parse(v[2]);
 			var ack = new MemoryStream();
@@ -208,20 +201,15 @@ namespace SqlServerStub
 					else { name = Encoding.Unicode.GetString(p, at, nlen * 2); at += nlen * 2; }
 					at += 2;   // option flags
 					var args = new ProcArgs();
-					var types = new List<ColType>();
 					while (at < p.Length && p[at] != 0xFF && p[at] != 0x80)
 					{
 						int l = p[at++];
 						string pname = Encoding.Unicode.GetString(p, at, l * 2); at += l * 2;
-						byte flags = p[at++];
-						var (t, v) = ReadParam(p, ref at);
-						args.Add(pname == "" ? null : pname, v, (flags & 1) != 0);
-						types.Add(t);
+						at++;   // status flags: no OUTPUT parameter is sent by RPC
+						args.Add(pname == "" ? null : pname, ReadParam(p, ref at));
 					}
 					int rc = Engine.Call(this, name, args);
 					outBuf.WriteByte(0x79); I32(rc);
-					for (int i = 0; i < args.Count; i++)
-						if (args.IsOutput(i)) ReturnValue(i, args.Items[i].Name, types[i], args[i]);
 				}
 				catch (Exception e)
 				{
@@ -232,74 +220,24 @@ namespace SqlServerStub
 			}
 		}
 
-		(ColType, object) ReadParam(byte[] p, ref int at)
+		/// <summary>A parameter's value: the client sends int (INTN) and nvarchar(n) ones.</summary>
+		object ReadParam(byte[] p, ref int at)
 		{
 			byte type = p[at++];
-			switch (type)
+			if (type == 0x26)
 			{
-				case 0x26: case 0x68: case 0x6D: case 0x6E: case 0x6F: case 0x24:
-				{
-					at++;   // max length
-					int l = p[at++];
-					var b = p.AsSpan(at, l); at += l;
-					ColType t = type switch { 0x26 => p[at - l - 2] == 8 ? ColType.BigInt : ColType.Int, 0x68 => ColType.Bit, 0x6F => ColType.DateTime, 0x24 => ColType.UniqueIdentifier, _ => ColType.Decimal };
-					if (l == 0) return (t, null);
-					object v = type switch
-					{
-						0x26 => l switch { 1 => (object)(int)b[0], 2 => (int)BitConverter.ToInt16(b), 4 => BitConverter.ToInt32(b), _ => BitConverter.ToInt64(b) },
-						0x68 => b[0] != 0,
-						0x6D => l == 4 ? (decimal)BitConverter.ToSingle(b) : (decimal)BitConverter.ToDouble(b),
-						0x6E => (l == 4 ? BitConverter.ToInt32(b) : ((long)BitConverter.ToInt32(b) << 32) | BitConverter.ToUInt32(b.Slice(4))) / 10000m,
-						0x6F => l == 4 ? new DateTime(1900, 1, 1).AddDays(BitConverter.ToUInt16(b)).AddMinutes(BitConverter.ToUInt16(b.Slice(2)))
-							: new DateTime(1900, 1, 1).AddDays(BitConverter.ToInt32(b)).AddMilliseconds(Math.Round(BitConverter.ToUInt32(b.Slice(4)) / 0.3)),
-						_ => new Guid(b)
-					};
-					return (t, v);
-				}
-				case 0x6A: case 0x6C:
-				{
-					at += 2; int scale = p[at++];
-					int l = p[at++];
-					if (l == 0) return (ColType.Decimal, null);
-					var mag = new BigInteger(p.AsSpan(at + 1, l - 1), isUnsigned: true);
-					decimal d = (decimal)mag / (decimal)BigInteger.Pow(10, scale);
-					if (p[at] == 0) d = -d;
-					at += l;
-					return (ColType.Decimal, d);
-				}
-				case 0xE7: case 0xEF: case 0xA7: case 0xAF: case 0xA5: case 0xAD: case 0x63: case 0x23: case 0x22:
-				{
-					bool isLong = type == 0x63 || type == 0x23 || type == 0x22;   // ntext, text, image: 4-byte lengths
-					int max = isLong ? -1 : BitConverter.ToUInt16(p, at); at += isLong ? 4 : 2;
-					bool text = type != 0xA5 && type != 0xAD && type != 0x22;
-					if (text) at += 5;
-					byte[] data;
-					if (isLong)
-					{
-						int l = BitConverter.ToInt32(p, at); at += 4;
-						if (l < 0) return (ColType.NVarChar, null);
-						data = p.AsSpan(at, l).ToArray(); at += l;
-					}
-					else if (max == 0xFFFF)
-					{
-						ulong total = BitConverter.ToUInt64(p, at); at += 8;
-						if (total == ulong.MaxValue) return (ColType.NVarChar, null);
-						var ms = new MemoryStream();
-						for (int c; (c = BitConverter.ToInt32(p, at)) != 0; at += c) { at += 4; ms.Write(p, at, c); }
-						at += 4;
-						data = ms.ToArray();
-					}
-					else
-					{
-						int l = BitConverter.ToUInt16(p, at); at += 2;
-						if (l == 0xFFFF) return (ColType.NVarChar, null);
-						data = p.AsSpan(at, l).ToArray(); at += l;
-					}
-					object v = !text ? data : (type == 0xE7 || type == 0xEF || type == 0x63) ? Encoding.Unicode.GetString(data) : Encoding.Latin1.GetString(data);
-					return (ColType.NVarChar, v);
-				}
-				default: throw new SqlError(8016, $"The incoming RPC request has a parameter of type 0x{type:X2} that this server does not support.");
+				at++;   // max length
+				int l = p[at++];
+				var b = p.AsSpan(at, l); at += l;
+				return l switch { 0 => null, 1 => (int)b[0], 2 => (int)BitConverter.ToInt16(b), 4 => BitConverter.ToInt32(b), _ => (object)BitConverter.ToInt64(b) };
 			}
+			if (type != 0xE7 || BitConverter.ToUInt16(p, at) == 0xFFFF)
+				throw new SqlError(8016, $"The stand-in reads int and nvarchar(n) parameters only, not type 0x{type:X2}.");
+			at += 2 + 5;   // max length, collation
+			int n = BitConverter.ToUInt16(p, at); at += 2;
+			if (n == 0xFFFF) return null;
+			string v = Encoding.Unicode.GetString(p, at, n); at += n;
+			return v;
 		}
 
 		// ---- API for the procedures ----
@@ -308,26 +246,23 @@ namespace SqlServerStub
 		{
 			int n = rs.Columns.Count;
 			bool[] max = new bool[n];
-			int[] scale = new int[n];
 			for (int i = 0; i < n; i++)
 				foreach (var r in rs.Rows)
 				{
 					object v = i < r.Length ? r[i] : null;
 					if (rs.Columns[i].Type == ColType.NVarChar && v != null && Value.Text(v).Length > 4000) max[i] = true;
-					if (rs.Columns[i].Type == ColType.Decimal && v != null)
-						scale[i] = Math.Min(18, Math.Max(scale[i], (decimal.GetBits(Value.Convert(v, ColType.Decimal) is decimal m ? m : 0)[3] >> 16) & 0xFF));
 				}
 			outBuf.WriteByte(0x81); U16(n);
 			for (int i = 0; i < n; i++)
 			{
 				I32(0); U16(1);   // user type; flags: nullable
-				TypeInfo(rs.Columns[i].Type, max[i], scale[i]);
+				TypeInfo(rs.Columns[i].Type, max[i]);
 				BVarChar(rs.Columns[i].Name ?? "");
 			}
 			foreach (var r in rs.Rows)
 			{
 				outBuf.WriteByte(0xD1);
-				for (int i = 0; i < n; i++) WriteValue(rs.Columns[i].Type, max[i], scale[i], i < r.Length ? r[i] : null);
+				for (int i = 0; i < n; i++) WriteValue(rs.Columns[i].Type, max[i], i < r.Length ? r[i] : null);
 				if (outBuf.Length > packetSize * 8) Flush(false);
 			}
 			Done((byte)(InProc ? 0xFF : 0xFD), 0x11, rs.Rows.Count);
@@ -385,18 +320,7 @@ namespace SqlServerStub
 			outBuf.Write(BitConverter.GetBytes(count));
 		}
 
-		void ReturnValue(int ordinal, string name, ColType t, object v)
-		{
-			bool max = t == ColType.NVarChar && v != null && Value.Text(v).Length > 4000;
-			int scale = t == ColType.Decimal && v != null ? (decimal.GetBits(Value.Convert(v, t) is decimal m ? m : 0)[3] >> 16) & 0xFF : 0;
-			outBuf.WriteByte(0xAC); U16(ordinal);
-			BVarChar(name == null ? "" : "@" + name);
-			outBuf.WriteByte(1); I32(0); U16(1);
-			TypeInfo(t, max, scale);
-			WriteValue(t, max, scale, v);
-		}
-
-		void TypeInfo(ColType t, bool max, int scale)
+		void TypeInfo(ColType t, bool max)
 		{
 			switch (t)
 			{
@@ -405,12 +329,11 @@ namespace SqlServerStub
 				case ColType.Bit: outBuf.WriteByte(0x68); outBuf.WriteByte(1); break;
 				case ColType.DateTime: outBuf.WriteByte(0x6F); outBuf.WriteByte(8); break;
 				case ColType.UniqueIdentifier: outBuf.WriteByte(0x24); outBuf.WriteByte(16); break;
-				case ColType.Decimal: outBuf.WriteByte(0x6A); outBuf.WriteByte(17); outBuf.WriteByte(38); outBuf.WriteByte((byte)scale); break;
 				default: outBuf.WriteByte(0xE7); U16(max ? 0xFFFF : 8000); outBuf.Write(Collation); break;
 			}
 		}
 
-		void WriteValue(ColType t, bool max, int scale, object v)
+		void WriteValue(ColType t, bool max, object v)
 		{
 			v = Value.Convert(v, t);
 			if (v == null)
@@ -432,17 +355,6 @@ namespace SqlServerStub
 					long ticks = (long)Math.Round(d.TimeOfDay.TotalMilliseconds * 0.3);
 					if (ticks >= 300L * 86400) { days++; ticks = 0; }
 					outBuf.WriteByte(8); I32(days); I32((int)ticks);
-					break;
-				}
-				case ColType.Decimal:
-				{
-					decimal m = Math.Round((decimal)v, scale);
-					var bits = decimal.GetBits(m);
-					var mag = new BigInteger((uint)bits[0]) | (new BigInteger((uint)bits[1]) << 32) | (new BigInteger((uint)bits[2]) << 64);
-					mag *= BigInteger.Pow(10, scale - ((bits[3] >> 16) & 0xFF));
-					var b = new byte[16];
-					mag.TryWriteBytes(b, out _, isUnsigned: true);
-					outBuf.WriteByte(17); outBuf.WriteByte((byte)(m < 0 ? 0 : 1)); outBuf.Write(b);
 					break;
 				}
 				default:
