@@ -28,8 +28,6 @@ namespace SQLSrvGUI
 		private System.Windows.Forms.ToolStripMenuItem menuRestore;
 		private System.Windows.Forms.ToolStripMenuItem menuOptions;
 		private System.Windows.Forms.ToolStripMenuItem menuProperties;
-		private System.Windows.Forms.ToolStripMenuItem menuRefresh;
-		private System.Windows.Forms.ToolStripMenuItem menuExit;
 
 		/// <summary>
 		/// 属性窗口，关闭时由其自己清空
@@ -67,8 +65,6 @@ namespace SQLSrvGUI
 			this.menuRestore = new System.Windows.Forms.ToolStripMenuItem();
 			this.menuOptions = new System.Windows.Forms.ToolStripMenuItem();
 			this.menuProperties = new System.Windows.Forms.ToolStripMenuItem();
-			this.menuRefresh = new System.Windows.Forms.ToolStripMenuItem();
-			this.menuExit = new System.Windows.Forms.ToolStripMenuItem();
 			((System.ComponentModel.ISupportInitialize)(this.TreeListDB)).BeginInit();
 			this.menuStrip.SuspendLayout();
 			this.SuspendLayout();
@@ -102,9 +98,7 @@ namespace SQLSrvGUI
 				this.menuBackup,
 				this.menuRestore,
 				this.menuOptions,
-				this.menuProperties,
-				this.menuRefresh,
-				this.menuExit});
+				this.menuProperties});
 			this.menuFile.Name = "menuFile";
 			this.menuFile.Text = "操作(&A)";
 			// 
@@ -132,18 +126,6 @@ namespace SQLSrvGUI
 			this.menuProperties.Text = "属性(&P)";
 			this.menuProperties.Click += new System.EventHandler(this.menuProperties_Click);
 			// 
-			// menuRefresh
-			// 
-			this.menuRefresh.Name = "menuRefresh";
-			this.menuRefresh.Text = "刷新(&F)";
-			this.menuRefresh.Click += new System.EventHandler(this.menuRefresh_Click);
-			// 
-			// menuExit
-			// 
-			this.menuExit.Name = "menuExit";
-			this.menuExit.Text = "退出(&X)";
-			this.menuExit.Click += new System.EventHandler(this.menuExit_Click);
-			// 
 			// FormMain
 			// 
 			this.ClientSize = new System.Drawing.Size(480, 400);
@@ -163,7 +145,11 @@ namespace SQLSrvGUI
 
 		private void FormMain_Shown(object sender, System.EventArgs e)
 		{
-			menuRefresh_Click(sender, e);
+			Cursor = Cursors.WaitCursor;
+			foreach (ServerInfo si in servers)
+				si.Refresh();
+			Cursor = Cursors.Default;
+			LoadTree();
 		}
 
 		/// <summary>
@@ -384,20 +370,6 @@ namespace SQLSrvGUI
 			}
 			PropertiesForm.UpdateDetail();
 			PropertiesForm.Activate();
-		}
-
-		private void menuRefresh_Click(object sender, System.EventArgs e)
-		{
-			Cursor = Cursors.WaitCursor;
-			foreach (ServerInfo si in servers)
-				si.Refresh();
-			Cursor = Cursors.Default;
-			LoadTree();
-		}
-
-		private void menuExit_Click(object sender, System.EventArgs e)
-		{
-			Close();
 		}
 	}
 }

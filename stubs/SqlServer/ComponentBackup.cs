@@ -290,7 +290,7 @@ left join filegroups g on g.dbid = f.dbid and g.groupid = f.groupid where f.dbid
 				{
 					BakHeader check = ReadHeader(target);
 					ReadBody(check, CheckPassword(check, run.Password, true), null);
-					run.Info("The backup set on file 1 is valid: '" + target + "'.");
+					run.Info("Verified '" + target + "': it reads back whole.");
 				}
 				if (mirror != null)
 				{

@@ -48,8 +48,8 @@ namespace SqlServerStub
 		{
 			BakHeader h = ReadHeader(file);
 			CheckPassword(h, password, false);
-			var rs = new ResultSet(("ServerName", ColType.NVarChar), ("Compressed", ColType.Bit), ("Encrypted", ColType.Bit));
-			rs.Add(h.Server, h.Compress > 0, h.Encrypted);
+			var rs = new ResultSet(("ServerName", ColType.NVarChar));
+			rs.Add(h.Server);
 			return rs;
 		}
 

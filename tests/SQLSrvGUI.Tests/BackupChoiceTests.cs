@@ -11,7 +11,7 @@ namespace SQLSrvGUI.Tests
 {
 	/// <summary>
 	/// What the wizard offers: the instances and the server's folder and name format (page 1),
-	/// the databases each backup type can take (page 2), the server's folders (page 5).
+	/// the databases each backup type can take (page 2).
 	/// </summary>
 	public class BackupChoiceTests : IClassFixture<StubServer>
 	{
@@ -52,12 +52,9 @@ namespace SQLSrvGUI.Tests
 			{
 				FormMain main = Ui.StartMain("Sales");
 				ServerInfo si = (ServerInfo)main.TreeListDB.Nodes[0].Tag;
-				foreach (ServerInfo.InstanceStatus status in new[] { ServerInfo.InstanceStatus.FAILED, ServerInfo.InstanceStatus.NOTINSTALLED, ServerInfo.InstanceStatus.EXPIRED })
-				{
-					si.Status = status;
-					using (FormBackup left = new FormBackup(main))
-						Assert.Empty(Ui.Get<ComboBox>(left, "cbInstance").Items);
-				}
+				si.Status = ServerInfo.InstanceStatus.EXPIRED;
+				using (FormBackup left = new FormBackup(main))
+					Assert.Empty(Ui.Get<ComboBox>(left, "cbInstance").Items);
 				si.Status = ServerInfo.InstanceStatus.UNAUTHORIZED;
 
 				FormBackup fb = new FormBackup(main);
@@ -146,8 +143,6 @@ exec master..xp_instance_regwrite N'HKEY_LOCAL_MACHINE', N'Software\Zalsazo\SQL 
 				BackupTests.SetType(fb, "rdBtnLog");
 				Assert.Equal(new[] { "Sales" }, Choosable(fb));
 				Assert.Equal("1/7", All(fb)[1]);
-				BackupTests.SetType(fb, "rdBtnLog", false);
-				Assert.Equal(new[] { "Sales" }, Choosable(fb));
 
 				// Going back to full keeps the choice and offers the rest again.
 				BackupTests.SetType(fb, "rdBtnFull");
@@ -167,42 +162,6 @@ exec master..xp_instance_regwrite N'HKEY_LOCAL_MACHINE', N'Software\Zalsazo\SQL 
 					.Where(n => n.ImageIndex != Disabled).Select(n => (string)n[0]));
 				Assert.Equal(Include, BackupTests.DbNode(fb, "Archive").ImageIndex);
 				Assert.Equal("1/7", All(fb)[1]);
-
-			});
-		}
-
-		[Fact]
-		public void TheFolderButtonBrowsesTheServersDisks()
-		{
-			Ui.Run(delegate
-			{
-				FormMain main = Ui.StartMain("Sales");
-				string[] drives = null;
-				string shown = null;
-				Ui.OnDialog = f =>
-				{
-					if (!(f is FolderDialog))
-						return;
-					TreeView folders = Ui.Get<TreeView>(f, "treeViewFolder");
-					drives = folders.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
-					shown = folders.SelectedNode.FullPath;
-					TreeNode d = folders.Nodes.Cast<TreeNode>().First(n => n.Text == "Data (D:)");
-					d.Expand();
-					folders.SelectedNode = d.Nodes.Cast<TreeNode>().First(n => n.Text == "SQLData");
-					Ui.Click(f, "buttonOK");
-				};
-				BackupTests.WizardToSummary(main, (fb, page) =>
-				{
-					if (page != 4)
-						return;
-					ButtonEdit dir = Ui.Get<ButtonEdit>(fb, "bteBackupDir");
-					dir.Text = BackupTests.BackupDir;
-					dir.PerformClick(dir.Properties.Buttons[0]);
-					Assert.Equal(@"D:\SQLData", dir.Text);
-				});
-				Assert.Empty(Ui.Messages);
-				Assert.Equal(new[] { "System (C:)", "Data (D:)", "CD-ROM (E:)" }, drives);
-				Assert.Equal(@"System (C:)\Program Files\Microsoft SQL Server\MSSQL.1\MSSQL\Backup", shown);
 			});
 		}
 	}

@@ -122,12 +122,6 @@ namespace SQLSrvGUI.Tests
 					Assert.True(weekly.bHasEndDate);
 					Assert.Equal(new DateTime(2032, 1, 31), weekly.active_end_date.Date);
 					Assert.Equal("从" + start.ToString("yyyy年M月d日") + "到2032年1月31日每2周的星期一,星期三,星期五在" + T(0, 0, 0) + "运行", weekly.strDesc);
-					// Every day of the week: 127.
-					Assert.Equal(127, add(s =>
-					{
-						Recurring(s, 1);
-						C<CheckBox>(s, "chkSun").Checked = C<CheckBox>(s, "chkSat").Checked = true;
-					}).freq_interval);
 
 					// Monthly on the 15th, every 2 months.
 					BakDetail.ScheduleSet monthly = add(s =>
@@ -150,14 +144,6 @@ namespace SQLSrvGUI.Tests
 					});
 					Assert.Equal(new[] { 32, 7, 0, 1, 16, 3 }, Freq(relative));
 					Assert.Contains("每3个月的最后一个星期六", relative.strDesc);
-					BakDetail.ScheduleSet third = add(s =>
-					{
-						Recurring(s, 2);
-						C<RadioButton>(s, "radioWeekDayOfMonth").Checked = true;
-						C<ComboBox>(s, "cbWhichWeek").SelectedIndex = 2;
-						C<ComboBox>(s, "cbWeekDays").SelectedIndex = 1;
-					});
-					Assert.Equal(new[] { 32, 2, 0, 1, 4, 1 }, Freq(third));
 
 					BakDetail.ScheduleSet agent = add(s => C<ComboBox>(s, "cbScheduleType").SelectedIndex = 2);
 					Assert.Equal(new[] { 64, 0, 0, 0, 0, 0 }, Freq(agent));

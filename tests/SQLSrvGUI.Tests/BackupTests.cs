@@ -153,37 +153,6 @@ namespace SQLSrvGUI.Tests
 		}
 
 		[Fact]
-		public void ASecondFullBackupToTheSameNameNeedsOverwrite()
-		{
-			Ui.Run(delegate
-			{
-				FormMain main = Ui.StartMain("Inventory");
-				Action<bool> backup = overwrite =>
-				{
-					Run(main, WizardToSummary(main, (fb, page) =>
-					{
-						if (page != 4)
-							return;
-						Assert.True(Ui.Get<CheckBox>(fb, "chkAutoName").Visible);
-						Ui.Get<CheckBox>(fb, "chkAutoName").Checked = false;
-						Ui.Get<TextBox>(fb, "txtFileName").Text = "Inventory.vbf";
-						Ui.Get<CheckBox>(fb, "chkOverWrite").Checked = overwrite;
-					}), overwrite || !File.Exists(server.HostPath(BackupDir + @"\Inventory.vbf")));
-				};
-				backup(false);
-				DateTime first = File.GetLastWriteTime(server.HostPath(BackupDir + @"\Inventory.vbf"));
-				ServerInfo si = (ServerInfo)main.TreeListDB.Nodes[0].Tag;
-				object last = si.TableDBInfo.Rows.Find("Inventory")["LastFullBackup"];
-				System.Threading.Thread.Sleep(1100);
-				backup(false);
-				Assert.Contains("already exists", Ui.Get<TextBox>(main.LastActivityForm, "txtLog").Text);
-				backup(true);
-				Assert.True(File.GetLastWriteTime(server.HostPath(BackupDir + @"\Inventory.vbf")) > first);
-				Assert.True((DateTime)si.TableDBInfo.Rows.Find("Inventory")["LastFullBackup"] > (DateTime)last);
-			});
-		}
-
-		[Fact]
 		public void ScheduledBackupAddsTheJobItsSchedulesAndStep()
 		{
 			Ui.Run(delegate

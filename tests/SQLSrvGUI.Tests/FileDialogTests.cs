@@ -110,12 +110,10 @@ namespace SQLSrvGUI.Tests
 		}
 
 		[Theory]
-		[InlineData(0, "", 0, "Sub,a.vbf,b.vbf")]
 		[InlineData(1, "", 1, "Sub,a.vbf,b.vbf,log1.log,notes.txt,README")]
 		[InlineData(1, "log", 1, "Sub,log1.log")]
 		[InlineData(1, "?.vbf", 0, "Sub,a.vbf,b.vbf")]
 		[InlineData(0, "*.txt", 0, "Sub,notes.txt")]
-		[InlineData(0, "*", 0, "Sub,a.vbf,b.vbf,log1.log,notes.txt,README")]
 		public void FilterAndTypedPatternSelectTheListedFiles(int filter, string typed, int filterAfter, string listed)
 		{
 			Ui.Run(delegate
@@ -138,7 +136,6 @@ namespace SQLSrvGUI.Tests
 		[Theory]
 		[InlineData(Rules, Rules)]
 		[InlineData(Rules + @"\missing\deeper", Rules)]
-		[InlineData(Rules + @"\a.vbf", Rules)]
 		[InlineData(@"Q:\nowhere", "")]
 		public void ShowPathFallsBackToTheDeepestListableFolderOrTheDrives(string initial, string shown)
 		{

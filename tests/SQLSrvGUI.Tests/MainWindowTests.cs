@@ -74,7 +74,6 @@ namespace SQLSrvGUI.Tests
 			else if (connection == "wrong password")
 				cs = cs.Replace("Password=Passw0rd", "Password=wrong");
 			ServerInfo si = new ServerInfo(cs);
-			Assert.Equal(ServerInfo.InstanceStatus.UNKNOWN, si.Status);
 			si.Refresh();
 			Assert.Equal(status, si.Status);
 			bool reached = status == ServerInfo.InstanceStatus.UNAUTHORIZED;

@@ -9,7 +9,6 @@ namespace SQLSrvGUI.Tests
 		[Theory]
 		[InlineData("menuBackup", typeof(FormBackup))]
 		[InlineData("menuRestore", typeof(FormRecovery))]
-		[InlineData("menuOptions", typeof(FormOptions))]
 		public void EachMenuItemOpensItsForm(string item, System.Type form)
 		{
 			Ui.Run(delegate

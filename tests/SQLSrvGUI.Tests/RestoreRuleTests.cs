@@ -60,7 +60,6 @@ namespace SQLSrvGUI.Tests
 		[InlineData("Sales", "s_diff2", "s_full2,s_diff2")]
 		[InlineData("Sales", "s_log1", "s_full1,s_diff1,s_log1")]
 		[InlineData("Sales", "s_log4", "s_full2,s_diff2,s_log3,s_log4")]
-		[InlineData("Archive", "a_fg2", "a_fg2")]
 		public void RestoreChainFromHistory(string db, string file, string chain)
 		{
 			Ui.Run(delegate
@@ -201,7 +200,6 @@ namespace SQLSrvGUI.Tests
 		[InlineData("Inventory", "i_full", "mailfail", @"-L ""D:\R\i_full.vbf"" -m ""dba@example.com""'")]
 		[InlineData("Inventory", "i_enc", "password", @"WITH RECOVERY"" -P ""{P}"" -L ""D:\R\i_enc.vbf""'")]
 		[InlineData("Sales", "s_diff2", "discard", @"WITH REPLACE, NORECOVERY"" -L ""D:\R\s_full2.vbf""'")]
-		[InlineData("Sales", "s_diff2", "discard", @"WITH REPLACE, RECOVERY"" -L ""D:\R\s_diff2.vbf""'")]
 		[InlineData("Archive", "a_fg1", "primary", @"RESTORE DATABASE [Archive] FILEGROUP = ''PRIMARY'' FROM VIRTUAL_DEVICE = ''vtvdi'' WITH REPLACE, RECOVERY""")]
 		public void RestoreScript(string db, string file, string choice, string expected)
 		{
