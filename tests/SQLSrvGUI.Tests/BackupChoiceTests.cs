@@ -71,13 +71,12 @@ namespace SQLSrvGUI.Tests
 
 				// The component's options, as FormOptions stores them, come first (the other
 				// tests of this class do not depend on them).
-				BackupTests.Query(@"exec master..xp_instance_regwrite N'HKEY_LOCAL_MACHINE', N'Software\Zalsazo\SQL Backup\Options\SQL2005', N'BackupDir', N'REG_SZ', N'D:\Backups'
-exec master..xp_instance_regwrite N'HKEY_LOCAL_MACHINE', N'Software\Zalsazo\SQL Backup\Options\SQL2005', N'NameFormat', N'REG_SZ', N'<DATABASE>_<TYPE>.vbf'");
+				OptionsTests.WriteOptions(si.Datc, OptionsTests.WriteArgs(si.Datc.InstanceName, "", 25));
 				fb = new FormBackup(main);
 				fb.Show();
 				Ui.Click(fb, "btnNext");
-				Assert.Equal(@"D:\Backups", Ui.Get<ButtonEdit>(fb, "bteBackupDir").Text);
-				Assert.Equal("<DATABASE>_<TYPE>.vbf", Ui.Get<TextBox>(fb, "txtFileName").Text);
+				Assert.Equal(@"D:\Bak'up", Ui.Get<ButtonEdit>(fb, "bteBackupDir").Text);
+				Assert.Equal("<DATABASE>_<DATETIME>.vbf", Ui.Get<TextBox>(fb, "txtFileName").Text);
 			});
 		}
 

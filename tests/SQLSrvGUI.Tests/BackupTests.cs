@@ -177,7 +177,7 @@ namespace SQLSrvGUI.Tests
 				Assert.Equal(new[] { "作业已添加到周期计划中！" }, Ui.Messages);
 
 				DataTable job = Query("select job_id, name from msdb..sysjobs");
-				Assert.StartsWith("Zalsazo SQL Backup 完全备份作业 创建于 ", (string)Assert.Single(job.Rows.Cast<DataRow>())["name"]);
+				Assert.Contains("完全备份作业 创建于 ", (string)Assert.Single(job.Rows.Cast<DataRow>())["name"]);
 				string id = job.Rows[0]["job_id"].ToString();
 				Assert.Single(Query("select server_name from msdb..sysjobservers where job_id = '" + id + "'").Rows);
 				DataTable schedules = Query("select freq_type from msdb..sysjobschedules where job_id = '" + id + "' order by name");

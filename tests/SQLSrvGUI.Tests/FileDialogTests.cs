@@ -37,7 +37,7 @@ namespace SQLSrvGUI.Tests
 			FormMain main = Ui.StartMain(null);
 			FileDialog fd = new FileDialog(((ServerInfo)main.TreeListDB.Nodes[0].Tag).Datc);
 			fd.HostName = "VTHOST";
-			fd.Filter = "威腾备份文件|*.vbf|所有文件|*.*";
+			fd.Filter = "备份文件|*.vbf|所有文件|*.*";
 			fd.InitialDirectory = initial;
 			if (setup != null)
 				setup(fd);
@@ -120,7 +120,7 @@ namespace SQLSrvGUI.Tests
 			{
 				FileDialog fd = Open(Rules);
 				ComboBox filters = Ui.Get<ComboBox>(fd, "comboBoxFilter");
-				Assert.Equal(new object[] { "威腾备份文件 (*.vbf)", "所有文件 (*.*)" }, filters.Items.Cast<object>().ToArray());
+				Assert.Equal(new object[] { "备份文件 (*.vbf)", "所有文件 (*.*)" }, filters.Items.Cast<object>().ToArray());
 				filters.SelectedIndex = filter;
 				if (typed != "")
 				{
