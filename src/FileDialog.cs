@@ -163,7 +163,9 @@ namespace SQLSrvGUI {
                 e.Graphics.DrawImage(img, e.Bounds.Location);
                 left = (left + (img.Width + 2));
             }
-            e.Graphics.DrawString(combo.Text, e.Font, new SolidBrush(e.ForeColor), left, (e.Bounds.Top + 2));
+            using (SolidBrush brush = new SolidBrush(e.ForeColor)) {
+                e.Graphics.DrawString(combo.Text, e.Font, brush, left, (e.Bounds.Top + 2));
+            }
             e.DrawFocusRectangle();
         }
         
@@ -345,10 +347,10 @@ namespace SQLSrvGUI {
                 this.Close();
                 return;
             }
-            // With CheckFileExists off and no wildcards, the typed name is joined to the current
-            // folder and returned without being looked up. Any other typed text is applied as a
-            // filter.
-            if (((this.checkExists == false) 
+            // With CheckFileExists off and a typed name without wildcards, the name is joined to the
+            // current folder and returned without being looked up. Any other typed text is applied
+            // as a filter; no text lists the folder again.
+            if (((this.checkExists == false) && (this.textBoxFileName.Text != "")
                         && ((this.textBoxFileName.Text.Contains("?") == false) 
                         && (this.textBoxFileName.Text.Contains("*") == false)))) {
                 this.selectedFiles = new string[] {
@@ -485,7 +487,8 @@ namespace SQLSrvGUI {
                 string pt;
                 // Turns the wildcard pattern into an anchored regex. A trailing ".*" is dropped
                 // first. For example, "*.txt" gives "^.*\.txt$", "a?.log" gives "^a.\.log$", and
-                // "*.*" gives "^.*$".
+                // "*.*" gives "^.*$". Other characters match as typed, in any case, as the
+                // server's file names do.
                 if ((this.pattern.EndsWith(".*") == true)) {
                     pt = this.pattern.Substring(0, (this.pattern.Length - 2));
                 }
@@ -494,7 +497,7 @@ namespace SQLSrvGUI {
                 }
                 if (((this.pattern != null) 
                             && ((this.pattern != "") && (this.pattern != "*")))) {
-                    pt = string.Concat("^", pt.Replace(".", "\\.").Replace("*", ".*").Replace('?', '.'), "$");
+                    pt = string.Concat("^", Regex.Escape(pt).Replace("\\*", ".*").Replace("\\?", "."), "$");
                 }
                 else {
                     pt = "^.*$";
@@ -506,7 +509,7 @@ namespace SQLSrvGUI {
                     if ((row["type"] as string) != "F") {
                         this.listViewFiles.Items.Add("d", text, "closed_folder");
                     }
-                    else if (Regex.IsMatch(text, pt)) {
+                    else if (Regex.IsMatch(text, pt, RegexOptions.IgnoreCase)) {
                         string ext = Path.GetExtension(text).ToLower();
                         // A file with no extension is keyed by ".", so it still gets an icon
                         // entry.

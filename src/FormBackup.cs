@@ -1880,9 +1880,8 @@ namespace SQLSrvGUI{
 								MessageBox.Show( this, "选择了文件组备份但没有文件(组)被选中！", "错误", MessageBoxButtons.OK,MessageBoxIcon.Error );
 								return;
 							}
-							for( int i=0; i<arrFile.Count; i++ ){
-								xmlWriter.WriteAttributeString( strFG, (string)arrFile[i] );
-							}
+							// 一个文件组只能写一个同名属性，多个文件以 * 分隔
+							xmlWriter.WriteAttributeString( strFG, string.Join( "*", (string[])arrFile.ToArray( typeof(string) ) ) );
 						}
 					}
 					xmlWriter.WriteStartElement("Selection");
@@ -1908,7 +1907,7 @@ namespace SQLSrvGUI{
 					xmlWriter.WriteAttributeString("DelSameDBBS", bdDetail.TgSet.bDelSameDBBS.ToString() );
 					xmlWriter.WriteAttributeString("DelBeforeBackup", bdDetail.TgSet.bDelBefBac.ToString() );
 					xmlWriter.WriteAttributeString("DelLongerThan", bdDetail.TgSet.iDelLongerThan.ToString() );
-					xmlWriter.WriteAttributeString("Unit", bdDetail.TgSet.unit==BakDetail.TimeUnit.Day?"Days":"Months" );
+					xmlWriter.WriteAttributeString("Unit", bdDetail.TgSet.unit==BakDetail.TimeUnit.Day?"Days":"Hours" );
 					xmlWriter.WriteEndElement();
 					xmlWriter.WriteStartElement("Option");
 					xmlWriter.WriteAttributeString("Type", bdDetail.OptSet.Type.ToString() );
@@ -1983,6 +1982,7 @@ namespace SQLSrvGUI{
 							using( dataReader = datc.ExecReader( dataCommand ) ){
 								if( !dataReader.Read() || dataReader.GetSqlInt32(0)!=0 ){
 									MessageBox.Show( this, "添加作业失败：系统存储过程 sp_add_jobserver 返回错误！", "错误", MessageBoxButtons.OK,MessageBoxIcon.Error );
+									return;
 								}
 								dataReader.Close();
 							}
@@ -2010,6 +2010,7 @@ namespace SQLSrvGUI{
 								using( dataReader = datc.ExecReader( dataCommand ) ){
 									if( !dataReader.Read() || dataReader.GetSqlInt32(0)!=0){
 										MessageBox.Show( this, "添加作业失败：系统存储过程 sp_add_jobschedule 返回错误！", "错误", MessageBoxButtons.OK,MessageBoxIcon.Error );
+										return;
 									}
 									dataReader.Close();
 								}
@@ -2032,6 +2033,7 @@ select @rs", strJobID, bdDetail.strProc.Replace("'", "''").Replace( "master..vtb
 									MessageBox.Show( this, "添加作业失败：系统存储过程 sp_add_jobstep 返回错误！", "错误", MessageBoxButtons.OK,MessageBoxIcon.Error );
 								}
 								else{
+									dataReader.Close();	// 刷新实例信息要用同一连接
 									frmMain.UpdateDBInfo( datc );
 									MessageBox.Show( this, "作业已添加到周期计划中！", "信息", MessageBoxButtons.OK, MessageBoxIcon.Information );
 									this.DialogResult = DialogResult.OK;
@@ -2963,6 +2965,7 @@ select @rs", strJobID, bdDetail.strProc.Replace("'", "''").Replace( "master..vtb
 			}
 			else{
 				btnNext.Enabled = true;
+				btnFinish.Enabled = false;	// 从最后一页返回时
 			}
 		}
 		// 设置所有 TreeListNode 为 T/F, 范围：treeViewDB.Nodes[0](全部)下所有子节点

@@ -985,9 +985,14 @@ namespace SQLSrvGUI
 		private void buttonOK_Click(object sender, System.EventArgs e)
 		{
 			// Pending edits go through the same validation and save as Apply before the dialog
-			// closes.
+			// closes. Apply still enabled means they failed, so the dialog stays open with them.
 			if(buttonApply.Enabled)
 				buttonApply.PerformClick();
+			if(buttonApply.Enabled)
+			{
+				this.DialogResult = DialogResult.None;
+				return;
+			}
 			this.Close();
 		}
 

@@ -203,8 +203,8 @@ namespace SQLSrvGUI
 				return;
 
 			// A server is matched by its display text in the main tree. If no node matches, si
-			// keeps the value it had before, so the null check below only catches a node whose Tag
-			// is not a ServerInfo, or a first lookup.
+			// stays null and the null check below reports the server as deleted.
+			si = null;
 			foreach (TreeListNode tln in frmMain.TreeListDB.Nodes)
 			{
 				if ((string) tln.GetValue(0) == cbSqlServ.Text)
@@ -235,6 +235,7 @@ namespace SQLSrvGUI
 			if(cbSqlServ2.Text == "")
 				return;
 
+			si = null;
 			foreach (TreeListNode tln in frmMain.TreeListDB.Nodes)
 			{
 				if ((string) tln.GetValue(0) == cbSqlServ2.Text)
@@ -672,7 +673,7 @@ select @backupdir [backupdir]";
 
 			// 界面按钮失效
 			btnRemove.Enabled = btnRemAll.Enabled = false;
-			panelError.Visible = false;
+			panelWarning2.Visible = panelError.Visible = false;
 			panelDecrypt2.Enabled = false;
 		}
 

@@ -214,8 +214,9 @@ namespace SQLSrvGUI
                                         // Each MOVE target is the root node's folder and the
                                         // group's folder joined with the file's name column.
                                         // InitTreeListFile leaves the folder on the root when every
-                                        // group shares one, else on each group.
-                                        str4 = str4 + "MOVE ''" + QuoteScriptLiteral(Convert.ToString(node3[0])) + "'' TO ''" + QuoteScriptLiteral(Convert.ToString(this.treeListFile.Nodes[0][1]) + Convert.ToString(node3.ParentNode[1]) + @"\" + Convert.ToString(node3[1])) + "'', ";
+                                        // group shares one, else on each group. A file of a group
+                                        // spread over several folders keeps its full path.
+                                        str4 = str4 + "MOVE ''" + QuoteScriptLiteral(Convert.ToString(node3[0])) + "'' TO ''" + QuoteScriptLiteral((Convert.ToString(node3[1]).IndexOf('\\') != -1 ? "" : Convert.ToString(this.treeListFile.Nodes[0][1]) + Convert.ToString(node3.ParentNode[1]) + @"\") + Convert.ToString(node3[1])) + "'', ";
                                     }
                                 }
                             }
@@ -319,12 +320,12 @@ namespace SQLSrvGUI
                             {
                                 if (flag)
                                 {
-                                    this.treeListSummary.AppendNode(new object[] { "数据文件", this.treeListFile.Nodes[0][1] + (node4.ParentNode[1] + @"\") + node4[1] }, parentNode);
+                                    this.treeListSummary.AppendNode(new object[] { "数据文件", (Convert.ToString(node4[1]).IndexOf('\\') != -1 ? "" : this.treeListFile.Nodes[0][1] + (node4.ParentNode[1] + @"\")) + node4[1] }, parentNode);
                                     flag = false;
                                 }
                                 else
                                 {
-                                    this.treeListSummary.AppendNode(new object[] { "", this.treeListFile.Nodes[0][1] + (node4.ParentNode[1] + @"\") + node4[1] }, parentNode);
+                                    this.treeListSummary.AppendNode(new object[] { "", (Convert.ToString(node4[1]).IndexOf('\\') != -1 ? "" : this.treeListFile.Nodes[0][1] + (node4.ParentNode[1] + @"\")) + node4[1] }, parentNode);
                                 }
                             }
                         }
@@ -593,7 +594,7 @@ namespace SQLSrvGUI
         private void EnableButtons(int iStep)
         {
             // Back is disabled only on the first page. The last page enables Finish; every other
-            // page enables Next.
+            // page enables Next and disables Finish, which Back may leave on.
             this.btnBack.Enabled = iStep != 0;
             if (iStep == (this.tabControl.TabCount - 1))
             {
@@ -602,6 +603,7 @@ namespace SQLSrvGUI
             else
             {
                 this.btnNext.Enabled = true;
+                this.btnFinish.Enabled = false;
             }
         }
 
@@ -807,9 +809,9 @@ namespace SQLSrvGUI
                         foreach (TreeListNode node4 in node3.Nodes)
                         {
                             string str = (string) node4.GetValue(1);
-                            // Only the part after the first backslash is renamed; the folder
+                            // Only the part after the last backslash is renamed; the folder
                             // prefix is kept as is.
-                            int index = str.IndexOf('\\');
+                            int index = str.LastIndexOf('\\');
                             if (index != -1)
                             {
                                 string input = str.Substring(index + 1);

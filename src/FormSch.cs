@@ -141,7 +141,6 @@ namespace SQLSrvGUI
 				= this.dateTimePickerOnceTime.Value = System.DateTime.Now.AddMinutes(10);
 
 			this.dateTimePickerStartDate.MinDate 
-				= this.dateTimePickerEndDate.MinDate 
 				= this.dateTimePickerOnceDate.MinDate = new DateTime(2000,1,1);
 			
 			DescSingle();
@@ -954,7 +953,7 @@ namespace SQLSrvGUI
 			// 
 			this.UpDownDayOfMonthInterv.Location = new System.Drawing.Point(192, 24);
 			this.UpDownDayOfMonthInterv.Maximum = new System.Decimal(new int[] {
-																				   30,
+																				   31,
 																				   0,
 																				   0,
 																				   0});

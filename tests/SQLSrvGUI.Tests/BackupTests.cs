@@ -142,6 +142,9 @@ namespace SQLSrvGUI.Tests
 				FormMain main = Ui.StartMain("Sales");
 				FormBackup fb = WizardToSummary(main, null);
 				Assert.Equal(6, Ui.Get<TabControl>(fb, "tabControlSteps").SelectedIndex);
+				Ui.Click(fb, "btnBack");
+				Assert.False(Ui.Get<Button>(fb, "btnFinish").Enabled);
+				Ui.Click(fb, "btnNext");
 				string log = Run(main, fb);
 				Assert.Contains("Database 'Sales' backed up to", log);
 				Assert.Single(Directory.GetFiles(server.HostPath(BackupDir), "FULL_SQL2005_Sales_*.vbf"));
@@ -158,6 +161,8 @@ namespace SQLSrvGUI.Tests
 			Ui.Run(delegate
 			{
 				FormMain main = Ui.StartMain("Archive");
+				ServerInfo si = (ServerInfo)main.TreeListDB.Nodes[0].Tag;
+				ServerInfo.InstanceStatus status = si.Status;
 				FormBackup fb = WizardToSummary(main, (f, page) =>
 				{
 					if (page != 3)
@@ -175,6 +180,9 @@ namespace SQLSrvGUI.Tests
 				});
 				Ui.Click(fb, "btnFinish");
 				Assert.Equal(new[] { "作业已添加到周期计划中！" }, Ui.Messages);
+				// The instance is read again after the job is added, and reads as before.
+				Assert.Equal(status, si.Status);
+				Assert.NotNull(si.Datc);
 
 				DataTable job = Query("select job_id, name from msdb..sysjobs");
 				Assert.Contains("完全备份作业 创建于 ", (string)Assert.Single(job.Rows.Cast<DataRow>())["name"]);

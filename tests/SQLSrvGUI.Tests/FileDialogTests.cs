@@ -114,6 +114,8 @@ namespace SQLSrvGUI.Tests
 		[InlineData(1, "log", 1, "Sub,log1.log")]
 		[InlineData(1, "?.vbf", 0, "Sub,a.vbf,b.vbf")]
 		[InlineData(0, "*.txt", 0, "Sub,notes.txt")]
+		[InlineData(1, "[1]", 1, "Sub")]
+		[InlineData(1, "*.VBF", 1, "Sub,a.vbf,b.vbf")]
 		public void FilterAndTypedPatternSelectTheListedFiles(int filter, string typed, int filterAfter, string listed)
 		{
 			Ui.Run(delegate

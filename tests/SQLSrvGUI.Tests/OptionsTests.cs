@@ -108,6 +108,10 @@ namespace SQLSrvGUI.Tests
 					Ui.Call(fo, "buttonApply_Click", null, EventArgs.Empty);
 					Assert.Equal(error ?? "", field == null ? "" : Ui.Get<ErrorProvider>(fo, "errorProvider").GetError(Ui.Get<TextBox>(fo, field)));
 					Assert.Equal(error == null ? from : before, stored());
+					// OK saves like Apply; it closes only when nothing is left unsaved.
+					fo.Show();
+					Ui.Click(fo, "buttonOK");
+					Assert.Equal(error != null, fo.Visible);
 				}
 			});
 		}

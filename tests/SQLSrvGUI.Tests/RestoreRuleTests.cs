@@ -147,7 +147,7 @@ namespace SQLSrvGUI.Tests
 		[Theory]
 		[InlineData("Sales", "Sales.mdf|Sales_log.ldf", "Copy.mdf|Copy_log.ldf")]
 		[InlineData("Sales", "Sales_1.mdf|data.ndf|raw", "Copy_1.mdf|Copy_2.ndf|Copy_3")]
-		[InlineData("Sales", @"D:\SQLData\Sales_Data.mdf", @"D:\SQLData\Copy_Data.mdf")]
+		[InlineData("Sales", @"D:\Sales\Sales.mdf|D:\SQLData\Sub\data.ndf", @"D:\Sales\Copy.mdf|D:\SQLData\Sub\Copy_1.ndf")]
 		[InlineData("Copy", "Sales.mdf|raw", "Sales.mdf|raw")]
 		public void FileNamesForNewDatabase(string dest, string names, string renamed)
 		{
@@ -164,6 +164,21 @@ namespace SQLSrvGUI.Tests
 				Ui.Call(fr, "UpdateTreeListFile");
 				Assert.Equal(renamed, string.Join("|", group.Nodes.Cast<TreeListNode>().Select(n => (string)n[1])));
 				Assert.Equal(dest != "Copy", Ui.Get<DevExpress.XtraTreeList.Columns.TreeListColumn>(fr, "treeListColumnFileName").OptionsColumn.ReadOnly);
+			});
+		}
+
+		/// <summary>A server whose node has left the main tree is reported as deleted in either source's list.</summary>
+		[Theory]
+		[InlineData("cbSqlServ")]
+		[InlineData("cbSqlServ2")]
+		public void AServerNoLongerInTheMainTreeIsReportedDeleted(string list)
+		{
+			Ui.Run(delegate
+			{
+				FormRecovery fr = Open(Ui.StartMain("Sales"));
+				ComboBox servers = Ui.Get<ComboBox>(fr, list);
+				servers.SelectedIndex = servers.Items.Add(@"OLDHOST\GONE");
+				Assert.Equal("该数据库服务器已被删除", Ui.Get<ErrorProvider>(fr, "errorProvider").GetError(servers));
 			});
 		}
 

@@ -147,6 +147,9 @@ namespace SQLSrvGUI.Tests
 				Ui.Call(fr, "bteUndoFile_ButtonClick", null, null);
 				Assert.Equal(@"D:\Backup\undo_archive.dat", Ui.Get<DevExpress.XtraEditors.ButtonEdit>(fr, "bteUndoFile").Text);
 				Assert.Equal(6, Next(fr));
+				Ui.Click(fr, "btnBack");
+				Assert.False(Ui.Get<Button>(fr, "btnFinish").Enabled);
+				Assert.Equal(6, Next(fr));
 				string script = Ui.Get<TextBox>(fr, "textBoxScript").Text;
 				Assert.Contains("STANDBY = ''D:\\Backup\\undo_archive.dat'', STOPAT = ''", script);
 				string summary = Summary(fr);
