@@ -182,7 +182,6 @@ namespace SQLSrvGUI.Tests
 			});
 		}
 
-		/// <summary>The restore script page 7 shows for one backup of the history and one choice on the pages before.</summary>
 		/// <summary>The target page: an existing name is refused only for a new database; over another database the log-tail page names that one.</summary>
 		[Fact]
 		public void TargetPageChecksTheNewNameAndTheTailPageNamesTheTarget()
@@ -207,6 +206,7 @@ namespace SQLSrvGUI.Tests
 			});
 		}
 
+		/// <summary>The restore script page 7 shows for one backup of the history and one choice on the pages before.</summary>
 		[Theory]
 		[InlineData("Archive", "a_full", "new", @"WITH MOVE ''Archive_Data'' TO ''D:\SQLData\ArchiveCopy.mdf'', MOVE ''Archive_Hist'' TO ''D:\SQLData\ArchiveCopy_Hist.ndf'', MOVE ''Archive_Log'' TO ''D:\SQLLogs\ArchiveCopy_log.ldf'', RECOVERY"" -L")]
 		[InlineData("Inventory", "i_full", "norecovery", @"[Inventory] FROM VIRTUAL_DEVICE = ''vtvdi'' WITH NORECOVERY"" -L")]
