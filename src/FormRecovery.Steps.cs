@@ -22,7 +22,6 @@ namespace SQLSrvGUI
     {
         private int PrepareStep(int iStep)
         {
-            int num = 0;
             switch (iStep)
             {
                 case 0:
@@ -50,16 +49,16 @@ namespace SQLSrvGUI
                     this.labelInstanceName2.Text = this.instanceName;
                     if (this.ViewBackupList.Count != 0)
                     {
-                        string str2 = this.ViewBackupList[0]["type"] as string;
+                        string backupType = this.ViewBackupList[0]["type"] as string;
                         // Only a full backup can create a new database. File-group backups may
                         // still pick files. Any other type forces overwrite and locks the file
                         // tree.
-                        if (str2 == "数据库-完全")
+                        if (backupType == "数据库-完全")
                         {
                             this.rdBtnNewDB.Enabled = true;
                             this.treeListFile.Enabled = true;
                         }
-                        else if (str2 == "文件(组)")
+                        else if (backupType == "文件(组)")
                         {
                             this.rdBtnOverWrite.PerformClick();
                             this.rdBtnNewDB.Enabled = false;
@@ -72,15 +71,15 @@ namespace SQLSrvGUI
                             this.treeListFile.Enabled = false;
                         }
                         this.cbDBToOW.Items.Clear();
-                        foreach (DataRow row2 in this.si.TableDBInfo.Rows)
+                        foreach (DataRow dbRow in this.si.TableDBInfo.Rows)
                         {
                             // For full or file-group backups, every database is offered as an
                             // overwrite target. For differential or log backups, only databases in
                             // standby or restoring state are offered, because only those can still
                             // accept further restores.
-                            if (((((str2 == "数据库-完全") || (str2 == "文件(组)")) || (((int) row2["IsInStandby"]) == 1)) || (((int) row2["IsRestoring"]) == 1)))
+                            if (backupType == "数据库-完全" || backupType == "文件(组)" || (int) dbRow["IsInStandby"] == 1 || (int) dbRow["IsRestoring"] == 1)
                             {
-                                this.cbDBToOW.Items.Add(row2["DatabaseName"]);
+                                this.cbDBToOW.Items.Add(dbRow["DatabaseName"]);
                             }
                         }
                         this.InitTreeListFile();
@@ -138,69 +137,69 @@ namespace SQLSrvGUI
                     this.textBoxScript.Text = "";
                     if (this.ViewBackupList.Count != 0)
                     {
-                        ArrayList list = new ArrayList();
-                        ArrayList list2 = new ArrayList();
+                        ArrayList commands = new ArrayList();
+                        ArrayList descriptions = new ArrayList();
                         foreach (DataRowView view in this.ViewBackupList)
                         {
                             DataRow row = view.Row;
-                            string str4 = @"master..vtbackup '-S ""RESTORE ";
-                            string item = "";
+                            string command = @"master..vtbackup '-S ""RESTORE ";
+                            string description = "";
                             if (((string) row["type"]) == "事务日志")
                             {
-                                str4 = str4 + "LOG [";
-                                item = "还原事务日志备份";
+                                command = command + "LOG [";
+                                description = "还原事务日志备份";
                             }
                             else if (((string) row["type"]) == "数据库-完全")
                             {
-                                str4 = str4 + "DATABASE [";
-                                item = "还原数据库完全备份";
+                                command = command + "DATABASE [";
+                                description = "还原数据库完全备份";
                             }
                             else if (((string) row["type"]) == "数据库-差异")
                             {
-                                str4 = str4 + "DATABASE [";
-                                item = "还原数据库差异备份";
+                                command = command + "DATABASE [";
+                                description = "还原数据库差异备份";
                             }
                             else if (((string) row["type"]) == "文件(组)")
                             {
-                                str4 = str4 + "DATABASE [";
-                                item = "还原文件(组)备份";
+                                command = command + "DATABASE [";
+                                description = "还原文件(组)备份";
                             }
-                            list2.Add(item);
-                            str4 = str4 + QuoteScriptIdentifier(this.destDBName);
+                            descriptions.Add(description);
+                            command = command + QuoteScriptIdentifier(this.destDBName);
                             if (((string) row["type"]) != "文件(组)")
                             {
-                                str4 = str4 + "] FROM VIRTUAL_DEVICE = ''vtvdi'' WITH ";
+                                command = command + "] FROM VIRTUAL_DEVICE = ''vtvdi'' WITH ";
                             }
                             else
                             {
-                                string str6 = "";
-                                foreach (TreeListNode node in this.treeListFileGroup.Nodes)
+                                string files = "";
+                                foreach (TreeListNode groupNode in this.treeListFileGroup.Nodes)
                                 {
                                     // ImageIndex 1 marks a fully checked group, which restores as
                                     // a whole FILEGROUP. ImageIndex 2 marks a partly checked
                                     // group, whose checked files are listed one by one.
-                                    if (node.ImageIndex == 1)
+                                    if (groupNode.ImageIndex == 1)
                                     {
-                                        str6 = str6 + "FILEGROUP = ''" + QuoteScriptLiteral(Convert.ToString(node[0])) + "'', ";
+                                        files = files + "FILEGROUP = ''" + QuoteScriptLiteral(Convert.ToString(groupNode[0])) + "'', ";
                                     }
-                                    else if (node.ImageIndex == 2)
+                                    else if (groupNode.ImageIndex == 2)
                                     {
-                                        foreach (TreeListNode node2 in node.Nodes)
+                                        foreach (TreeListNode fileNode in groupNode.Nodes)
                                         {
-                                            if (node2.ImageIndex == 1)
+                                            if (fileNode.ImageIndex == 1)
                                             {
-                                                str6 = str6 + "FILE = ''" + QuoteScriptLiteral(Convert.ToString(node2[0])) + "'', ";
+                                                files = files + "FILE = ''" + QuoteScriptLiteral(Convert.ToString(fileNode[0])) + "'', ";
                                             }
                                         }
                                     }
                                 }
                                 // Drops the trailing ", " left by the last FILEGROUP or FILE
                                 // clause. If nothing was ticked, the string stays empty.
-                                if (str6.Length > 2)
+                                if (files.Length > 2)
                                 {
-                                    str6 = str6.Remove(str6.Length - 2);
+                                    files = files.Remove(files.Length - 2);
                                 }
-                                str4 = str4 + "] " + str6 + " FROM VIRTUAL_DEVICE = ''vtvdi'' WITH ";
+                                command = command + "] " + files + " FROM VIRTUAL_DEVICE = ''vtvdi'' WITH ";
                             }
                             // Files are relocated only for a full database backup restored under a
                             // new name. Differential and log restores reuse the files the full
@@ -209,14 +208,14 @@ namespace SQLSrvGUI
                             {
                                 for (int i = 0; i < this.treeListFile.Nodes[0].Nodes.Count; i++)
                                 {
-                                    foreach (TreeListNode node3 in this.treeListFile.Nodes[0].Nodes[i].Nodes)
+                                    foreach (TreeListNode fileNode in this.treeListFile.Nodes[0].Nodes[i].Nodes)
                                     {
                                         // Each MOVE target is the root node's folder and the
                                         // group's folder joined with the file's name column.
                                         // InitTreeListFile leaves the folder on the root when every
                                         // group shares one, else on each group. A file of a group
                                         // spread over several folders keeps its full path.
-                                        str4 = str4 + "MOVE ''" + QuoteScriptLiteral(Convert.ToString(node3[0])) + "'' TO ''" + QuoteScriptLiteral((Convert.ToString(node3[1]).IndexOf('\\') != -1 ? "" : Convert.ToString(this.treeListFile.Nodes[0][1]) + Convert.ToString(node3.ParentNode[1]) + @"\") + Convert.ToString(node3[1])) + "'', ";
+                                        command = command + "MOVE ''" + QuoteScriptLiteral(Convert.ToString(fileNode[0])) + "'' TO ''" + QuoteScriptLiteral((Convert.ToString(fileNode[1]).IndexOf('\\') != -1 ? "" : Convert.ToString(this.treeListFile.Nodes[0][1]) + Convert.ToString(fileNode.ParentNode[1]) + @"\") + Convert.ToString(fileNode[1])) + "'', ";
                                     }
                                 }
                             }
@@ -224,46 +223,46 @@ namespace SQLSrvGUI
                             // or when the user chose to discard the log tail.
                             if ((this.rdBtnOverWrite.Checked && (this.dbName != this.destDBName)) || this.rdBtnDiscardLog.Checked)
                             {
-                                str4 = str4 + "REPLACE, ";
+                                command = command + "REPLACE, ";
                             }
-                            // list holds one entry per row already processed, so this is true for
-                            // every backup except the last. Earlier backups are restored WITH
+                            // commands holds one entry per row already processed, so this is true
+                            // for every backup except the last. Earlier backups are restored WITH
                             // NORECOVERY so later ones can still be applied. Only the last one
                             // takes the chosen recovery state and the optional STOPAT.
-                            if (list.Count != (this.ViewBackupList.Count - 1))
+                            if (commands.Count != (this.ViewBackupList.Count - 1))
                             {
-                                str4 = str4 + "NORECOVERY";
+                                command = command + "NORECOVERY";
                             }
                             else
                             {
                                 if (this.rbWithRecv.Checked)
                                 {
-                                    str4 = str4 + "RECOVERY";
+                                    command = command + "RECOVERY";
                                 }
                                 else if (this.rbWithNoRecv.Checked)
                                 {
-                                    str4 = str4 + "NORECOVERY";
+                                    command = command + "NORECOVERY";
                                 }
                                 else
                                 {
-                                    str4 = str4 + "STANDBY = ''" + QuoteScriptLiteral(this.bteUndoFile.Text) + "''";
+                                    command = command + "STANDBY = ''" + QuoteScriptLiteral(this.bteUndoFile.Text) + "''";
                                 }
                                 if (this.checkBoxLog.Checked)
                                 {
-                                    str4 = str4 + ", STOPAT = ''" + QuoteScriptLiteral(this.timePickerLog.Text) + "''";
+                                    command = command + ", STOPAT = ''" + QuoteScriptLiteral(this.timePickerLog.Text) + "''";
                                 }
                             }
-                            str4 = str4 + "\"";
+                            command = command + "\"";
                             if (!row.IsNull("passwd"))
                             {
                                 // The password is encrypted before it is written into the script,
                                 // so the plain text never appears in the script text or on the
                                 // command line.
-                                str4 = str4 + " -P \"" + new Encrypt().EncryptString((string) row["passwd"]) + "\"";
+                                command = command + " -P \"" + new Encrypt().EncryptString((string) row["passwd"]) + "\"";
                             }
                             // The backup file name only sits inside the outer single-quoted
                             // argument, so its quotes are doubled once, not four times.
-                            str4 = str4 + " -L \"" + ((string) row["filename"]).Replace("'", "''") + "\"";
+                            command = command + " -L \"" + ((string) row["filename"]).Replace("'", "''") + "\"";
                             if (this.chkEmail.Checked)
                             {
                                 if (this.chkSendOnlyFail.Checked)
@@ -271,18 +270,18 @@ namespace SQLSrvGUI
                                     // Lowercase -m requests mail on failure only; uppercase -M
                                     // requests mail always. This matches the summary text built
                                     // below.
-                                    str4 = str4 + " -m \"" + this.txtEmailAddr.Text + "\"";
+                                    command = command + " -m \"" + this.txtEmailAddr.Text + "\"";
                                 }
                                 else
                                 {
-                                    str4 = str4 + " -M \"" + this.txtEmailAddr.Text + "\"";
+                                    command = command + " -M \"" + this.txtEmailAddr.Text + "\"";
                                 }
                             }
-                            str4 = str4 + "'\r\n";
-                            list.Add(str4);
+                            command = command + "'\r\n";
+                            commands.Add(command);
                         }
-                        this.cmdProc = (string[]) list.ToArray(Type.GetType("System.String"));
-                        this.cmdDesc = (string[]) list2.ToArray(Type.GetType("System.String"));
+                        this.cmdProc = (string[]) commands.ToArray(Type.GetType("System.String"));
+                        this.cmdDesc = (string[]) descriptions.ToArray(Type.GetType("System.String"));
                         this.cmdLine = new string[this.cmdProc.Length];
                         for (int i = 0; i < this.cmdProc.Length; i++)
                         {
@@ -307,7 +306,7 @@ namespace SQLSrvGUI
                         // Only the first data-file row carries the label; the following rows leave
                         // the label column blank. The same pattern is used for backup file names
                         // below.
-                        bool flag = true;
+                        bool firstLine = true;
                         for (int i = 0; this.treeListFile.Nodes.Count != 0 && i < this.treeListFile.Nodes[0].Nodes.Count; i++)
                         {
                             // The tree is empty when TableFileList was null, so there are no files
@@ -316,16 +315,16 @@ namespace SQLSrvGUI
                             {
                                 break;
                             }
-                            foreach (TreeListNode node4 in this.treeListFile.Nodes[0].Nodes[i].Nodes)
+                            foreach (TreeListNode fileNode in this.treeListFile.Nodes[0].Nodes[i].Nodes)
                             {
-                                if (flag)
+                                if (firstLine)
                                 {
-                                    this.treeListSummary.AppendNode(new object[] { "数据文件", (Convert.ToString(node4[1]).IndexOf('\\') != -1 ? "" : this.treeListFile.Nodes[0][1] + (node4.ParentNode[1] + @"\")) + node4[1] }, parentNode);
-                                    flag = false;
+                                    this.treeListSummary.AppendNode(new object[] { "数据文件", (Convert.ToString(fileNode[1]).IndexOf('\\') != -1 ? "" : this.treeListFile.Nodes[0][1] + (fileNode.ParentNode[1] + @"\")) + fileNode[1] }, parentNode);
+                                    firstLine = false;
                                 }
                                 else
                                 {
-                                    this.treeListSummary.AppendNode(new object[] { "", (Convert.ToString(node4[1]).IndexOf('\\') != -1 ? "" : this.treeListFile.Nodes[0][1] + (node4.ParentNode[1] + @"\")) + node4[1] }, parentNode);
+                                    this.treeListSummary.AppendNode(new object[] { "", (Convert.ToString(fileNode[1]).IndexOf('\\') != -1 ? "" : this.treeListFile.Nodes[0][1] + (fileNode.ParentNode[1] + @"\")) + fileNode[1] }, parentNode);
                                 }
                             }
                         }
@@ -335,41 +334,41 @@ namespace SQLSrvGUI
                         string sqlServer = (this.cbChooseFrom.SelectedIndex == 0) ? this.si.ServerName : ((string) this.RowHeader["ServerName"]).Trim();
                         this.treeListSummary.AppendNode(new object[] { "SQL Server", sqlServer }, parentNode);
                         this.treeListSummary.AppendNode(new object[] { "数据库", this.dbName }, parentNode);
-                        flag = true;
+                        firstLine = true;
                         // Collects each backup type once, in first-seen order, for the
                         // comma-separated type line.
-                        ArrayList list3 = new ArrayList();
-                        foreach (DataRowView view2 in this.ViewBackupList)
+                        ArrayList types = new ArrayList();
+                        foreach (DataRowView view in this.ViewBackupList)
                         {
-                            DataRow row2 = view2.Row;
-                            string item = (string) row2["type"];
-                            if (!list3.Contains(item))
+                            DataRow row = view.Row;
+                            string type = (string) row["type"];
+                            if (!types.Contains(type))
                             {
-                                list3.Add(item);
+                                types.Add(type);
                             }
-                            if (flag)
+                            if (firstLine)
                             {
-                                this.treeListSummary.AppendNode(new object[] { "文件名", row2["filename"] }, parentNode);
-                                flag = false;
+                                this.treeListSummary.AppendNode(new object[] { "文件名", row["filename"] }, parentNode);
+                                firstLine = false;
                             }
                             else
                             {
-                                this.treeListSummary.AppendNode(new object[] { "", row2["filename"] }, parentNode);
+                                this.treeListSummary.AppendNode(new object[] { "", row["filename"] }, parentNode);
                             }
                         }
-                        string str10 = "";
-                        bool flag2 = true;
-                        foreach (string str11 in list3)
+                        string typeText = "";
+                        bool first = true;
+                        foreach (string type in types)
                         {
-                            if (flag2)
+                            if (first)
                             {
-                                flag2 = false;
-                                str10 = str10 + str11;
+                                first = false;
+                                typeText = typeText + type;
                                 continue;
                             }
-                            str10 = str10 + ", " + str11;
+                            typeText = typeText + ", " + type;
                         }
-                        this.treeListSummary.AppendNode(new object[] { "类型", str10 }, parentNode);
+                        this.treeListSummary.AppendNode(new object[] { "类型", typeText }, parentNode);
                         parentNode = this.treeListSummary.AppendNode(new object[] { "设置：" }, -1);
                         if (this.checkBoxLog.Checked)
                         {
@@ -394,7 +393,7 @@ namespace SQLSrvGUI
                     }
                     break;
             }
-            return num;
+            return 0;
         }
 
         private int FinishStep(int iStep)
@@ -406,7 +405,7 @@ namespace SQLSrvGUI
                 this.ViewBackupList = null;
                 this.TableFileList = null;
             }
-            int num = 0;
+            int result = 0;
             this.errorProvider.Clear();
             switch (iStep)
             {
@@ -430,15 +429,15 @@ namespace SQLSrvGUI
                             return -1;
                         }
                         // Stays -1 unless at least one history row is ticked for restore.
-                        num = -1;
+                        result = -1;
                         foreach (DataRow row in ((DataTable) this.gridControlBKHistory.DataSource).Rows)
                         {
                             if (!row.IsNull("restore") && ((bool) row["restore"]))
                             {
-                                num = 0;
+                                result = 0;
                             }
                         }
-                        if (num != 0)
+                        if (result != 0)
                         {
                             this.errorProvider.SetError(this.gridControlBKHistory, "请选择备份文件");
                             return -1;
@@ -460,9 +459,9 @@ namespace SQLSrvGUI
                             this.errorProvider.SetError(this.panelFileList2, "请选择正确的备份文件");
                             return -1;
                         }
-                        foreach (DataRow row2 in ((DataTable) this.gridControlFileList2.DataSource).Rows)
+                        foreach (DataRow row in ((DataTable) this.gridControlFileList2.DataSource).Rows)
                         {
-                            if (((bool) row2["encrypted"]) && row2.IsNull("passwd"))
+                            if (((bool) row["encrypted"]) && row.IsNull("passwd"))
                             {
                                 this.errorProvider.SetError(this.panelFileList2, "有加密文件未输入密码");
                                 return -1;
@@ -476,20 +475,20 @@ namespace SQLSrvGUI
                     ((DataTable) this.gridControlFileList.DataSource).AcceptChanges();
                     // -2 means no row was ticked. It is kept apart from -1 so the missing-password
                     // check can return early on its own.
-                    num = -2;
-                    foreach (DataRow row3 in ((DataTable) this.gridControlFileList.DataSource).Rows)
+                    result = -2;
+                    foreach (DataRow row in ((DataTable) this.gridControlFileList.DataSource).Rows)
                     {
-                        if (!row3.IsNull("restore") && ((bool) row3["restore"]))
+                        if (!row.IsNull("restore") && ((bool) row["restore"]))
                         {
-                            num = 0;
-                            if (((bool) row3["encrypted"]) && row3.IsNull("passwd"))
+                            result = 0;
+                            if (((bool) row["encrypted"]) && row.IsNull("passwd"))
                             {
                                 this.errorProvider.SetError(this.panelFileList, "有加密文件未输入密码");
                                 return -1;
                             }
                         }
                     }
-                    if (num == -2)
+                    if (result == -2)
                     {
                         this.errorProvider.SetError(this.panelFileList, "请选择备份文件");
                         return -1;
@@ -501,7 +500,7 @@ namespace SQLSrvGUI
                     if (this.rdBtnOverWrite.Checked && (this.cbDBToOW.Text == ""))
                     {
                         this.errorProvider.SetError(this.cbDBToOW, "请选择数据库");
-                        num = -1;
+                        result = -1;
                     }
                     // A new database name must be entered and must not already exist on the
                     // server. The quote is doubled because the name is placed inside a DataView
@@ -509,7 +508,7 @@ namespace SQLSrvGUI
                     if (this.rdBtnNewDB.Checked && (this.textBoxNewDB.Text == ""))
                     {
                         this.errorProvider.SetError(this.textBoxNewDB, "请输入数据库名称");
-                        num = -1;
+                        result = -1;
                     }
                     else if (this.rdBtnNewDB.Checked)
                     {
@@ -520,7 +519,7 @@ namespace SQLSrvGUI
                         if (view.Count > 0)
                         {
                             this.errorProvider.SetError(this.textBoxNewDB, "该数据库已存在");
-                            num = -1;
+                            result = -1;
                         }
                     }
                     // Preselects the log-backup choice so the next step starts by asking for a
@@ -534,7 +533,7 @@ namespace SQLSrvGUI
                     if (this.rdBtnBkupLog.Checked && !this.label24.Visible)
                     {
                         this.errorProvider.SetError(this.btnBackup, "数据库仍处于不可还原状态，请使用备份操作");
-                        num = -1;
+                        result = -1;
                     }
                     break;
 
@@ -544,12 +543,12 @@ namespace SQLSrvGUI
                         if (this.bteUndoFile.Text == "")
                         {
                             this.errorProvider.SetError(this.bteUndoFile, "文件名不能为空");
-                            num = -1;
+                            result = -1;
                         }
                         else if (!Regex.IsMatch(this.bteUndoFile.Text, @"^[A-Za-z]:\\[^"":*?<>|\r\n\t]*$"))
                         {
                             this.errorProvider.SetError(this.bteUndoFile, "路径格式错误");
-                            num = -1;
+                            result = -1;
                         }
                     }
                     // The e-mail address is checked only when notification is on. The pattern
@@ -559,12 +558,12 @@ namespace SQLSrvGUI
                         if (this.txtEmailAddr.Text == "")
                         {
                             this.errorProvider.SetError(this.txtEmailAddr, "邮件地址不能为空");
-                            num = -1;
+                            result = -1;
                         }
                         else if (!Regex.IsMatch(this.txtEmailAddr.Text, @"^\w+([-+.]\w+)*@((([0-9]{1,3}\.){3}[0-9]{1,3})|(([\w-]+\.)+[a-zA-Z]{2,4}))$"))
                         {
                             this.errorProvider.SetError(this.txtEmailAddr, "邮件地址格式错误");
-                            num = -1;
+                            result = -1;
                         }
                     }
                     break;
@@ -572,7 +571,7 @@ namespace SQLSrvGUI
                 case 6:
                     break;
             }
-            return num;
+            return result;
         }
 
         private static string QuoteScriptLiteral(string value)
@@ -612,7 +611,7 @@ namespace SQLSrvGUI
             this.treeListFileGroup.ClearNodes();
             // File-group restore requires exactly one selected backup, and it must be of the
             // file(group) type.
-            if ((this.ViewBackupList.Count != 1) || !((this.ViewBackupList[0]["type"] as string) == "文件(组)"))
+            if (this.ViewBackupList.Count != 1 || (this.ViewBackupList[0]["type"] as string) != "文件(组)")
             {
                 MessageBox.Show(this, "必须且只能选择一个文件或文件组备份", "错误", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
@@ -630,26 +629,26 @@ namespace SQLSrvGUI
                     view.RowFilter = "Type = 'D'";
                 }
                 this.treeListFileGroup.BeginUnboundLoad();
-                foreach (DataRowView view2 in view)
+                foreach (DataRowView file in view)
                 {
-                    if (((string) view2["Type"]).Trim() == "D")
+                    if (((string) file["Type"]).Trim() == "D")
                     {
-                        bool flag = false;
-                        foreach (TreeListNode node in this.treeListFileGroup.Nodes)
+                        bool found = false;
+                        foreach (TreeListNode groupNode in this.treeListFileGroup.Nodes)
                         {
                             // Groups are matched by trimmed name. A file joins an existing group
                             // node; otherwise a new group node is created first. Both get image
                             // index 1, which starts them checked.
-                            if (((string) node.GetValue(0)) == ((string) view2["FileGroupName"]).Trim())
+                            if (((string) groupNode.GetValue(0)) == ((string) file["FileGroupName"]).Trim())
                             {
-                                flag = true;
-                                this.treeListFileGroup.AppendNode(new object[] { ((string) view2["LogicalName"]).Trim(), ((string) view2["PhysicalName"]).Trim() }, node.Id, 1, 1, -1);
+                                found = true;
+                                this.treeListFileGroup.AppendNode(new object[] { ((string) file["LogicalName"]).Trim(), ((string) file["PhysicalName"]).Trim() }, groupNode.Id, 1, 1, -1);
                                 break;
                             }
                         }
-                        if (!flag)
+                        if (!found)
                         {
-                            this.treeListFileGroup.AppendNode(new object[] { ((string) view2["LogicalName"]).Trim(), ((string) view2["PhysicalName"]).Trim() }, this.treeListFileGroup.AppendNode(new object[] { ((string) view2["FileGroupName"]).Trim(), "" }, -1, 1, 1, -1).Id, 1, 1, -1);
+                            this.treeListFileGroup.AppendNode(new object[] { ((string) file["LogicalName"]).Trim(), ((string) file["PhysicalName"]).Trim() }, this.treeListFileGroup.AppendNode(new object[] { ((string) file["FileGroupName"]).Trim(), "" }, -1, 1, 1, -1).Id, 1, 1, -1);
                         }
                     }
                 }
@@ -663,8 +662,8 @@ namespace SQLSrvGUI
             this.treeListFile.ClearNodes();
             if (this.TableFileList != null)
             {
-                bool flag;
-                string str;
+                bool sameRootFolder;
+                string rootFolder;
                 DataView view = new DataView(this.TableFileList);
                 if (!this.si.Version.StartsWith("8."))
                 {
@@ -678,21 +677,21 @@ namespace SQLSrvGUI
                 // child holding the log files. Column 0 is the logical name and column 1 is the
                 // path or folder.
                 TreeListNode parentNode = this.treeListFile.AppendNode(new object[] { "文件组", "" }, -1);
-                foreach (DataRowView view2 in view)
+                foreach (DataRowView file in view)
                 {
-                    bool flag2 = false;
-                    foreach (TreeListNode node2 in parentNode.Nodes)
+                    bool found = false;
+                    foreach (TreeListNode groupNode in parentNode.Nodes)
                     {
-                        if (((string) node2.GetValue(0)) == ((string) view2["FileGroupName"]).Trim())
+                        if (((string) groupNode.GetValue(0)) == ((string) file["FileGroupName"]).Trim())
                         {
-                            flag2 = true;
-                            this.treeListFile.AppendNode(new object[] { ((string) view2["LogicalName"]).Trim(), ((string) view2["PhysicalName"]).Trim() }, node2);
+                            found = true;
+                            this.treeListFile.AppendNode(new object[] { ((string) file["LogicalName"]).Trim(), ((string) file["PhysicalName"]).Trim() }, groupNode);
                             break;
                         }
                     }
-                    if (!flag2)
+                    if (!found)
                     {
-                        this.treeListFile.AppendNode(new object[] { ((string) view2["LogicalName"]).Trim(), ((string) view2["PhysicalName"]).Trim() }, this.treeListFile.AppendNode(new object[] { ((string) view2["FileGroupName"]).Trim(), "" }, parentNode));
+                        this.treeListFile.AppendNode(new object[] { ((string) file["LogicalName"]).Trim(), ((string) file["PhysicalName"]).Trim() }, this.treeListFile.AppendNode(new object[] { ((string) file["FileGroupName"]).Trim(), "" }, parentNode));
                     }
                 }
                 if (!this.si.Version.StartsWith("8."))
@@ -703,32 +702,32 @@ namespace SQLSrvGUI
                 {
                     view.RowFilter = "Type = 'L'";
                 }
-                TreeListNode node3 = this.treeListFile.AppendNode(new object[] { "(事务日志)", "" }, parentNode);
-                foreach (DataRowView view3 in view)
+                TreeListNode logNode = this.treeListFile.AppendNode(new object[] { "(事务日志)", "" }, parentNode);
+                foreach (DataRowView file in view)
                 {
-                    this.treeListFile.AppendNode(new object[] { ((string) view3["LogicalName"]).Trim(), ((string) view3["PhysicalName"]).Trim() }, node3);
+                    this.treeListFile.AppendNode(new object[] { ((string) file["LogicalName"]).Trim(), ((string) file["PhysicalName"]).Trim() }, logNode);
                 }
                 // Substring throws when a path has no backslash. The catch then leaves the
                 // remaining names as full paths. Nodes already shortened stay shortened.
                 try
                 {
-                    flag = true;
-                    str = null;
-                    foreach (TreeListNode node4 in parentNode.Nodes)
+                    sameRootFolder = true;
+                    rootFolder = null;
+                    foreach (TreeListNode groupNode in parentNode.Nodes)
                     {
-                        bool flag3 = true;
-                        string str2 = null;
-                        foreach (TreeListNode node5 in node4.Nodes)
+                        bool sameGroupFolder = true;
+                        string groupFolder = null;
+                        foreach (TreeListNode fileNode in groupNode.Nodes)
                         {
-                            string path = (string) node5.GetValue(1);
+                            string path = (string) fileNode.GetValue(1);
                             string folder = path.Substring(0, path.LastIndexOf('\\'));
-                            if (str2 == null)
+                            if (groupFolder == null)
                             {
-                                str2 = folder;
+                                groupFolder = folder;
                             }
-                            else if (str2.ToLower() != folder.ToLower())
+                            else if (groupFolder.ToLower() != folder.ToLower())
                             {
-                                flag3 = false;
+                                sameGroupFolder = false;
                                 break;
                             }
                         }
@@ -736,44 +735,44 @@ namespace SQLSrvGUI
                         // case-insensitively), the folder moves to the group node and each file
                         // keeps only its name. For example, D:\Data\a.mdf becomes a.mdf under a
                         // group holding D:\Data.
-                        if (flag3)
+                        if (sameGroupFolder)
                         {
-                            foreach (TreeListNode node5 in node4.Nodes)
+                            foreach (TreeListNode fileNode in groupNode.Nodes)
                             {
-                                node5.SetValue(1, ((string) node5.GetValue(1)).Remove(0, ((string) node5.GetValue(1)).LastIndexOf('\\') + 1));
+                                fileNode.SetValue(1, ((string) fileNode.GetValue(1)).Remove(0, ((string) fileNode.GetValue(1)).LastIndexOf('\\') + 1));
                             }
-                            node4.SetValue(1, str2);
+                            groupNode.SetValue(1, groupFolder);
                         }
-                        if (str == null)
+                        if (rootFolder == null)
                         {
-                            str = str2;
+                            rootFolder = groupFolder;
                         }
-                        else if (str.ToLower() != str2.ToLower())
+                        else if (rootFolder.ToLower() != groupFolder.ToLower())
                         {
-                            flag = false;
+                            sameRootFolder = false;
                         }
                     }
                     // When all groups share the same folder, it moves up once more to the root.
                     // The group folders are then cleared, which is the form the MOVE clauses read.
-                    if (flag)
+                    if (sameRootFolder)
                     {
-                        foreach (TreeListNode node4 in parentNode.Nodes)
+                        foreach (TreeListNode groupNode in parentNode.Nodes)
                         {
-                            node4.SetValue(1, "");
+                            groupNode.SetValue(1, "");
                         }
-                        parentNode.SetValue(1, str);
+                        parentNode.SetValue(1, rootFolder);
                     }
                 }
                 catch
                 {
                 }
-                foreach (TreeListNode node4 in parentNode.Nodes)
+                foreach (TreeListNode groupNode in parentNode.Nodes)
                 {
-                    foreach (TreeListNode node6 in node4.Nodes)
+                    foreach (TreeListNode fileNode in groupNode.Nodes)
                     {
                         // Tag keeps the name as shown after shortening, so UpdateTreeListFile can
                         // restore it before renaming again.
-                        node6.Tag = node6[1];
+                        fileNode.Tag = fileNode[1];
                     }
                 }
                 this.treeListFile.ExpandAll();
@@ -785,13 +784,13 @@ namespace SQLSrvGUI
         {
             if (this.treeListFile.Nodes.Count != 0)
             {
-                foreach (TreeListNode node in this.treeListFile.Nodes[0].Nodes)
+                foreach (TreeListNode groupNode in this.treeListFile.Nodes[0].Nodes)
                 {
-                    foreach (TreeListNode node2 in node.Nodes)
+                    foreach (TreeListNode fileNode in groupNode.Nodes)
                     {
                         // Resets every file to its saved name first, so repeated renames start
                         // from the source names and do not stack.
-                        node2.SetValue(1, node2.Tag);
+                        fileNode.SetValue(1, fileNode.Tag);
                     }
                 }
                 // File names can be edited only when restoring under the original name. For a new
@@ -803,54 +802,54 @@ namespace SQLSrvGUI
                 else
                 {
                     this.treeListColumnFileName.OptionsColumn.ReadOnly = true;
-                    int num = 1;
-                    foreach (TreeListNode node3 in this.treeListFile.Nodes[0].Nodes)
+                    int fileNumber = 1;
+                    foreach (TreeListNode groupNode in this.treeListFile.Nodes[0].Nodes)
                     {
-                        foreach (TreeListNode node4 in node3.Nodes)
+                        foreach (TreeListNode fileNode in groupNode.Nodes)
                         {
-                            string str = (string) node4.GetValue(1);
+                            string name = (string) fileNode.GetValue(1);
                             // Only the part after the last backslash is renamed; the folder
                             // prefix is kept as is.
-                            int index = str.LastIndexOf('\\');
+                            int index = name.LastIndexOf('\\');
                             if (index != -1)
                             {
-                                string input = str.Substring(index + 1);
+                                string fileName = name.Substring(index + 1);
                                 // A name containing the source database name is rewritten, unless
                                 // it already looks like name_digits. For example, with source
                                 // Sales and target Test, Sales_Data.mdf becomes Test_Data.mdf.
                                 // Every other name is replaced by the target plus a running
                                 // number, keeping the last extension: Sales_1.mdf or x.ndf becomes
                                 // Test_1.mdf or Test_2.ndf.
-                                if ((input.IndexOf(this.dbName) != -1) && !Regex.IsMatch(input, this.dbName + @"_[\d]+(\..*)?"))
+                                if ((fileName.IndexOf(this.dbName) != -1) && !Regex.IsMatch(fileName, this.dbName + @"_[\d]+(\..*)?"))
                                 {
-                                    input = input.Replace(this.dbName, this.destDBName);
+                                    fileName = fileName.Replace(this.dbName, this.destDBName);
                                 }
-                                else if (input.IndexOf('.') != -1)
+                                else if (fileName.IndexOf('.') != -1)
                                 {
                                     // The "_#" format writes the counter after an underscore, so 1
                                     // gives "_1". The counter is shared across all groups, so
                                     // numbers are never repeated.
-                                    input = this.destDBName + num++.ToString("_#") + input.Substring(input.LastIndexOf('.'));
+                                    fileName = this.destDBName + fileNumber++.ToString("_#") + fileName.Substring(fileName.LastIndexOf('.'));
                                 }
                                 else
                                 {
-                                    input = this.destDBName + num++.ToString("_#");
+                                    fileName = this.destDBName + fileNumber++.ToString("_#");
                                 }
-                                str = str.Substring(0, index + 1) + input;
+                                name = name.Substring(0, index + 1) + fileName;
                             }
-                            else if ((str.IndexOf(this.dbName) != -1) && !Regex.IsMatch(str, this.dbName + @"_[\d]+(\..*)?"))
+                            else if ((name.IndexOf(this.dbName) != -1) && !Regex.IsMatch(name, this.dbName + @"_[\d]+(\..*)?"))
                             {
-                                str = str.Replace(this.dbName, this.destDBName);
+                                name = name.Replace(this.dbName, this.destDBName);
                             }
-                            else if (str.IndexOf('.') != -1)
+                            else if (name.IndexOf('.') != -1)
                             {
-                                str = this.destDBName + num++.ToString("_#") + str.Substring(str.LastIndexOf('.'));
+                                name = this.destDBName + fileNumber++.ToString("_#") + name.Substring(name.LastIndexOf('.'));
                             }
                             else
                             {
-                                str = this.destDBName + num++.ToString("_#");
+                                name = this.destDBName + fileNumber++.ToString("_#");
                             }
-                            node4.SetValue(1, str);
+                            fileNode.SetValue(1, name);
                         }
                     }
                 }
