@@ -71,7 +71,7 @@ namespace SQLSrvGUI {
         public string[] FileNames {
             get {
                 // Returns an empty array, never null, when nothing was chosen.
-                if ((this.selectedFiles == null)) {
+                if (this.selectedFiles == null) {
                     return new string[0];
                 }
                 return this.selectedFiles;
@@ -96,7 +96,7 @@ namespace SQLSrvGUI {
             set {
                 this.hostName = value;
                 // Null restores the default root label.
-                if ((this.hostName == null)) {
+                if (this.hostName == null) {
                     this.hostName = "我的电脑";
                 }
             }
@@ -137,7 +137,7 @@ namespace SQLSrvGUI {
         /// place.
         /// </summary>
         private void toolStripComboBoxDir_DropDown(object sender, EventArgs e) {
-            this.treeViewFolder.Visible = !(this.treeViewFolder.Visible);
+            this.treeViewFolder.Visible = !this.treeViewFolder.Visible;
             if (this.treeViewFolder.Visible) {
                 this.treeViewFolder.Focus();
             }
@@ -154,17 +154,17 @@ namespace SQLSrvGUI {
         private void ComboBox_DrawItem(object sender, DrawItemEventArgs e) {
             ComboBox combo = sender as ComboBox;
             e.DrawBackground();
-            if ((combo.SelectedIndex < 0)) {
+            if (combo.SelectedIndex < 0) {
                 return;
             }
             Image img = this.imageList.Images[this.treeViewFolder.SelectedNode.ImageKey];
             int left = e.Bounds.Left;
-            if ((img != null)) {
+            if (img != null) {
                 e.Graphics.DrawImage(img, e.Bounds.Location);
-                left = (left + (img.Width + 2));
+                left = left + img.Width + 2;
             }
             using (SolidBrush brush = new SolidBrush(e.ForeColor)) {
-                e.Graphics.DrawString(combo.Text, e.Font, brush, left, (e.Bounds.Top + 2));
+                e.Graphics.DrawString(combo.Text, e.Font, brush, left, e.Bounds.Top + 2);
             }
             e.DrawFocusRectangle();
         }
@@ -178,7 +178,7 @@ namespace SQLSrvGUI {
             this.AddIcon("cd");
             this.AddIcon("udisk");
             this.treeViewFolder.Nodes[0].Text = this.hostName;
-            this.treeViewFolder.Nodes[0].ImageKey = (this.treeViewFolder.Nodes[0].SelectedImageKey = "computer");
+            this.treeViewFolder.Nodes[0].ImageKey = this.treeViewFolder.Nodes[0].SelectedImageKey = "computer";
             // An empty path yields the drive list. The type code picks the icon, and unknown codes
             // use the plain drive icon.
             foreach (DataRow row in FolderDialog.GetFileTable(datc, "").Rows) {
@@ -197,18 +197,17 @@ namespace SQLSrvGUI {
                         ic = "udisk";
                         break;
                 }
-                this.treeViewFolder.Nodes[0].Nodes.Add("v", (row["name"] as string), ic, ic);
+                this.treeViewFolder.Nodes[0].Nodes.Add("v", row["name"] as string, ic, ic);
             }
             // The filter alternates description and pattern, as in "Text|*.txt". An odd trailing
             // element is ignored. Parentheses are stripped from the pattern so UpdatePattern's
             // LastIndexOf('(') finds the one added here.
             string[] filters = this.filter.Split('|');
-            for (int i = 0; ((i + 1) 
-                        < filters.Length); i = (i + 2)) {
-                string text = string.Format("{0} ({1})", filters[i], filters[(i + 1)].Replace("(", "").Replace(")", ""));
+            for (int i = 0; i + 1 < filters.Length; i = i + 2) {
+                string text = string.Format("{0} ({1})", filters[i], filters[i + 1].Replace("(", "").Replace(")", ""));
                 this.comboBoxFilter.Items.Add(text);
             }
-            if ((this.comboBoxFilter.Items.Count > 0)) {
+            if (this.comboBoxFilter.Items.Count > 0) {
                 this.comboBoxFilter.SelectedIndex = 0;
             }
             this.ShowPath(this.initPath);
@@ -216,7 +215,7 @@ namespace SQLSrvGUI {
         
         private void treeViewFolder_NodeMouseClick(object sender, TreeNodeMouseClickEventArgs e) {
             this.treeViewFolder.Visible = false;
-            if ((e.Node == this.treeViewFolder.Nodes[0])) {
+            if (e.Node == this.treeViewFolder.Nodes[0]) {
                 this.ShowPath("");
             }
             else {
@@ -235,28 +234,26 @@ namespace SQLSrvGUI {
         private void listViewFiles_MouseDoubleClick(object sender, MouseEventArgs e) {
             // Files ("f") are opened with OK, not by double-click. Only a single folder or drive
             // navigates.
-            if (((e.Button != MouseButtons.Left) 
-                        || ((this.listViewFiles.SelectedItems.Count != 1) 
-                        || ((this.listViewFiles.SelectedItems[0].Name == "f") || (this.treeViewFolder.SelectedNode == null))))) {
+            if (e.Button != MouseButtons.Left || this.listViewFiles.SelectedItems.Count != 1
+                        || this.listViewFiles.SelectedItems[0].Name == "f" || this.treeViewFolder.SelectedNode == null) {
                 return;
             }
-            if ((this.treeViewFolder.SelectedNode == this.treeViewFolder.Nodes[0])) {
+            if (this.treeViewFolder.SelectedNode == this.treeViewFolder.Nodes[0]) {
                 string t = this.listViewFiles.SelectedItems[0].Text;
                 // Drive items read like "System (C:)". The two characters inside the parentheses
                 // ("C:") become the path.
-                if (((t.Length >= 4) 
-                            && ((t[(t.Length - 1)] == ')') && (t[(t.Length - 4)] == '(')))) {
-                    t = t.Substring((t.Length - 3), 2);
+                if (t.Length >= 4 && t[t.Length - 1] == ')' && t[t.Length - 4] == '(') {
+                    t = t.Substring(t.Length - 3, 2);
                 }
                 this.ShowPath(t);
             }
             else {
-                this.ShowPath((FolderDialog.GetFullPath(this.treeViewFolder.SelectedNode) + (this.treeViewFolder.PathSeparator + this.listViewFiles.SelectedItems[0].Text)));
+                this.ShowPath(FolderDialog.GetFullPath(this.treeViewFolder.SelectedNode) + this.treeViewFolder.PathSeparator + this.listViewFiles.SelectedItems[0].Text);
             }
         }
         
         private void listViewFiles_SelectedIndexChanged(object sender, EventArgs e) {
-            if ((this.listViewFiles.SelectedItems.Count == 0)) {
+            if (this.listViewFiles.SelectedItems.Count == 0) {
                 this.buttonOK.Enabled = false;
             }
             else {
@@ -264,8 +261,8 @@ namespace SQLSrvGUI {
                 // depends on a typed name.
                 bool enableOK = true;
                 foreach (ListViewItem item in this.listViewFiles.SelectedItems) {
-                    if ((item.Name != "f")) {
-                        enableOK = (this.textBoxFileName.Text != "");
+                    if (item.Name != "f") {
+                        enableOK = this.textBoxFileName.Text != "";
                         break;
                     }
                 }
@@ -274,12 +271,11 @@ namespace SQLSrvGUI {
         }
         
         private void toolStripButtonUp_Click(object sender, EventArgs e) {
-            if (((this.treeViewFolder.SelectedNode == null) 
-                        || (this.treeViewFolder.SelectedNode == this.treeViewFolder.Nodes[0]))) {
+            if (this.treeViewFolder.SelectedNode == null || this.treeViewFolder.SelectedNode == this.treeViewFolder.Nodes[0]) {
                 return;
             }
             // Going up from a drive returns to the drive list.
-            if ((this.treeViewFolder.SelectedNode.Parent == this.treeViewFolder.Nodes[0])) {
+            if (this.treeViewFolder.SelectedNode.Parent == this.treeViewFolder.Nodes[0]) {
                 this.ShowPath("");
             }
             else {
@@ -288,7 +284,7 @@ namespace SQLSrvGUI {
         }
         
         private void toolStripSplitButtonBack_Click(object sender, EventArgs e) {
-            if ((this.toolStripSplitButtonBack.DropDownItems.Count == 0)) {
+            if (this.toolStripSplitButtonBack.DropDownItems.Count == 0) {
                 return;
             }
             this.toolStripSplitButtonBack.DropDownItems[0].PerformClick();
@@ -301,23 +297,23 @@ namespace SQLSrvGUI {
         /// </summary>
         private void toolStripBackMenuItem_Click(object sender, EventArgs e) {
             ToolStripMenuItem item = sender as ToolStripMenuItem;
-            while (((this.toolStripSplitButtonBack.DropDownItems.Count > 0) 
-                        && (this.toolStripSplitButtonBack.DropDownItems[0] != item))) {
+            while (this.toolStripSplitButtonBack.DropDownItems.Count > 0
+                        && this.toolStripSplitButtonBack.DropDownItems[0] != item) {
                 this.toolStripSplitButtonBack.DropDownItems.RemoveAt(0);
             }
             this.toolStripSplitButtonBack.DropDownItems.RemoveAt(0);
             // The root is stored under the host name, not "", so its label reads properly in the
             // menu.
-            if ((item.Text == this.hostName)) {
+            if (item.Text == this.hostName) {
                 this.ShowPath("");
             }
             else {
                 this.ShowPath(item.Text);
             }
-            if ((this.toolStripSplitButtonBack.DropDownItems.Count > 0)) {
+            if (this.toolStripSplitButtonBack.DropDownItems.Count > 0) {
                 this.toolStripSplitButtonBack.DropDownItems.RemoveAt(0);
             }
-            if ((this.toolStripSplitButtonBack.DropDownItems.Count == 0)) {
+            if (this.toolStripSplitButtonBack.DropDownItems.Count == 0) {
                 this.toolStripSplitButtonBack.Enabled = false;
             }
         }
@@ -325,23 +321,22 @@ namespace SQLSrvGUI {
         private void comboBoxFilter_SelectedIndexChanged(object sender, EventArgs e) {
             this.UpdatePattern();
             // The drive list does not depend on the pattern, so it is not relisted.
-            if (((this.treeViewFolder.SelectedNode != null) 
-                        && (this.treeViewFolder.SelectedNode != this.treeViewFolder.Nodes[0]))) {
+            if (this.treeViewFolder.SelectedNode != null && this.treeViewFolder.SelectedNode != this.treeViewFolder.Nodes[0]) {
                 this.ListFiles();
             }
         }
         
         private void buttonOK_Click(object sender, EventArgs e) {
             // At the drive list nothing can be returned, so OK only updates its own state.
-            if ((this.treeViewFolder.SelectedNode == this.treeViewFolder.Nodes[0])) {
-                this.buttonOK.Enabled = (this.textBoxFileName.Text != "");
+            if (this.treeViewFolder.SelectedNode == this.treeViewFolder.Nodes[0]) {
+                this.buttonOK.Enabled = this.textBoxFileName.Text != "";
                 return;
             }
-            if ((this.listViewFiles.SelectedItems.Count > 0)) {
+            if (this.listViewFiles.SelectedItems.Count > 0) {
                 int index = 0;
                 this.selectedFiles = new string[this.listViewFiles.SelectedItems.Count];
                 foreach (ListViewItem item in this.listViewFiles.SelectedItems) {
-                    this.selectedFiles[index++] = (FolderDialog.GetFullPath(this.treeViewFolder.SelectedNode) + (this.treeViewFolder.PathSeparator + item.Text));
+                    this.selectedFiles[index++] = FolderDialog.GetFullPath(this.treeViewFolder.SelectedNode) + this.treeViewFolder.PathSeparator + item.Text;
                 }
                 this.DialogResult = DialogResult.OK;
                 this.Close();
@@ -350,24 +345,23 @@ namespace SQLSrvGUI {
             // With CheckFileExists off and a typed name without wildcards, the name is joined to the
             // current folder and returned without being looked up. Any other typed text is applied
             // as a filter; no text lists the folder again.
-            if (((this.checkExists == false) && (this.textBoxFileName.Text != "")
-                        && ((this.textBoxFileName.Text.Contains("?") == false) 
-                        && (this.textBoxFileName.Text.Contains("*") == false)))) {
+            if (!this.checkExists && this.textBoxFileName.Text != ""
+                        && !this.textBoxFileName.Text.Contains("?") && !this.textBoxFileName.Text.Contains("*")) {
                 this.selectedFiles = new string[] {
-                        (FolderDialog.GetFullPath(this.treeViewFolder.SelectedNode) + (this.treeViewFolder.PathSeparator + this.textBoxFileName.Text))};
+                        FolderDialog.GetFullPath(this.treeViewFolder.SelectedNode) + this.treeViewFolder.PathSeparator + this.textBoxFileName.Text};
                 this.DialogResult = DialogResult.OK;
                 this.Close();
                 return;
             }
             this.UpdatePattern();
             this.ListFiles();
-            this.buttonOK.Enabled = (this.textBoxFileName.Text != "");
+            this.buttonOK.Enabled = this.textBoxFileName.Text != "";
         }
         
         private void textBoxFileName_TextChanged(object sender, EventArgs e) {
             // Clearing the selection lets a typed name take precedence over list items. The loop
             // repeats because each deselection shrinks SelectedItems.
-            while ((this.listViewFiles.SelectedItems.Count > 0)) {
+            while (this.listViewFiles.SelectedItems.Count > 0) {
                 this.listViewFiles.SelectedItems[0].Selected = false;
             }
             this.buttonOK.Enabled = true;
@@ -384,7 +378,7 @@ namespace SQLSrvGUI {
         /// back entry.
         /// </summary>
         private void ShowPath(string path) {
-            if ((this.oldPath == path)) {
+            if (this.oldPath == path) {
                 return;
             }
             string[] roots = path.Split('\\');
@@ -393,19 +387,19 @@ namespace SQLSrvGUI {
                 // Children of every drive are cleared, so the tree holds only the chain to the
                 // current folder.
                 rootNode.Nodes.Clear();
-                if ((FolderDialog.GetFullPath(rootNode) == roots[0].ToUpper())) {
+                if (FolderDialog.GetFullPath(rootNode) == roots[0].ToUpper()) {
                     node = rootNode;
                 }
             }
             this.toolStripComboBoxDir.Items.Clear();
-            if ((node == null)) {
+            if (node == null) {
                 node = this.treeViewFolder.Nodes[0];
                 roots = new string[0];
                 this.ListFiles("");
             }
             else {
-                for (int i = 1; (i < roots.Length); i++) {
-                    if ((roots[i] == "")) {
+                for (int i = 1; i < roots.Length; i++) {
+                    if (roots[i] == "") {
                         continue;
                     }
                     node = node.Nodes.Add("d", roots[i], "closed_folder", "closed_folder");
@@ -415,7 +409,7 @@ namespace SQLSrvGUI {
             // Walks upward until some level can be listed. The node is selected only after this,
             // so a folder that fails to list is never left selected. At the root, ListFiles("")
             // has already run and the loop body is skipped because the root has no parent.
-            while (!((node.Parent == null))) {
+            while (node.Parent != null) {
                 path = FolderDialog.GetFullPath(node);
                 try {
                     this.ListFiles(path);
@@ -423,7 +417,7 @@ namespace SQLSrvGUI {
                 }
                 catch {
                     node = node.Parent;
-                    if ((node != this.treeViewFolder.Nodes[0])) {
+                    if (node != this.treeViewFolder.Nodes[0]) {
                         node.Nodes.Clear();
                     }
                     else {
@@ -437,13 +431,13 @@ namespace SQLSrvGUI {
             this.treeViewFolder.SelectedNode = node;
             this.toolStripComboBoxDir.Items.Add(node.Text);
             this.toolStripComboBoxDir.SelectedIndex = 0;
-            this.toolStripButtonUp.Enabled = (node != this.treeViewFolder.Nodes[0]);
+            this.toolStripButtonUp.Enabled = node != this.treeViewFolder.Nodes[0];
             // oldPath is null only on the first ShowPath call, so the initial folder adds no back
             // entry.
-            if ((this.oldPath != null)) {
-                this.toolStripButtonUp.Enabled = (node != this.treeViewFolder.Nodes[0]);
+            if (this.oldPath != null) {
+                this.toolStripButtonUp.Enabled = node != this.treeViewFolder.Nodes[0];
                 ToolStripMenuItem item = new ToolStripMenuItem();
-                if ((this.oldPath == "")) {
+                if (this.oldPath == "") {
                     item.Text = this.hostName;
                 }
                 else {
@@ -452,12 +446,12 @@ namespace SQLSrvGUI {
                 item.Click += new EventHandler(this.toolStripBackMenuItem_Click);
                 this.toolStripSplitButtonBack.DropDownItems.Insert(0, item);
                 // Keeps at most 10 back entries, dropping the oldest.
-                if ((this.toolStripSplitButtonBack.DropDownItems.Count > 10)) {
+                if (this.toolStripSplitButtonBack.DropDownItems.Count > 10) {
                     this.toolStripSplitButtonBack.DropDownItems.RemoveAt(10);
                 }
                 this.toolStripSplitButtonBack.Enabled = true;
             }
-            if ((node == this.treeViewFolder.Nodes[0])) {
+            if (node == this.treeViewFolder.Nodes[0]) {
                 this.oldPath = "";
             }
             else {
@@ -471,17 +465,17 @@ namespace SQLSrvGUI {
         
         private void ListFiles(string path) {
             this.listViewFiles.Items.Clear();
-            if ((path == null)) {
+            if (path == null) {
                 path = this.oldPath;
             }
-            if ((this.pattern == null)) {
+            if (this.pattern == null) {
                 this.pattern = "";
             }
-            if ((path != "")) {
+            if (path != "") {
                 // The server table is fetched only for a new path. A null path reuses oldPath and
                 // the cached table, so a filter change relists without a round trip. ShowPath
                 // calls this before updating oldPath, so navigation always fetches.
-                if ((path != this.oldPath)) {
+                if (path != this.oldPath) {
                     this.tableFiles = FolderDialog.GetFileTable(datc, path);
                 }
                 string pt;
@@ -489,14 +483,13 @@ namespace SQLSrvGUI {
                 // first. For example, "*.txt" gives "^.*\.txt$", "a?.log" gives "^a.\.log$", and
                 // "*.*" gives "^.*$". Other characters match as typed, in any case, as the
                 // server's file names do.
-                if ((this.pattern.EndsWith(".*") == true)) {
-                    pt = this.pattern.Substring(0, (this.pattern.Length - 2));
+                if (this.pattern.EndsWith(".*")) {
+                    pt = this.pattern.Substring(0, this.pattern.Length - 2);
                 }
                 else {
                     pt = this.pattern;
                 }
-                if (((this.pattern != null) 
-                            && ((this.pattern != "") && (this.pattern != "*")))) {
+                if (this.pattern != null && this.pattern != "" && this.pattern != "*") {
                     pt = string.Concat("^", Regex.Escape(pt).Replace("\\*", ".*").Replace("\\?", "."), "$");
                 }
                 else {
@@ -513,7 +506,7 @@ namespace SQLSrvGUI {
                         string ext = Path.GetExtension(text).ToLower();
                         // A file with no extension is keyed by ".", so it still gets an icon
                         // entry.
-                        if ((ext == "")) {
+                        if (ext == "") {
                             ext = ".";
                         }
                         this.AddIcon(ext);
@@ -534,37 +527,36 @@ namespace SQLSrvGUI {
         /// of the filter entry: "Text (*.txt)" gives "*.txt".
         /// </summary>
         private void UpdatePattern() {
-            if ((this.textBoxFileName.Text != "")) {
-                if ((this.textBoxFileName.Text.Contains(".") == true)) {
+            if (this.textBoxFileName.Text != "") {
+                if (this.textBoxFileName.Text.Contains(".")) {
                     string ext = this.textBoxFileName.Text.Substring(this.textBoxFileName.Text.LastIndexOf('.'));
-                    for (int i = 0; (i < this.comboBoxFilter.Items.Count); i++) {
+                    for (int i = 0; i < this.comboBoxFilter.Items.Count; i++) {
                         string type = this.comboBoxFilter.Items[i] as string;
-                        if (type.EndsWith(("(*" + (ext + ")")))) {
+                        if (type.EndsWith("(*" + ext + ")")) {
                             // Setting the index fires comboBoxFilter_SelectedIndexChanged, which
                             // calls back into this method. Checking first stops that from
                             // repeating.
-                            if ((this.comboBoxFilter.SelectedIndex != i)) {
+                            if (this.comboBoxFilter.SelectedIndex != i) {
                                 this.comboBoxFilter.SelectedIndex = i;
                             }
                             break;
                         }
                     }
                 }
-                if (((this.textBoxFileName.Text.Contains("*") == true) 
-                            || (this.textBoxFileName.Text.Contains("?") == true))) {
+                if (this.textBoxFileName.Text.Contains("*") || this.textBoxFileName.Text.Contains("?")) {
                     this.pattern = this.textBoxFileName.Text;
                 }
                 else {
-                    this.pattern = ("*" + (this.textBoxFileName.Text + "*"));
+                    this.pattern = "*" + this.textBoxFileName.Text + "*";
                 }
             }
             else {
-                this.pattern = this.comboBoxFilter.Text.Substring((this.comboBoxFilter.Text.LastIndexOf('(') + 1)).Replace(")", "");
+                this.pattern = this.comboBoxFilter.Text.Substring(this.comboBoxFilter.Text.LastIndexOf('(') + 1).Replace(")", "");
             }
         }
         
         protected override void Dispose(bool disposing) {
-            if ((disposing && (this.components != null))) {
+            if (disposing && (this.components != null)) {
                 this.components.Dispose();
             }
             base.Dispose(disposing);

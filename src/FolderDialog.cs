@@ -46,7 +46,7 @@ namespace SQLSrvGUI {
             }
             set {
                 this.hostName = value;
-                if ((this.hostName == null)) {
+                if (this.hostName == null) {
                     this.hostName = "我的电脑";
                 }
                 this.Text = string.Format("浏览 {0} 上的文件夹", this.hostName);
@@ -63,7 +63,7 @@ namespace SQLSrvGUI {
             }
             set {
                 this.selectedPath = value;
-                if ((this.selectedPath == null)) {
+                if (this.selectedPath == null) {
                     this.selectedPath = "";
                 }
                 this.ShowPath(this.selectedPath.Replace('/', '\\').Replace("\"", "").Trim());
@@ -83,7 +83,7 @@ namespace SQLSrvGUI {
                 using (SqlCommand cmd = new SqlCommand("master..vtdir", datc.Connection)) {
                     cmd.CommandType = CommandType.StoredProcedure;
                     cmd.CommandTimeout = 0;
-                    cmd.Parameters.Add("@path", SqlDbType.NVarChar, 4000).Value = ((path == null) ? "" : path);
+                    cmd.Parameters.Add("@path", SqlDbType.NVarChar, 4000).Value = path == null ? "" : path;
                     using (SqlDataAdapter adapter = new SqlDataAdapter(cmd)) {
                         adapter.Fill(table);
                     }
@@ -98,13 +98,12 @@ namespace SQLSrvGUI {
         /// callers append "\" and a name.
         /// </summary>
         public static string GetFullPath(TreeNode node) {
-            if (((node.Name == "d") && (node.Parent != null))) {
-                return (FolderDialog.GetFullPath(node.Parent) + ("\\" + node.Text));
+            if (node.Name == "d" && node.Parent != null) {
+                return FolderDialog.GetFullPath(node.Parent) + "\\" + node.Text;
             }
             string t = node.Text;
-            if (((t.Length >= 4) 
-                        && ((t[(t.Length - 1)] == ')') && (t[(t.Length - 4)] == '(')))) {
-                return t.Substring((t.Length - 3), 2).ToUpper();
+            if (t.Length >= 4 && t[t.Length - 1] == ')' && t[t.Length - 4] == '(') {
+                return t.Substring(t.Length - 3, 2).ToUpper();
             }
             return t.TrimEnd('\\').ToUpper();
         }
@@ -128,7 +127,7 @@ namespace SQLSrvGUI {
         }
         
         private static string GetSelectedPath(TreeNode node) {
-            if ((node.Name == "v")) {
+            if (node.Name == "v") {
                 return (FolderDialog.GetFullPath(node) + "\\");
             }
             return FolderDialog.GetFullPath(node);
@@ -139,14 +138,14 @@ namespace SQLSrvGUI {
         /// node unlisted.
         /// </summary>
         private void LoadFolders(TreeNode node) {
-            if ((node.Tag != null)) {
+            if (node.Tag != null) {
                 return;
             }
             DataTable table = FolderDialog.GetFileTable(this.datc, FolderDialog.GetFullPath(node));
             this.treeViewFolder.BeginUpdate();
             node.Nodes.Clear();
             foreach (DataRow row in table.Rows) {
-                if (((row["type"] as string) == "D")) {
+                if ((row["type"] as string) == "D") {
                     TreeNode child = node.Nodes.Add("d", (row["name"] as string), "closed_folder", "closed_folder");
                     child.Nodes.Add("");
                 }
@@ -164,16 +163,16 @@ namespace SQLSrvGUI {
             string[] roots = path.Split('\\');
             TreeNode node = null;
             foreach (TreeNode rootNode in this.treeViewFolder.Nodes) {
-                if ((FolderDialog.GetFullPath(rootNode) == roots[0].ToUpper())) {
+                if (FolderDialog.GetFullPath(rootNode) == roots[0].ToUpper()) {
                     node = rootNode;
                     break;
                 }
             }
-            if ((node == null)) {
+            if (node == null) {
                 return;
             }
             for (int i = 1; (i < roots.Length); i++) {
-                if ((roots[i] == "")) {
+                if (roots[i] == "") {
                     continue;
                 }
                 try {
@@ -189,7 +188,7 @@ namespace SQLSrvGUI {
                         break;
                     }
                 }
-                if ((found == null)) {
+                if (found == null) {
                     break;
                 }
                 node.Expand();
@@ -213,11 +212,11 @@ namespace SQLSrvGUI {
         }
         
         private void treeViewFolder_AfterSelect(object sender, TreeViewEventArgs e) {
-            this.buttonOK.Enabled = (e.Node != null);
+            this.buttonOK.Enabled = e.Node != null;
         }
         
         private void buttonOK_Click(object sender, EventArgs e) {
-            if ((this.treeViewFolder.SelectedNode == null)) {
+            if (this.treeViewFolder.SelectedNode == null) {
                 return;
             }
             this.selectedPath = FolderDialog.GetSelectedPath(this.treeViewFolder.SelectedNode);
@@ -226,7 +225,7 @@ namespace SQLSrvGUI {
         }
         
         protected override void Dispose(bool disposing) {
-            if ((disposing && (this.components != null))) {
+            if (disposing && (this.components != null)) {
                 this.components.Dispose();
             }
             base.Dispose(disposing);

@@ -28,7 +28,7 @@ namespace SQLSrvGUI {
         }
         
         private void textBoxTo_TextChanged(object sender, EventArgs e) {
-            this.buttonSend.Enabled = (this.textBoxTo.Text.Trim() != "");
+            this.buttonSend.Enabled = this.textBoxTo.Text.Trim() != "";
         }
         
         /// <summary>
@@ -37,7 +37,7 @@ namespace SQLSrvGUI {
         /// </summary>
         private void buttonSend_Click(object sender, EventArgs e) {
             string to = this.textBoxTo.Text.Trim();
-            if ((to == "")) {
+            if (to == "") {
                 return;
             }
             this.Cursor = Cursors.WaitCursor;
@@ -60,7 +60,7 @@ namespace SQLSrvGUI {
         }
         
         protected override void Dispose(bool disposing) {
-            if ((disposing && (this.components != null))) {
+            if (disposing && (this.components != null)) {
                 this.components.Dispose();
             }
             base.Dispose(disposing);
