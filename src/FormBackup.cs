@@ -1957,7 +1957,7 @@ namespace SQLSrvGUI{
 					string			dataCommand;
 					SqlDataReader	dataReader;
 					// 指定作业信息
-					string			jobName = "Zalsazo SQL Backup " + (((int)bdDetail.OptSet.Type == (int)BakDetail.IncType.Full) ? "完全" :
+					string			jobName = "Zalsazo SQL Backup " + ((bdDetail.OptSet.Type == BakDetail.IncType.Full) ? "完全" :
 					                     (bdDetail.OptSet.Type == BakDetail.IncType.Diff) ? "差异" :
 					                     (bdDetail.OptSet.Type == BakDetail.IncType.Log || bdDetail.OptSet.Type == BakDetail.IncType.LogTrunc) ? "事务日志" :
 					                     "文件(组)") + "备份作业 创建于 " + GetDate().ToString("g");
@@ -2481,7 +2481,7 @@ select @rs", strJobID, bdDetail.strProc.Replace("'", "''").Replace( "master..vtb
 								DBNode = treeViewDB.AppendNode(new object[]{drow1["DatabaseName"]}, userNode.Id, 0, 0, iIndex);
 							}
 							if((drow1["DatabaseName"] as string) == strTemp){
-								DBNode.ImageIndex = DBNode.SelectImageIndex = 1;
+								DBNode.ImageIndex = DBNode.SelectImageIndex = (int)TreeImageIndex.INCLUDE;
 								ParentNoticed(DBNode.ParentNode);
 							}
 						}

@@ -74,28 +74,28 @@ namespace SQLSrvGUI
 			bool bFind = false;
 			foreach( TreeListNode instNode in this.treeViewDB.Nodes[0].Nodes  )
 			{
-				// Every node's image index is reset to 0 first, so that only the node matching
-				// dbName and its parents show another state. A database whose node shows image 3
+				// Every node's image index is reset to EMPTY first, so that only the node matching
+				// dbName and its parents show another state. A database whose node shows DISABLE
 				// cannot take a log backup and throws.
-				instNode.SelectImageIndex = instNode.ImageIndex = 0;
+				instNode.SelectImageIndex = instNode.ImageIndex = (int)TreeImageIndex.EMPTY;
 				foreach( TreeListNode node in instNode.Nodes )
 				{
 					if( (string)node[0] == dbName )
 					{
-						if( node.ImageIndex == 3 )
+						if( node.ImageIndex == (int)TreeImageIndex.DISABLE )
 						{
 							throw( new Exception("无法设置数据库为" + 
 								dbName + "：\n该数据库未进行完全备份或未启用日志，不能执行日志备份！") );
 						}
 						bFind = true;
-						node.SelectImageIndex = node.ImageIndex = 1;
+						node.SelectImageIndex = node.ImageIndex = (int)TreeImageIndex.INCLUDE;
 						this.treeViewDB.Nodes[0].SelectImageIndex = 
 							this.treeViewDB.Nodes[0].ImageIndex = 
-							instNode.SelectImageIndex = instNode.ImageIndex = 2;
+							instNode.SelectImageIndex = instNode.ImageIndex = (int)TreeImageIndex.PART_INCLUDE;
 					}
 					else
 					{
-						node.SelectImageIndex = node.ImageIndex = 0;
+						node.SelectImageIndex = node.ImageIndex = (int)TreeImageIndex.EMPTY;
 					}
 				}
 			}

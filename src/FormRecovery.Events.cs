@@ -923,7 +923,7 @@ select @backupdir [backupdir]";
 				// half, so each pass drops one character from each end. For example, with 40
 				// characters and a trial length of 20, the text becomes the first 10 characters,
 				// then "...", then the last 10.
-				l_sTryShortText = l_sDisplayText.Substring(0, (int)l_iTryLength/2) + "..." + l_sDisplayText.Substring((int)(l_iOriginLength-l_iTryLength/2));
+				l_sTryShortText = l_sDisplayText.Substring(0, l_iTryLength/2) + "..." + l_sDisplayText.Substring(l_iOriginLength-l_iTryLength/2);
 				l_sz = e.Graphics.MeasureString(l_sTryShortText, l_gc.Font);
 			}
 			// When even two characters with "..." do not fit, the loop has run down below 2, so
@@ -1001,7 +1001,7 @@ select @backupdir [backupdir]";
 			l_sTryShortText = "";
 			for(; l_iTryLength >= 2 && l_sz.Width > l_iCellWidth; l_iTryLength -= 2)
 			{
-				l_sTryShortText = l_sDisplayText.Substring(0, (int)l_iTryLength/2) + "..." + l_sDisplayText.Substring((int)(l_iOriginLength-l_iTryLength/2));
+				l_sTryShortText = l_sDisplayText.Substring(0, l_iTryLength/2) + "..." + l_sDisplayText.Substring(l_iOriginLength-l_iTryLength/2);
 				l_sz = e.Graphics.MeasureString(l_sTryShortText, l_tl.Font);
 			}
 			if(l_iTryLength < 2)
