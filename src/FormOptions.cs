@@ -816,16 +816,16 @@ namespace SQLSrvGUI
 				DataTable dataTable = dac.ExecWithCmdshell(
 					"exec master..xp_cmdshell 'set ALLUSERSPROFILE'"
 					);
-				string v1 = null;
+				string defaultLogDir = null;
 				if(dataTable.Rows.Count > 0 && !dataTable.Rows[0].IsNull(0))
-					v1 = (string)dataTable.Rows[0][0];
-				if(v1 != null)
+					defaultLogDir = (string)dataTable.Rows[0][0];
+				if(defaultLogDir != null)
 				{
 					// The command prints "ALLUSERSPROFILE=<path>". The prefix is cut so only the
 					// path remains, which becomes the default log folder when the stored one is
 					// null.
-					v1 = v1.Remove(0, "ALLUSERSPROFILE=".Length);
-					v1 = v1+@"\Application Data\Zalsazo\SQL Backup\Log\"+instance;
+					defaultLogDir = defaultLogDir.Remove(0, "ALLUSERSPROFILE=".Length);
+					defaultLogDir = defaultLogDir+@"\Application Data\Zalsazo\SQL Backup\Log\"+instance;
 				}
 
 				// Keeps other code that locks the same data access object from using it while this
@@ -848,7 +848,7 @@ namespace SQLSrvGUI
 						init = false;
 						textBoxBackupDir.Text = dataReader.IsDBNull(0)?"":dataReader.GetString(0);
 						textBoxNameFormat.Text = dataReader.IsDBNull(1)?"":dataReader.GetString(1);
-						textBoxLogDir.Text = dataReader.IsDBNull(2)?v1:dataReader.GetString(2);
+						textBoxLogDir.Text = dataReader.IsDBNull(2)?defaultLogDir:dataReader.GetString(2);
 						checkBoxDelLog.Checked = dataReader.IsDBNull(3)?false:dataReader.GetInt32(3)!=0;
 						// The unit must be set before the amount, because the amount is converted
 						// according to the unit. The stored amount is in hours, and unit 0 means
