@@ -95,7 +95,7 @@ namespace SQLSrvGUI.Tests
 			return text;
 		}
 
-		/// <summary>Job 1: a log chain from the history, over the database, point in time, standby.</summary>
+		/// <summary>A log chain from the history, over the database, point in time, standby.</summary>
 		[Fact]
 		public void RestoreFromHistory()
 		{
@@ -162,7 +162,7 @@ namespace SQLSrvGUI.Tests
 			});
 		}
 
-		/// <summary>Job 2: an encrypted full backup and a log backup picked on the server's disk, restored under a new name.</summary>
+		/// <summary>An encrypted full backup and a log backup picked on the server's disk, restored under a new name.</summary>
 		[Fact]
 		public void RestoreFromBackupFiles()
 		{
@@ -211,7 +211,7 @@ namespace SQLSrvGUI.Tests
 			});
 		}
 
-		/// <summary>Job 3: the log tail backed up WITH NORECOVERY from page 5, then the restore without REPLACE.</summary>
+		/// <summary>The log tail backed up WITH NORECOVERY from page 5, then the restore without REPLACE.</summary>
 		[Fact]
 		public void TailLogBackupBeforeRestore()
 		{
