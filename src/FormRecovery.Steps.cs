@@ -32,12 +32,12 @@ namespace SQLSrvGUI
                 {
                     int focusedRowHandle = this.gridViewHistory.FocusedRowHandle;
                     DateTime time = (DateTime) this.gridViewHistory.GetDataRow(focusedRowHandle)["backup_start"];
-                    string backupFinishId = this.gridViewHistory.GetDataRow(focusedRowHandle)["backup_id"].ToString();
+                    string backupId = this.gridViewHistory.GetDataRow(focusedRowHandle)["backup_id"].ToString();
                     string type = (string) this.gridViewHistory.GetDataRow(focusedRowHandle)["type"];
                     this.labelInstanceName.Text = this.instanceName;
                     this.labelDbName.Text = this.dbName;
                     this.labelrestorePoint.Text = time.ToString();
-                    this.gridControlFileList.DataSource = this.GetRestore(backupFinishId, type);
+                    this.gridControlFileList.DataSource = this.GetRestore(backupId, type);
                     this.panelWarning.Visible = false;
                     break;
                 }
